@@ -1,0 +1,92 @@
+using System;
+using System.Management;
+
+namespace PortalPluginsManager.Printing
+{
+    public class PrintersHelper
+    {
+        #region Public methods
+
+        // Method to detect if a printer is plugged in
+        public static bool isPrinterPluggedIn(String printerNm)
+        {
+            bool isOnline = false;
+
+            var scope = new ManagementScope(@"\root\cimv2");
+            scope.Connect();
+
+            // Select Printers from WMI Object Collections
+            var searcher = new ManagementObjectSearcher(
+                "SELECT * FROM Win32_Printer");
+
+            string printerName = "";
+            // There is no break, so with duplicate names the last match decides the result.
+            foreach (ManagementObject printer in searcher.Get())
+            {
+                // Reads Name without a null check, so a WMI row with no Name would throw here.
+                printerName = printer["Name"].ToString().ToLower();
+
+                // The match ignores case, so "HP Printer" and "hp printer" are the same printer.
+                if (printerName.ToLower().Equals(printerNm.ToLower()))
+                {
+                    Console.WriteLine("Printer = " + printer["Name"]);
+                    // Only WorkOffline is checked, so a printer that is unplugged but not set
+                    // offline by the user still counts as online.
+                    if (printer["WorkOffline"].ToString().ToLower().Equals("true"))
+                    {
+                        // printer is offline by user
+                        isOnline = false;
+                    }
+                    else
+                    {
+                        // printer is not offline
+                        isOnline = true;
+                    }
+                }
+            }
+            // Stays false when no printer name matches.
+            return isOnline;
+        }
+
+
+        public static String GetDriverName(String strPrinterName)
+
+        {
+            String strDriverName = string.Empty;
+
+            // WQL string literals treat backslash as an escape, so a network name such as
+            // \\server\queue must have each backslash doubled to match.
+            if (strPrinterName.Contains("\\"))
+
+                strPrinterName = strPrinterName.Replace("\\", "\\\\"); //replaces \ to \\
+            // Escapes single quotes so a name containing one cannot end the quoted WQL literal
+            // early.
+            if (strPrinterName.Contains("'"))
+
+                strPrinterName = strPrinterName.Replace("'", "\\'");
+
+            String str = string.Format("Select * FROM Win32_Printer Where Name = '{0}'", strPrinterName);
+
+            ManagementObjectSearcher mgmtSearcher = new ManagementObjectSearcher(str);
+
+            ManagementObjectCollection mgmtPrintersCollection = mgmtSearcher.Get();
+
+            foreach (ManagementObject mo in mgmtPrintersCollection)
+
+            {
+
+                // Only the first match is used; an unknown printer leaves the result as an empty
+                // string.
+                strDriverName = mo.Properties["DriverName"].Value.ToString();
+
+                break;
+
+            }
+
+            return strDriverName;
+
+        }
+        #endregion PublicMethods
+
+    }
+}

@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.Management;
+using System.Printing;
+
+namespace PrintJobs
+{
+    class Program
+    {
+        static int Main(string[] args)
+        {
+
+            int retCode = 0;
+           
+            // Option letters are matched case-insensitively; any other argument list falls through
+            // to listing, with args[0] taken as a printer filter.
+            if ((args.Length == 3) && (args[0].ToUpper().Equals("-C")))
+            {
+                // The cancel result is discarded and the exit code stays 0 either way.
+                CancelPrint(args[1], args[2]);
+            }
+            else if ((args.Length == 2) && (args[0].ToUpper().Equals("-D")))
+            {
+                Console.Out.Write(GetDriverName(args[1]));
+            }
+            else if ((args.Length == 2) && (args[0].ToUpper().Equals("-O")))
+            {
+                Console.Out.Write(isPrinterPluggedIn(args[1]).ToString());
+            }
+            else
+            {
+
+                Dictionary<string, List<string>> queuesCollection = null;
+
+                if (args.Length < 1)
+                {
+                    queuesCollection = GetPrintJobsCollection(null);
+                }
+                else
+                {
+                    queuesCollection = GetPrintJobsCollection(args[0]);
+                }
+
+                // Each printer prints on one line as "printer:doc[id],doc[id]," with a trailing
+                // comma.
+                foreach (string key in queuesCollection.Keys)
+                {
+                    Console.Out.Write(key + ":");
+
+                    List<string> queues = new List<string>();
+
+                    queuesCollection.TryGetValue(key, out queues);
+
+                    foreach (string q in queues)
+                    {
+                        Console.Out.Write(q + ",");
+                    }
+
+                    Console.Out.WriteLine("");
+
+                }
+
+                if (queuesCollection.Keys.Count < 1)
+                {
+                    Console.Error.WriteLine("No jobs current in a queue");
+                }
+
+            }
+
+
+            return retCode;
+        }
+
+        public static bool isPrinterPluggedIn(string printerNm)
+        {
+            bool retVal = false;
+
+            ManagementScope scope = new ManagementScope(@"\root\cimv2");
+            scope.Connect();
+
+            // Query WMI for printer data
+              ObjectQuery printerQuery = new ObjectQuery("SELECT * FROM Win32_Printer");
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(printerQuery);
+
+            // Every printer is scanned with no early exit, so if several names match
+            // case-insensitively the last one decides the result.
+            foreach (ManagementObject printer in searcher.Get())
+            {
+                // Process query results.
+                if (printer["Name"].ToString().ToLower().ToLower().Equals(printerNm.ToLower()))
+                {
+                    // WorkOffline is compared as text, so "True" and "true" both count as offline;
+                    // an unmatched name returns false.
+                    if (printer["WorkOffline"].ToString().ToLower().Equals("true"))
+                    {
+                        retVal = false;
+                    }
+                    else { retVal = true; }
+                }
+            }
+
+            return retVal;
+        }
+
+
+        public static string GetDriverName(string strPrinterName)
+        {
+            string strDefaultDriverName = String.Empty;
+            if (strPrinterName.Contains(@"\"))
+            {
+                // Backslashes are doubled and quotes escaped because the name is placed inside a
+                // quoted WQL string literal.
+                strPrinterName = strPrinterName.Replace(@"\", @"\\");
+            }
+
+            if (strPrinterName.Contains(@"'"))
+            {
+                strPrinterName = strPrinterName.Replace(@"'", @"\'");
+            }
+            ManagementObjectSearcher mosDefaultPrinter = new ManagementObjectSearcher(string.Format("Select * FROM Win32_Printer Where Name = '{0}'", strPrinterName));
+
+            foreach (ManagementObject moDefaultPrinter in mosDefaultPrinter.Get())
+            {
+                // Only the first matching printer is read; an unknown name returns an empty
+                // string.
+                strDefaultDriverName = moDefaultPrinter.Properties["DriverName"].Value.ToString();
+                break;
+            }
+            return strDefaultDriverName;
+        }
+
+        public static Dictionary<string, List<string>> GetPrintJobsCollection(string name)
+        {
+            Dictionary<string, List<string>> queuesCollection = new Dictionary<string, List<string>>();
+
+            // Query WMI for job data
+            ObjectQuery jobQuery = new ObjectQuery("SELECT * FROM Win32_PrintJob");
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(jobQuery);
+            foreach (ManagementObject job in searcher.Get())
+            {
+                // job name has the format printer_name, job_id
+                string jobName = job.Properties["Name"].Value.ToString();
+                char[] c = new char[1];
+                c[0] = Convert.ToChar(",");
+                // The WMI job Name is "printer, id", so the text before the first comma is the
+                // printer and index 1 is the id part.
+                string printerName = jobName.Split(c)[0];
+                string jobDocmentName = job.Properties["Document"].Value.ToString();
+
+                // A null or blank name lists jobs for every printer.
+                if ((name == null) || (name.Trim().Equals(""))
+                     || (String.Compare(printerName, name, true) == 0))
+                {
+                    List<string> queues = new List<string>();
+
+                    if (queuesCollection.ContainsKey(printerName))
+                    {
+                        queuesCollection.TryGetValue(printerName, out queues);
+                        // The list was fetched from the dictionary, so adding to it updates the
+                        // stored entry in place.
+                        queues.Add(jobDocmentName + "[" + jobName.Split(c)[1]+ "]");
+                    }
+                    else
+                    {
+                        queues.Add(jobDocmentName + "[" + jobName.Split(c)[1] + "]");
+                        queuesCollection.Add(printerName, queues);
+                    }
+                }
+            }
+
+            return queuesCollection;
+        }
+
+        // Cancels the first queued job of the printer whose entry contains the given job name
+
+        public static bool CancelPrint(string printerName, string jobName)
+        {
+            // Jobs are filtered by printer name case-insensitively, but the dictionary key keeps
+            // the casing WMI reports, so ContainsKey only succeeds when the argument's casing
+            // matches exactly.
+            Dictionary<string, List<string>> activeQueuesCollection =
+            GetPrintJobsCollection(printerName);
+
+            if (activeQueuesCollection.ContainsKey(printerName))
+            {
+                List<string> activeQueues = new List<string>();
+
+                activeQueuesCollection.TryGetValue(printerName, out activeQueues);
+
+                foreach (string q in activeQueues)
+                {
+                    // Substring match on the whole "document[id]" entry, so a job name can also
+                    // match part of another document's name or its id; only the first match is
+                    // cancelled.
+                    if (q.Contains(jobName))
+                    {
+                        try
+                        {
+                            PrintServer printServer = new PrintServer(@"\\" + Environment.MachineName);
+
+                            PrintQueue printQueue = new PrintQueue(printServer, printerName);
+
+                            int job_id;
+                            int strStart = q.LastIndexOf('[') + 1;
+                            // Length from the last '[' to the last ']', so an entry "report[42]"
+                            // gives start 7, length 2 and the text "42"; brackets inside the
+                            // document name do not shift it.
+                            int strEnd = q.LastIndexOf(']') - strStart;
+                          
+                            // A failed parse is not checked and leaves job_id at 0, which is then
+                            // passed to GetJob.
+                            Int32.TryParse(q.Substring(strStart, strEnd).Trim(), out job_id);
+
+                            
+                            // Cancel the printer job.
+                            PrintSystemJobInfo il = printQueue.GetJob(job_id);
+                            il.Cancel();
+
+                            printServer.Dispose();
+
+                            return true;
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.Error.WriteLine("Cancel Print Failed : " + ex.ToString());
+                        }
+
+                        // Reached only after the catch; a failure on the first matching entry ends
+                        // the search without trying later entries.
+                        return false;
+                    }
+                }
+            }
+
+            return false;
+        }
+
+        
+    }
+}
