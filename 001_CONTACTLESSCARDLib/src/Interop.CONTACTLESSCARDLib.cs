@@ -166,6 +166,38 @@ namespace CONTACTLESSCARDLib
             }
         }
 
+        event _ICardWriterEvents_BufferReadEventHandler _ICardWriterEvents_Event.BufferRead
+        {
+            add { add_BufferRead(value); }
+            remove { remove_BufferRead(value); }
+        }
+
+        /// <summary>
+        /// Unadvises every sink still registered and releases the connection point.
+        /// </summary>
+        private void Finalize()
+        {
+            System.Threading.Monitor.Enter(this);
+            try
+            {
+                if (m_ConnectionPoint != null)
+                {
+                    foreach (_ICardWriterEvents_SinkHelper sink in m_aEventSinkHelpers)
+                        m_ConnectionPoint.Unadvise(sink.m_dwCookie);
+                    Marshal.ReleaseComObject(m_ConnectionPoint);
+                    m_ConnectionPoint = null;
+                    m_aEventSinkHelpers = null;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(this);
+            }
+        }
+
         public _ICardWriterEvents_EventProvider(object pContainer)
         {
             // pContainer must implement IConnectionPointContainer, or this cast throws
@@ -400,6 +432,7 @@ namespace CONTACTLESSCARDLib
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(27)]
         public virtual extern object GetEncodingDeviceList();
+        public virtual extern event _ICardWriterEvents_BufferReadEventHandler BufferRead;
     }
 
     /// <summary>
@@ -621,6 +654,62 @@ namespace CONTACTLESSCARDLib
     /// </summary>
     [ComVisible(false)]
     public delegate void _ICardWriterEvents_BufferReadEventHandler([MarshalAs(UnmanagedType.Interface)] CardBuffer pBufferRead);
+
+    /// <summary>
+    /// The coclass interface: creating it with new makes a CardBufferClass.
+    /// </summary>
+    [ComImport]
+    [Guid("DB8D979F-A520-11D6-85C7-00609711E8AF")]
+    [CoClass(typeof(CardBufferClass))]
+    public interface CardBuffer : ICardBuffer
+    {
+    }
+
+    /// <summary>
+    /// The coclass interface: creating it with new makes a CardWriterClass.
+    /// </summary>
+    [ComImport]
+    [Guid("DB8D97A1-A520-11D6-85C7-00609711E8AF")]
+    [CoClass(typeof(CardWriterClass))]
+    public interface CardWriter : ICardWriter, _ICardWriterEvents_Event
+    {
+    }
+
+    [ComEventInterface(typeof(_ICardWriterEvents), typeof(_ICardWriterEvents_EventProvider))]
+    [TypeLibType(TypeLibTypeFlags.FHidden)]
+    [ComVisible(false)]
+    public interface _ICardWriterEvents_Event
+    {
+        event _ICardWriterEvents_BufferReadEventHandler BufferRead;
+    }
+
+    /// <summary>
+    /// Result codes of the card writer. GetErrorCode returns WR_OK after a successful call.
+    /// </summary>
+    public enum STATUS_WORD
+    {
+        WR_OK = 0,
+        WR_ERR_LOAD_PLUGIN = unchecked((int)0x80040001),
+        WR_ERR_UNKNOWN_WRITER = unchecked((int)0x80040002),
+        WR_ERR_BAD_PLUGIN_INTERFACE = unchecked((int)0x80040003),
+        WR_ERR_CONNECT = unchecked((int)0x80040004),
+        WR_ERR_WRITE = unchecked((int)0x80040005),
+        WR_ERR_NO_WRITER_SELECTED = unchecked((int)0x80040006),
+        WR_ERR_BAD_VARIANT_TYPE = unchecked((int)0x80040007),
+        WR_ERR_NO_MORE_ELEMENTS = unchecked((int)0x80040008),
+        WR_ERR_BAD_BUFFER_TYPE = unchecked((int)0x80040009),
+        WR_ERR_AUTHENTICATE = unchecked((int)0x8004000A),
+        WR_ERR_NO_CARD = unchecked((int)0x8004000B),
+        WR_ERR_BUFFER_TOO_LARGE = unchecked((int)0x8004000C),
+        WR_ERR_CHANGE_KEY = unchecked((int)0x8004000D),
+        WR_ERR_CONFIGURE = unchecked((int)0x8004000E),
+        WR_ERR_LOAD_KEYS = unchecked((int)0x8004000F),
+        WR_ERR_READ_KEY_FILE = unchecked((int)0x80040010),
+        WR_ERR_READ = unchecked((int)0x80040011),
+        WR_ERR_BUSY_READING = unchecked((int)0x80040012),
+        WR_ERR_INVALID_PARAMETER = unchecked((int)0x80040013),
+        WR_ERR_NOT_SUPPORTED = unchecked((int)0x80040014)
+    }
 }
 	
 	#pragma warning restore 1591

@@ -807,6 +807,10 @@ namespace VCOMWrapper
 			MERCURY_M42X,
 			MERCURY_M21X,
 			VENUS_V310_10,
+			CLIQ,
+			DACTYL,
+			MIRLIN,
+			DUALIO,
 		} // enum _V100_SENSOR_TYPE
         /// <summary>
         /// This array is indexed by the numeric value of _V100_SENSOR_TYPE, so its order and count
@@ -814,7 +818,7 @@ namespace VCOMWrapper
         /// enum member without adding a string here makes the lookup throw
         /// IndexOutOfRangeException.
         /// </summary>
-        public static string[] _V100_SENSOR_TYPE_STR = new string[] {"UNKNOWN_LUMI_DEVICE","VENUS_V30X","MERCURY_M30X","MERCURY_M31X","VENUS_V31X","VENUS_V371","VENUS_V40X","VENUS_V42X","MERCURY_M32X","MERCURY_M42X","MERCURY_M21X","VENUS_V310_10"};
+        public static string[] _V100_SENSOR_TYPE_STR = new string[] {"UNKNOWN_LUMI_DEVICE","VENUS_V30X","MERCURY_M30X","MERCURY_M31X","VENUS_V31X","VENUS_V371","VENUS_V40X","VENUS_V42X","MERCURY_M32X","MERCURY_M42X","MERCURY_M21X","VENUS_V310_10","CLIQ","DACTYL","MIRLIN","DUALIO"};
 
 		[DllImport(LUMI_VCOM_DLL, CallingConvention = CallingConvention.Cdecl)]
 		public static extern V100_GENERAL_ERROR_CODES V100_Get_Template(ref V100_DEVICE_TRANSPORT_INFO pDev, byte[] pTemplate, ref uint nTemplateSize);

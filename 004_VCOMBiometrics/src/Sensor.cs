@@ -21,7 +21,7 @@ namespace VCOMBiometrics
         {
             // Starts as SENSOR_TYPE_NONE so the type has a defined value if the type query below
             // leaves it unset.
-            m_sensorType = VCOMWrapper.VCOMWrapper._V100_SENSOR_TYPE.SENSOR_TYPE_NONE;
+            m_sensorType = VCOMWrapper.VCOMWrapper._V100_SENSOR_TYPE.UNKNOWN_LUMI_DEVICE;
             m_nSensorID = nSensorID;
             m_V100DevTransInfo = V100DevTransInfo;
             m_V100InterfaceConfigType = V100InterfaceConfigType;

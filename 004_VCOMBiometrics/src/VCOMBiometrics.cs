@@ -49,7 +49,7 @@ namespace VCOMBiometrics
 			int nNumOfSensors = 0;
             V100_GENERAL_ERROR_CODES hr = VCOMWrapper.VCOMWrapper.V100_Get_Num_USB_Devices(ref nNumOfSensors);
 
-			if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+			if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
 				return false;
 
 			if (nNumOfSensors == 0)
@@ -61,7 +61,7 @@ namespace VCOMBiometrics
                 V100DevTransInfo.DeviceNumber = (uint)i;
 
                 hr = V100_Open(ref V100DevTransInfo);
-                if (hr == V100_GENERAL_ERROR_CODES.VSW_OK)
+                if (hr == V100_GENERAL_ERROR_CODES.GEN_OK)
                 {
                     V100_INTERFACE_CONFIGURATION_TYPE V100InterfaceConfigType = new V100_INTERFACE_CONFIGURATION_TYPE();
                     hr = V100_Get_Config(ref V100DevTransInfo, ref V100InterfaceConfigType);
@@ -130,7 +130,7 @@ namespace VCOMBiometrics
 
 			IntPtr ptr = IntPtr.Zero;
 			uint nNumOfDBs = 0;
-			hr = V100_ID_Get_System_Metrics(ref V100DevTransInfo, ref ptr, ref nNumOfDBs);
+			hr = V100_ID_Get_System_Metrics(ref V100DevTransInfo, out ptr, ref nNumOfDBs);
 
 			DBGroupRecord[] arrgroupRecords;
 			if (nNumOfDBs == 0 || bSupportsID == false)
@@ -226,7 +226,7 @@ namespace VCOMBiometrics
 
             Sensor ls = (Sensor)m_LumiSensorList[(int)nSensorID];
             // Only the count is used here. The metrics buffer is released right after.
-            hr = V100_ID_Get_System_Metrics(ref ls.m_V100DevTransInfo, ref ptr, ref nDBCount);
+            hr = V100_ID_Get_System_Metrics(ref ls.m_V100DevTransInfo, out ptr, ref nDBCount);
             nNumOfDBs = nDBCount;
             hr = V100_ID_Release_System_Metrics(ref ls.m_V100DevTransInfo, ptr);
 
@@ -256,7 +256,7 @@ namespace VCOMBiometrics
             dbInit.nUsers = dbMetrics.MaxUsers;
 
             hr = V100_ID_Create_DB(ref ls.m_V100DevTransInfo, dbInit);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
             {
                 return VCOM_BIO_ERROR_CODES.BIO_ERR_CREATE_DB_FAILED;
             }
@@ -264,14 +264,14 @@ namespace VCOMBiometrics
             // The create call only starts the operation. The outcome comes from the device status
             // once it reaches IDLE.
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, ls.m_V100InterfaceConfigType, null);
-            if (eOPErr != V100_OP_ERROR.ERR_OK)
+            if (eOPErr != V100_OP_ERROR.STATUS_OK)
             {
                 // An existing group ID and a database that is too big are reported as their own
                 // codes. Every other failure becomes a generic create failure.
-                if (eOPErr == V100_OP_ERROR.ERR_DB_ID_EXISTS)
+                if (eOPErr == V100_OP_ERROR.ERROR_ID_DB_EXISTS)
                     return VCOM_BIO_ERROR_CODES.BIO_ERR_DB_EXISTS;
                 else
-                    if (eOPErr == V100_OP_ERROR.ERR_DB_INIT_TOO_SMALL)
+                    if (eOPErr == V100_OP_ERROR.ERROR_ID_DB_TOO_LARGE)
                         return VCOM_BIO_ERROR_CODES.BIO_ERR_DB_TOO_LARGE;
                     else
                     return VCOM_BIO_ERROR_CODES.BIO_ERR_CREATE_DB_FAILED;
@@ -280,10 +280,10 @@ namespace VCOMBiometrics
             // A newly created database is made the working one, so later enroll and identify calls
             // act on it.
             hr = V100_ID_Set_Working_DB(ref ls.m_V100DevTransInfo, dbMetrics.GroupID);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                 return VCOM_BIO_ERROR_CODES.BIO_ERR_SET_DB_FAILED;
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, ls.m_V100InterfaceConfigType, null);
-            if (eOPErr != V100_OP_ERROR.ERR_OK)
+            if (eOPErr != V100_OP_ERROR.STATUS_OK)
             {
                 return VCOM_BIO_ERROR_CODES.BIO_ERR_SET_DB_FAILED;
             }
@@ -301,11 +301,11 @@ namespace VCOMBiometrics
             V100_OP_ERROR eOPErr;
 
             hr = V100_ID_Delete_DB(ref ls.m_V100DevTransInfo, dbMetric.GroupID);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                 return false;
 
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, ls.m_V100InterfaceConfigType, null);
-            if (eOPErr != V100_OP_ERROR.ERR_OK)
+            if (eOPErr != V100_OP_ERROR.STATUS_OK)
                 return false;
             return true;
         }
@@ -373,7 +373,7 @@ namespace VCOMBiometrics
             V100_OP_ERROR eOPErr;
 
             Sensor ls = (Sensor)m_LumiSensorList[(int)nSensorID];
-            V100_GENERAL_ERROR_CODES hr = V100_GENERAL_ERROR_CODES.VSW_OK;
+            V100_GENERAL_ERROR_CODES hr = V100_GENERAL_ERROR_CODES.GEN_OK;
 
             MX00_DB_METRICS dbMetricIn = new MX00_DB_METRICS();
             // Passing true reads the metrics of the working database, not of nGrpID.
@@ -412,7 +412,7 @@ namespace VCOMBiometrics
                 return VCOM_BIO_ERROR_CODES.BIO_ERR_SENSOR_DOES_NOT_SUPPORT_ID;
             }
 
-            hr = V100_ID_Get_System_Metrics(ref ls.m_V100DevTransInfo, ref ptr, ref nNumOfDBs);
+            hr = V100_ID_Get_System_Metrics(ref ls.m_V100DevTransInfo, out ptr, ref nNumOfDBs);
 
             // When there are no databases, a default entry is offered as a template for creating
             // one: 100 users, 10 fingers each and 3 instances per finger. The caller still
@@ -466,7 +466,7 @@ namespace VCOMBiometrics
             MX00_DB_METRICS dbMetricIn = new MX00_DB_METRICS();
             dbMetricIn.nGroupID = nSelectedGroupID;
             hr = V100_ID_Get_DB_Metrics(ref ls.m_V100DevTransInfo, ref dbMetricIn, false);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                 return false;
             nNumOfUserFingers = dbMetricIn.nCurEnrolledUserFingers;
 
@@ -498,7 +498,7 @@ namespace VCOMBiometrics
                     currentUserRecord.UserRecord.nFinger == userRecord.GetFingerID())
                 {
                     hr = V100_ID_Delete_User_Record(ref ls.m_V100DevTransInfo, currentUserRecord.UserRecord, false);
-                    if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+                    if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                         return false;
                     break;
                 }
@@ -518,7 +518,7 @@ namespace VCOMBiometrics
             MX00_DB_METRICS dbMetricIn = new MX00_DB_METRICS();
             dbMetricIn.nGroupID = nSelectedGroupID;
             hr = V100_ID_Get_DB_Metrics(ref ls.m_V100DevTransInfo, ref dbMetricIn, false);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                 return false;
             // The list is replaced only after the metrics call succeeds. If that call fails, the
             // list from the previous call stays in place.
@@ -566,7 +566,7 @@ namespace VCOMBiometrics
             hr = V100_Set_Cmd(ref ls.m_V100DevTransInfo, ref V100InterfaceCommandType);
 
             hr = V100_ID_Enroll_User_Record(ref ls.m_V100DevTransInfo, usrRecordIn);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
             {
                 return VCOM_BIO_ERROR_CODES.BIO_ERR_ENROLL_ERROR;
             }
@@ -575,23 +575,23 @@ namespace VCOMBiometrics
             // enrollment.
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, ls.m_V100InterfaceConfigType, callbackFunc);
 
-            if (eOPErr != V100_OP_ERROR.ERR_OK)
+            if (eOPErr != V100_OP_ERROR.STATUS_OK)
             {
                 // Device operation errors are translated into this component's codes. Any code not
                 // listed becomes a generic enroll error.
-                if (eOPErr == V100_OP_ERROR.ERR_BAD_USERID)
+                if (eOPErr == V100_OP_ERROR.ERROR_ID_USER_EXISTS)
                     return VCOM_BIO_ERROR_CODES.BIO_ERR_USER_FINGER_RECORD_EXISTS;
 
                 else
-                    if (eOPErr == V100_OP_ERROR.ERR_DB_FULL)
+                    if (eOPErr == V100_OP_ERROR.ERROR_ID_DB_FULL)
                         return VCOM_BIO_ERROR_CODES.BIO_ERR_ENROLL_USER_FINGER_FULL;
 
                     else
-                        if (eOPErr == V100_OP_ERROR.ERR_CANCEL)
+                        if (eOPErr == V100_OP_ERROR.ERROR_CAPTURE_CANCELLED)
                             return VCOM_BIO_ERROR_CODES.BIO_ERR_ENROLL_CANCELED;
 
                         else
-                            if (eOPErr == V100_OP_ERROR.ERR_ENROLL_DUPLICATE)
+                            if (eOPErr == V100_OP_ERROR.ERROR_ID_DUPLICATE)
                                 return VCOM_BIO_ERROR_CODES.BIO_ERR_ENROLL_DUPLICATE;
 
                             else
@@ -606,7 +606,7 @@ namespace VCOMBiometrics
             byte[] compImgBuf = new byte[ls.m_V100InterfaceConfigType.Composite_Image_Size_X * ls.m_V100InterfaceConfigType.Composite_Image_Size_Y];
 
             eGErr = V100_Get_Composite_Image(ref ls.m_V100DevTransInfo, compImgBuf, ref pnCurrentCapturedImageOrderingIndex, ref pnCompositeImageSize);
-            if(eGErr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if(eGErr != V100_GENERAL_ERROR_CODES.GEN_OK)
                 return VCOM_BIO_ERROR_CODES.BIO_ERR_ENROLL_ERROR;
 
             MX00_ID_RESULT pResult = new MX00_ID_RESULT();
@@ -614,7 +614,7 @@ namespace VCOMBiometrics
             callbackFunc(compImgBuf, ls.m_V100InterfaceConfigType.Composite_Image_Size_X,
                                                        ls.m_V100InterfaceConfigType.Composite_Image_Size_Y,
                                                        1, pnCurrentCapturedImageOrderingIndex,
-                                                       VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, pResult, eOPErr, V100_ACQ_STATUS_TYPE.ACQ_STATUS_DONE, 0);
+                                                       VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, pResult, eOPErr, V100_ACQ_STATUS_TYPE.ACQ_DONE, 0);
 
             return VCOM_BIO_ERROR_CODES.BIO_OK;
         }
@@ -625,13 +625,13 @@ namespace VCOMBiometrics
             Sensor ls = (Sensor)m_LumiSensorList[(int)nSensorID];
             m_SelectedSensorID = nSensorID;
 
-            V100_GENERAL_ERROR_CODES hr = V100_GENERAL_ERROR_CODES.VSW_OK;
+            V100_GENERAL_ERROR_CODES hr = V100_GENERAL_ERROR_CODES.GEN_OK;
 
             hr = V100_ID_Set_Working_DB(ref ls.m_V100DevTransInfo, nSelectedGroupID);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                 return false;
             V100_OP_ERROR eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, ls.m_V100InterfaceConfigType, null);
-            if (eOPErr != V100_OP_ERROR.ERR_OK)
+            if (eOPErr != V100_OP_ERROR.STATUS_OK)
             {
                 return false;
             }
@@ -647,7 +647,7 @@ namespace VCOMBiometrics
 
             V100_INTERFACE_COMMAND_TYPE V100InterfaceCommandType = new V100_INTERFACE_COMMAND_TYPE();
             V100_GENERAL_ERROR_CODES hr = V100_Get_Cmd(ref ls.m_V100DevTransInfo, ref V100InterfaceCommandType);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
             {
                 return false;
             }
@@ -656,7 +656,7 @@ namespace VCOMBiometrics
             hr = V100_Set_Cmd(ref ls.m_V100DevTransInfo, ref V100InterfaceCommandType);
 
             hr = V100_ID_Identify(ref ls.m_V100DevTransInfo);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
             {
                 return false;
             }
@@ -665,16 +665,16 @@ namespace VCOMBiometrics
             // Both "no match" outcomes count as a finished identification, so the result and the
             // image are still fetched and passed on. Any other non-OK code makes the method return
             // false.
-            if (eOPErr != V100_OP_ERROR.ERR_WARNING_IDENTIFY_NO_MATCH &&
-                eOPErr != V100_OP_ERROR.ERR_WARNING_IDENTIFY_UNSELECTED_DB_MATCH)
+            if (eOPErr != V100_OP_ERROR.STATUS_ID_NO_MATCH &&
+                eOPErr != V100_OP_ERROR.STATUS_ID_USER_NOT_FOUND)
             {
-                if (eOPErr != V100_OP_ERROR.ERR_OK)
+                if (eOPErr != V100_OP_ERROR.STATUS_OK)
                     return false;
             }
 
             MX00_ID_RESULT res = new MX00_ID_RESULT();
             hr = V100_ID_Get_Result(ref ls.m_V100DevTransInfo, ref res);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
             {
                 return false;
             }
@@ -684,13 +684,13 @@ namespace VCOMBiometrics
             byte[] compImgBuf = new byte[ls.m_V100InterfaceConfigType.Composite_Image_Size_X * ls.m_V100InterfaceConfigType.Composite_Image_Size_Y];
 
             hr = V100_Get_Composite_Image(ref ls.m_V100DevTransInfo, compImgBuf, ref pnCurrentCapturedImageOrderingIndex, ref pnCompositeImageSize);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                 return false;
 
             callbackFunc(compImgBuf, ls.m_V100InterfaceConfigType.Composite_Image_Size_X,
                                      ls.m_V100InterfaceConfigType.Composite_Image_Size_Y,
                                      1, pnCurrentCapturedImageOrderingIndex,
-                                     VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, res, eOPErr, V100_ACQ_STATUS_TYPE.ACQ_STATUS_DONE, 0);
+                                     VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, res, eOPErr, V100_ACQ_STATUS_TYPE.ACQ_DONE, 0);
             return true;
         }
 
@@ -704,29 +704,29 @@ namespace VCOMBiometrics
             while (true)
             {
                 V100_GENERAL_ERROR_CODES hr = V100_Get_OP_Status(ref pDev, ref opStatus);
-                if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+                if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                 {
-                    return V100_OP_ERROR.ERR_INVALID_PARAMETER;
+                    return V100_OP_ERROR.ERROR_ID_PARAMETER;
                 }
                 switch (opStatus.nMode)
                 {
-                    case V100_OP_MODE.ACQ:
+                    case V100_OP_MODE.OP_IN_PROGRESS:
                         switch (opStatus.eAcqStatus)
                         {
-                            case V100_ACQ_STATUS_TYPE.ACQ_STATUS_DONE:
-                            case V100_ACQ_STATUS_TYPE.ACQ_STATUS_READY:
-                            case V100_ACQ_STATUS_TYPE.ACQ_STATUS_N_A:
-                            case V100_ACQ_STATUS_TYPE.ACQ_STATUS_BEGIN_FRAME:
-                            case V100_ACQ_STATUS_TYPE.ACQ_STATUS_MAIN_COMPLETE:
-                            case V100_ACQ_STATUS_TYPE.ACQ_STATUS_VERIFY: 
-                            case V100_ACQ_STATUS_TYPE.ACQ_STATUS_VERIFY_TEMP: 
-                            case V100_ACQ_STATUS_TYPE.ACQ_STATUS_EVAL_FINGER: 
-                            case V100_ACQ_STATUS_TYPE.ACQ_STATUS_END_FRAME: 
-                            case V100_ACQ_STATUS_TYPE.ACQ_STATUS_CAPTURE_ENROLL:
+                            case V100_ACQ_STATUS_TYPE.ACQ_DONE:
+                            case V100_ACQ_STATUS_TYPE.ACQ_PROCESSING:
+                            case V100_ACQ_STATUS_TYPE.ACQ_NOOP:
+                            case V100_ACQ_STATUS_TYPE.ACQ_BUSY:
+                            case V100_ACQ_STATUS_TYPE.ACQ_NO_FINGER_PRESENT:
+                            case V100_ACQ_STATUS_TYPE.ACQ_MOVE_FINGER_UP: 
+                            case V100_ACQ_STATUS_TYPE.ACQ_MOVE_FINGER_DOWN: 
+                            case V100_ACQ_STATUS_TYPE.ACQ_MOVE_FINGER_LEFT: 
+                            case V100_ACQ_STATUS_TYPE.ACQ_MOVE_FINGER_RIGHT: 
+                            case V100_ACQ_STATUS_TYPE.ACQ_FINGER_POSITION_OK:
                             {   
                                 if (m_LumiSensorList.Count > 0)
                                 {
-                                    V100_GENERAL_ERROR_CODES ret = V100_GENERAL_ERROR_CODES.VSW_NO_USB_DEVICE;
+                                    V100_GENERAL_ERROR_CODES ret = V100_GENERAL_ERROR_CODES.GEN_ERROR_DEVICE_NOT_FOUND;
                                     // The preview uses the sensor last stored in
                                     // m_SelectedSensorID. For that reason, every public method
                                     // sets that field before it starts waiting.
@@ -739,15 +739,15 @@ namespace VCOMBiometrics
                                     if ((ls.m_sensorType != _V100_SENSOR_TYPE.MIRLIN) &&
                                         (ls.m_sensorType != _V100_SENSOR_TYPE.DUALIO))
                                     {
-                                        ret = V100_Get_Image(ref pDev, V100_IMAGE_TYPE.DEMO_WITHOUT_CONTRAST_STRETCH, pnFinalImage, ref pnImageSize);
+                                        ret = V100_Get_Image(ref pDev, V100_IMAGE_TYPE.IMAGE_NATIVE_1, pnFinalImage, ref pnImageSize);
                                     }
                                     else
                                     {
-                                        ret = V100_GENERAL_ERROR_CODES.VSW_OK;
+                                        ret = V100_GENERAL_ERROR_CODES.GEN_OK;
                                         for (int i = 0; i < ls.m_V100InterfaceConfigType.Native_Image_Size_X * ls.m_V100InterfaceConfigType.Native_Image_Size_Y; i++)
                                             pnFinalImage[i] = (byte)255;
                                     }
-                                    if (ret == V100_GENERAL_ERROR_CODES.VSW_OK)
+                                    if (ret == V100_GENERAL_ERROR_CODES.GEN_OK)
                                     {
                                         if (callbackFunc != null)
                                         {
@@ -756,14 +756,14 @@ namespace VCOMBiometrics
                                                                              V100InterfaceConfigType.Native_Image_Size_Y,
                                                                              1, 0,
                                                                              VCOM_BIO_STATUS_TYPE.STATUS_PD_IMAGE,
-                                                                             new MX00_ID_RESULT(), V100_OP_ERROR.ERR_OK, opStatus.eAcqStatus, opStatus.nParameter);
+                                                                             new MX00_ID_RESULT(), V100_OP_ERROR.STATUS_OK, opStatus.eAcqStatus, opStatus.nParameter);
                                             // A callback return of -2 means the user cancelled.
                                             // The trigger is cancelled, and the wait starts again
                                             // with no callback, so it ends on the device's final
                                             // status.
                                             if (userCancelled == -2)//user cancels
                                             {
-                                                V100_Arm_Trigger(ref pDev, V100_TRIGGER_MODE.CANCEL);
+                                                V100_Arm_Trigger(ref pDev, V100_TRIGGER_MODE.CANCEL_VERIFICATION);
                                                 return WaitForOperationCompletion(ref pDev, V100InterfaceConfigType, null);
                                             }
                                         }
@@ -773,13 +773,13 @@ namespace VCOMBiometrics
                             }
                             // A timeout during acquisition does not end the loop. The wait goes on
                             // until the device reports IDLE or BUSY.
-                            case V100_ACQ_STATUS_TYPE.ACQ_STATUS_TIMEOUT:
+                            case V100_ACQ_STATUS_TYPE.ACQ_TIMEOUT:
                             {
                                 break;
                             }
                         }
                         break;
-                    case V100_OP_MODE.IDLE:
+                    case V100_OP_MODE.OP_COMPLETE:
                         {
                             // Before the result is returned, the callback receives a final notice
                             // that has no image, carrying the operation error and the parameter.
@@ -787,7 +787,7 @@ namespace VCOMBiometrics
                                 callbackFunc(null, 0, 0, 0, 0, VCOM_BIO_STATUS_TYPE.STATUS_PD_IMAGE, new MX00_ID_RESULT(), (V100_OP_ERROR)opStatus.nParameter, opStatus.eAcqStatus, opStatus.nParameter);
                             return (V100_OP_ERROR)opStatus.nParameter;
                         }
-                    case V100_OP_MODE.BUSY:
+                    case V100_OP_MODE.OP_ERROR:
                         return (V100_OP_ERROR)opStatus.nParameter;
                     default:
                         break;
@@ -807,7 +807,7 @@ namespace VCOMBiometrics
             if (!m_Initialized)
                 return false;
 
-            V100_GENERAL_ERROR_CODES hr = V100_GENERAL_ERROR_CODES.VSW_OK;
+            V100_GENERAL_ERROR_CODES hr = V100_GENERAL_ERROR_CODES.GEN_OK;
 
             Sensor ls = (Sensor)m_LumiSensorList[(int)nSensorID];
 
@@ -816,11 +816,11 @@ namespace VCOMBiometrics
             V100InterfaceCommandType.TimeOut = 15;
             hr = V100_Set_Cmd(ref ls.m_V100DevTransInfo, ref V100InterfaceCommandType);
 
-            V100_ACQ_STATUS_TYPE eVCOM_sts = V100_ACQ_STATUS_TYPE.ACQ_STATUS_N_A;
+            V100_ACQ_STATUS_TYPE eVCOM_sts = V100_ACQ_STATUS_TYPE.ACQ_NOOP;
             // The trigger is armed to detect the finger, and the loop below polls the acquisition
             // status every 10 ms.
-            hr = V100_Arm_Trigger(ref ls.m_V100DevTransInfo, V100_TRIGGER_MODE.DETECT_DEATTACH);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            hr = V100_Arm_Trigger(ref ls.m_V100DevTransInfo, V100_TRIGGER_MODE.TRIGGER_FINGER_DETECT);
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
             {
                 return false;
             }
@@ -830,7 +830,7 @@ namespace VCOMBiometrics
                 System.Threading.Thread.Sleep(10);
 
                 hr = V100_Get_Acq_Status(ref ls.m_V100DevTransInfo, ref eVCOM_sts);
-                if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+                if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                 {
                     return false;
                 }
@@ -844,8 +844,8 @@ namespace VCOMBiometrics
                 if ((ls.m_sensorType != _V100_SENSOR_TYPE.MIRLIN) &&
                     (ls.m_sensorType != _V100_SENSOR_TYPE.DUALIO))
                 {
-                    hr = V100_Get_Image(ref ls.m_V100DevTransInfo, V100_IMAGE_TYPE.DEMO_WITHOUT_CONTRAST_STRETCH, imageBuf, ref imageSize);
-                    if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+                    hr = V100_Get_Image(ref ls.m_V100DevTransInfo, V100_IMAGE_TYPE.IMAGE_NATIVE_1, imageBuf, ref imageSize);
+                    if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                     {
                         return false;
                     }
@@ -857,7 +857,7 @@ namespace VCOMBiometrics
                     // A callback result of -2 cancels the trigger, and the capture returns false.
                     if (nUserCancelledFromCaptureCB == -2)
                     {
-                        hr = V100_Arm_Trigger(ref ls.m_V100DevTransInfo, V100_TRIGGER_MODE.CANCEL);
+                        hr = V100_Arm_Trigger(ref ls.m_V100DevTransInfo, V100_TRIGGER_MODE.CANCEL_VERIFICATION);
                         return false;
                     }
                 }
@@ -872,21 +872,21 @@ namespace VCOMBiometrics
                                                                    VCOM_BIO_STATUS_TYPE.STATUS_PD_IMAGE, eVCOM_sts);
                     if (nUserCancelledFromCaptureCB == -2)
                     {
-                        hr = V100_Arm_Trigger(ref ls.m_V100DevTransInfo, V100_TRIGGER_MODE.CANCEL);
+                        hr = V100_Arm_Trigger(ref ls.m_V100DevTransInfo, V100_TRIGGER_MODE.CANCEL_VERIFICATION);
                         return false;
                     }
                 }
 
                 switch (eVCOM_sts)
                 {
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_DONE:
+                    case V100_ACQ_STATUS_TYPE.ACQ_DONE:
                         {
                             int pnCurrentCapturedImageOrderingIndex = 0;
                             uint pnCompositeImageSize = 0;
                             byte[] compImgBuf = new byte[ls.m_V100InterfaceConfigType.Composite_Image_Size_X * ls.m_V100InterfaceConfigType.Composite_Image_Size_Y];
 
                             hr = V100_Get_Composite_Image(ref ls.m_V100DevTransInfo, compImgBuf, ref pnCurrentCapturedImageOrderingIndex, ref pnCompositeImageSize);
-                            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+                            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                                 return false;
 
                             // A template is read only when the caller supplies a buffer.
@@ -902,22 +902,22 @@ namespace VCOMBiometrics
                                                    VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, eVCOM_sts);
                             return true;
                         }
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_READY:
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_N_A:
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_BEGIN_FRAME:
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_MAIN_COMPLETE:
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_VERIFY:
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_VERIFY_TEMP:
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_EVAL_FINGER:
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_END_FRAME:
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_CAPTURE_ENROLL:
+                    case V100_ACQ_STATUS_TYPE.ACQ_PROCESSING:
+                    case V100_ACQ_STATUS_TYPE.ACQ_NOOP:
+                    case V100_ACQ_STATUS_TYPE.ACQ_BUSY:
+                    case V100_ACQ_STATUS_TYPE.ACQ_NO_FINGER_PRESENT:
+                    case V100_ACQ_STATUS_TYPE.ACQ_MOVE_FINGER_UP:
+                    case V100_ACQ_STATUS_TYPE.ACQ_MOVE_FINGER_DOWN:
+                    case V100_ACQ_STATUS_TYPE.ACQ_MOVE_FINGER_LEFT:
+                    case V100_ACQ_STATUS_TYPE.ACQ_MOVE_FINGER_RIGHT:
+                    case V100_ACQ_STATUS_TYPE.ACQ_FINGER_POSITION_OK:
                     {
                         // No change from previous polling status
                         break;
                     }
                     // A cancel or a timeout sends an error notice with no image and ordering index
                     // -1, then returns false.
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_CANCEL:
+                    case V100_ACQ_STATUS_TYPE.ACQ_CANCELLED_BY_USER:
                         {
                             if (callbackFunc != null)
                                 callbackFunc(null, ls.m_V100InterfaceConfigType.Composite_Image_Size_X,
@@ -926,7 +926,7 @@ namespace VCOMBiometrics
                                                    VCOM_BIO_STATUS_TYPE.STATUS_ERROR, eVCOM_sts);
                             return false;
                         }                       
-                    case V100_ACQ_STATUS_TYPE.ACQ_STATUS_TIMEOUT:
+                    case V100_ACQ_STATUS_TYPE.ACQ_TIMEOUT:
                         {
                             if (callbackFunc != null)
                                 callbackFunc(null, ls.m_V100InterfaceConfigType.Composite_Image_Size_X,
@@ -957,7 +957,7 @@ namespace VCOMBiometrics
             if (!m_Initialized)
                 return VCOM_BIO_ENROLL_VERIFY_CODES.BIO_ENV_ERR;
 
-            V100_GENERAL_ERROR_CODES hr = V100_GENERAL_ERROR_CODES.VSW_OK;
+            V100_GENERAL_ERROR_CODES hr = V100_GENERAL_ERROR_CODES.GEN_OK;
 
             m_SelectedSensorID = nSensorID;
             Sensor ls = (Sensor)m_LumiSensorList[(int)nSensorID];
@@ -967,7 +967,7 @@ namespace VCOMBiometrics
             V100InterfaceCommandType.TimeOut = 15;
             hr = V100_Set_Cmd(ref ls.m_V100DevTransInfo, ref V100InterfaceCommandType);
 
-			V100_ACQ_STATUS_TYPE eVCOM_sts = V100_ACQ_STATUS_TYPE.ACQ_STATUS_N_A;
+			V100_ACQ_STATUS_TYPE eVCOM_sts = V100_ACQ_STATUS_TYPE.ACQ_NOOP;
 
             // ************************ Enroll and Verify ************************
 
@@ -996,7 +996,7 @@ namespace VCOMBiometrics
             // The first capture becomes the reference template. Later captures are matched against
             // it.
             ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageEnroll, ref nComSizeX, ref nComSizeY, TemplateEnroll, ref pTemplateSizeEnroll_1, ref pnLiveTemplateOrderingIndex, (int)1, (int)1);
-            if (hr != V100_GENERAL_ERROR_CODES.VSW_OK)
+            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
                 return VCOM_BIO_ENROLL_VERIFY_CODES.BIO_ENV_ERR;
 
             V100_OP_ERROR eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, V100InterfaceConfigType, null);

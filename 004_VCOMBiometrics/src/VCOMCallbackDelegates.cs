@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 using VCOMWrapper;
-using VCOMWrapper.VCOMWrapper;
+using static VCOMWrapper.VCOMWrapper;
 
 namespace VCOMBiometrics
 {
