@@ -29,7 +29,7 @@ namespace PortalPluginsManager
 
             // The device configuration item is shown only for brands other than the first ASSA and
             // HID entries. Status_Click uses the same test to pick its form.
-            if (PluginHelpers.brand != StringConstants.BRAND_ASSA[0] && PluginHelpers.brand != StringConstants.BRAND_HID[0])
+            if (PluginHelpers.brand != StringConstants.BRAND_RENVETEC[0] && PluginHelpers.brand != StringConstants.BRAND_HID[0])
             {
                 item = new ToolStripMenuItem();
                 item.Text = Translations.ConfigureMDE;
@@ -57,7 +57,7 @@ namespace PortalPluginsManager
             if (!PluginHelpers.isStatusLoaded)
             {
                 PluginHelpers.isStatusLoaded = true;
-                if (PluginHelpers.brand != StringConstants.BRAND_ASSA[0] && PluginHelpers.brand != StringConstants.BRAND_HID[0])
+                if (PluginHelpers.brand != StringConstants.BRAND_RENVETEC[0] && PluginHelpers.brand != StringConstants.BRAND_HID[0])
                 {
                     new PortalPluginForm().ShowDialog();
                 }
@@ -71,7 +71,7 @@ namespace PortalPluginsManager
             {
                 // Application.OpenForms is looked up by form Name, so these strings must match
                 // each form's Name. Otherwise the indexer returns null and BringToFront throws.
-                if (PluginHelpers.brand != StringConstants.BRAND_ASSA[0] && PluginHelpers.brand != StringConstants.BRAND_HID[0])
+                if (PluginHelpers.brand != StringConstants.BRAND_RENVETEC[0] && PluginHelpers.brand != StringConstants.BRAND_HID[0])
                 {
                     Application.OpenForms["PortalPluginForm"].BringToFront();
                 }

@@ -73,14 +73,14 @@ namespace PortalPluginsManager
                 }
                 catch (Exception eMorpho1)
                 {
-                    Utils.PluginHelpers.LogException(language.Translations.PluginManager, "1 - " + eMorpho1.Message, BelriBex.Information);
+                    Utils.PluginHelpers.LogException(language.Translations.PluginManager, "1 - " + eMorpho1.Message, EventLogEntryType.Information);
                     try
                     {
                         DevicesCheckMORPHO();
                     }
                     catch (Exception eMorpho2)
                     {
-                        Utils.PluginHelpers.LogException(language.Translations.PluginManager, "2 -" + eMorpho2.Message, BelriBex.Information);
+                        Utils.PluginHelpers.LogException(language.Translations.PluginManager, "2 -" + eMorpho2.Message, EventLogEntryType.Information);
                         SagemStatusPictureBox.Image = Properties.Resources.Status_LED_RED_A_16;
                     }
                 }
@@ -329,7 +329,7 @@ namespace PortalPluginsManager
                 {
                     MDELabelChange("MDE");
                     this.TagreaderStatusPictureBox.Image = Properties.Resources.Status_LED_RED_A_16;
-                    Utils.PluginHelpers.LogException(language.Translations.PluginManager, ex.Message, BelriBex.Information);
+                    Utils.PluginHelpers.LogException(language.Translations.PluginManager, ex.Message, EventLogEntryType.Information);
                 }
             }
             else
@@ -375,7 +375,7 @@ namespace PortalPluginsManager
                             // GetLastWin32Error reads the error code left by the failed
                             // LoadLibrary call. Nothing that could overwrite it may be placed in
                             // between.
-                            Utils.PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed for 'Mso_SpUsb.dll' with Error - " + Marshal.GetLastWin32Error().ToString(), BelriBex.Information);
+                            Utils.PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed for 'Mso_SpUsb.dll' with Error - " + Marshal.GetLastWin32Error().ToString(), EventLogEntryType.Information);
                         }
                         else
                         {
@@ -398,7 +398,7 @@ namespace PortalPluginsManager
                     SagemStatusPictureBox.Image = Properties.Resources.Status_LED_BLUE_A_16;
                     if (exModule.Message.Contains("VERIF") == false)
                     {
-                        Utils.PluginHelpers.LogException(language.Translations.PluginManager, exModule.Message, BelriBex.Information);
+                        Utils.PluginHelpers.LogException(language.Translations.PluginManager, exModule.Message, EventLogEntryType.Information);
                     }
                 }
 
@@ -423,7 +423,7 @@ namespace PortalPluginsManager
                     // Uninit runs only on the non-throwing path, whether Init succeeded or not.
                     Suprema.UFScannerManager ufsm = new Suprema.UFScannerManager(this);
                     Suprema.UFS_STATUS eRet = ufsm.Init();
-                    if (eRet == Suprema.UFS_STATUS.OK)
+                    if (eRet == Suprema.UFS_STATUS.UFS_OK)
                     {
                         if (ufsm.Scanners.Count > 0)
                         {
@@ -445,7 +445,7 @@ namespace PortalPluginsManager
                 catch (Exception ex)
                 {
                     SupremaStatusPictureBox.Image = Properties.Resources.Status_LED_BLUE_A_16;
-                    PluginHelpers.LogException(PortalPluginsManager.language.Translations.PluginManager, ex.Message, BelriBex.Information);
+                    PluginHelpers.LogException(PortalPluginsManager.language.Translations.PluginManager, ex.Message, EventLogEntryType.Information);
                 }                
             }
             else
@@ -470,7 +470,7 @@ namespace PortalPluginsManager
                         var loadDLL = DLLImportHelper.LoadLibrary("NGStar.dll");
                         if (loadDLL == IntPtr.Zero)
                         {
-                            Utils.PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed for 'NGStar.dll' with Error - " + Marshal.GetLastWin32Error().ToString(), BelriBex.Information);
+                            Utils.PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed for 'NGStar.dll' with Error - " + Marshal.GetLastWin32Error().ToString(), EventLogEntryType.Information);
                         }
                         else
                         {
@@ -502,7 +502,7 @@ namespace PortalPluginsManager
                 catch (Exception ex)
                 {
                     NitgenStatusPictureBox.Image = Properties.Resources.Status_LED_BLUE_A_16;
-                    PluginHelpers.LogException(PortalPluginsManager.language.Translations.PluginManager, ex.Message, BelriBex.Information);
+                    PluginHelpers.LogException(PortalPluginsManager.language.Translations.PluginManager, ex.Message, EventLogEntryType.Information);
                 }
             }
             else
@@ -523,7 +523,7 @@ namespace PortalPluginsManager
                     // established on each probe.
                     if (scWrapper == null)
                     {
-                        scWrapper = new SCardWrapper(SCardScopes.System, SCardShareModes.Shared, SCardProtocol.Any);
+                        scWrapper = new SCardWrapper(SCardContextScope.System, SCardShareModes.Shared, SCardProtocol.Any);
                     }
                     scWrapper.EstablishContext();
 
@@ -554,7 +554,7 @@ namespace PortalPluginsManager
                 catch (Exception ex)
                 {
                     pbOmnikeyStatus.Image = Properties.Resources.Status_LED_BLUE_A_16;
-                    PluginHelpers.LogException(PortalPluginsManager.language.Translations.PluginManager, ex.Message, BelriBex.Information);
+                    PluginHelpers.LogException(PortalPluginsManager.language.Translations.PluginManager, ex.Message, EventLogEntryType.Information);
                 }
             }
             else
@@ -588,7 +588,7 @@ namespace PortalPluginsManager
                     MagstripeLabelChange("Magstripe");
                     pbMagstripeStatus.Image = Properties.Resources.Status_LED_RED_A_16;
                     TestMagstripeButtonEnable(false);
-                    PluginHelpers.LogException(PortalPluginsManager.language.Translations.PluginManager, ex.Message, BelriBex.Information);
+                    PluginHelpers.LogException(PortalPluginsManager.language.Translations.PluginManager, ex.Message, EventLogEntryType.Information);
                 }
             }
             else
@@ -633,7 +633,7 @@ namespace PortalPluginsManager
                 {
                     ExtensionLabelChange(PluginExtensionName);
                     this.pbExtensionStatus.Image = Properties.Resources.Status_LED_RED_A_16;
-                    PluginHelpers.LogException(PortalPluginsManager.language.Translations.PluginManager, ex.Message, BelriBex.Information);
+                    PluginHelpers.LogException(PortalPluginsManager.language.Translations.PluginManager, ex.Message, EventLogEntryType.Information);
                 }
             }
             else
@@ -649,7 +649,7 @@ namespace PortalPluginsManager
                 AllavanStatusPictureBox.Image = Properties.Resources.Status_LED_BLUE_A_16;
                 try
                 {
-                    PluginHelpers.LogException(language.Translations.PluginManager, "Populate allavan devices in list", BelriBex.Information);
+                    PluginHelpers.LogException(language.Translations.PluginManager, "Populate allavan devices in list", EventLogEntryType.Information);
                     // Passing false to PopulateAllavanSensorComboBox returns whether any sensor
                     // was listed. True turns the light green and enables the test.
                     if (PopulateAllavanSensorComboBox(false))
@@ -665,7 +665,7 @@ namespace PortalPluginsManager
                 catch (Exception ex)
                 {
                     AllavanStatusPictureBox.Image = Properties.Resources.Status_LED_BLUE_A_16;
-                    PluginHelpers.LogException(language.Translations.PluginManager, ex.Message, BelriBex.Error);
+                    PluginHelpers.LogException(language.Translations.PluginManager, ex.Message, EventLogEntryType.Error);
                 }
 
             }
@@ -686,7 +686,7 @@ namespace PortalPluginsManager
                     // SUCCESS before device info is read. Any other code shows red rather than
                     // blue.
                     ControliD.RetCode res = ControliD.CIDBio.Init();
-                    if (res == ControliD.RetCode.SUCCESS)
+                    if (res == ControliD.RetCode.RET_OK)
                     {
                         String publickey = "", deviceInfo = "", userAgent = "";
                         ControliD.RetCode retCode = CIDBio.GetDeviceInfo(out publickey, out deviceInfo, out userAgent);
@@ -710,7 +710,7 @@ namespace PortalPluginsManager
                 catch (Exception ex)
                 {
                     ControlIDStatusPictureBox.Image = Properties.Resources.Status_LED_RED_A_16;
-                    PluginHelpers.LogException(language.Translations.PluginManager, ex.Message, BelriBex.Error);
+                    PluginHelpers.LogException(language.Translations.PluginManager, ex.Message, EventLogEntryType.Error);
                 }
 
             }
@@ -762,7 +762,7 @@ namespace PortalPluginsManager
                     var loadDLL = DLLImportHelper.LoadLibrary("SerialCommDll.dll");
                     if (loadDLL == IntPtr.Zero)
                     {
-                        Utils.PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed for 'SerialCommDll.dll' with Error - " + Marshal.GetLastWin32Error().ToString(), BelriBex.Information);
+                        Utils.PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed for 'SerialCommDll.dll' with Error - " + Marshal.GetLastWin32Error().ToString(), EventLogEntryType.Information);
                     }
                     else
                     {
@@ -783,7 +783,7 @@ namespace PortalPluginsManager
                         }
                         catch (Exception ex)
                         {
-                            Utils.PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information);
+                            Utils.PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information);
                             DevicesTextBoxChange("Tag Test Device Failed!");
                         }
                     }
@@ -793,7 +793,7 @@ namespace PortalPluginsManager
             {
                 // Failures here are only logged and not shown in the text box. The timer below
                 // still restarts.
-                Utils.PluginHelpers.LogException(DateTime.Now.ToString(), exMDE.Message, BelriBex.Information);
+                Utils.PluginHelpers.LogException(DateTime.Now.ToString(), exMDE.Message, EventLogEntryType.Information);
             }
             if (timer != null)
             {

@@ -8,24 +8,16 @@ using static PortalPluginsManager.Utils.PluginHelpers;
 using PortalPluginsManager.Models;
 using System.Net;
 using System.Timers;
-using IClassReaderAccess;
 using System.Drawing;
 using PortalPluginsManager.biometrics.morpho;
 using PortalPluginsManager.Utils;
 using System.Numerics;
 using PortalPluginsManager.language;
-using PortalPluginsManager.extensions;
 using System.IO.Ports;
 using PortalPluginsManager.HID;
-using Fargo.Mailer.Validations;
 using System.Threading;
-using Fargo.Helpers;
-using PortalPluginsManager.video;
 using System.Reflection;
-using Fargo.Helpers.Utils;
 using PortalPluginsManager.winscard;
-using TalmeVel;
-using FargoDestroyerUtil;
 
 namespace PortalPluginsManager
 {
@@ -351,7 +343,7 @@ namespace PortalPluginsManager
                 // to null, so each click starts with a fresh context.
                 if (scWrapper == null)
                 {
-                    scWrapper = new SCardWrapper(SCardScopes.System, SCardShareModes.Shared, SCardProtocol.Any);
+                    scWrapper = new SCardWrapper(SCardContextScope.System, SCardShareModes.Shared, SCardProtocol.Any);
                 }
                 scWrapper.EstablishContext();
                 bool connectionStatus = omnikeyfargoMove.ConnectReader(OmnikeyName, scWrapper);
@@ -532,7 +524,7 @@ namespace PortalPluginsManager
             }
             catch (Exception ex)
             {
-                LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 2635, "btnMDETestImprox_Click");
+                LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 2635, "btnMDETestImprox_Click");
                 //FOR FARGO CARDS - LONG BEEP
                 comm.WriteData("@" + ImproxCommandsAndResponses.MDE_RS_LONG_BEEP_RED_LED_FAIL + "\r\n");
             }
@@ -587,7 +579,7 @@ namespace PortalPluginsManager
             }
             catch (Exception ex)
             {
-                LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 2690, "BtnExtensionValidate_Click");
+                LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 2690, "BtnExtensionValidate_Click");
             }
 
             timer?.Start();
@@ -608,7 +600,7 @@ namespace PortalPluginsManager
             }
             catch (Exception ex)
             {
-                LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 2713, "BtnExtensionEnroll_Click");
+                LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 2713, "BtnExtensionEnroll_Click");
             }
 
             timer?.Start();
@@ -685,38 +677,38 @@ namespace PortalPluginsManager
             // was not filled.
             if (m_vcomBiometrics == null)
             {
-                LogException(Translations.PluginManager, "m_vcomBiometrics handle is null", BelriBex.Information, 2809, "PopulateAllavanSensorComboBox");
+                LogException(Translations.PluginManager, "m_vcomBiometrics handle is null", EventLogEntryType.Information, 2809, "PopulateAllavanSensorComboBox");
                 return false;
             }
 
             if (!m_vcomBiometrics.IsInitialized())
             {
-                LogException(Translations.PluginManager, "m_vcomBiometrics handle is not initialized yet", BelriBex.Information, 2815, "PopulateAllavanSensorComboBox");
+                LogException(Translations.PluginManager, "m_vcomBiometrics handle is not initialized yet", EventLogEntryType.Information, 2815, "PopulateAllavanSensorComboBox");
                 return false;
             }
             else
             {
-                LogException(Translations.PluginManager, "m_vcomBiometrics handle is initialized", BelriBex.Information, 2820, "PopulateAllavanSensorComboBox");
+                LogException(Translations.PluginManager, "m_vcomBiometrics handle is initialized", EventLogEntryType.Information, 2820, "PopulateAllavanSensorComboBox");
             }
 
             if (m_vcomBiometrics.GetNumOfSensors() == 0)
             {
-                LogException(Translations.PluginManager, "No Allavan devices found plugged in", BelriBex.Information, 2823, "PopulateAllavanSensorComboBox");
+                LogException(Translations.PluginManager, "No Allavan devices found plugged in", EventLogEntryType.Information, 2823, "PopulateAllavanSensorComboBox");
                 return false;
             }
             else
             {
-                LogException(Translations.PluginManager, "Found a Allavan device", BelriBex.Information, 2828, "PopulateAllavanSensorComboBox");
+                LogException(Translations.PluginManager, "Found a Allavan device", EventLogEntryType.Information, 2828, "PopulateAllavanSensorComboBox");
             }
 
             if (populate)
             {
-                LogException(Translations.PluginManager, "Populating Allavan device list", BelriBex.Information, 2831, "PopulateAllavanSensorComboBox");
+                LogException(Translations.PluginManager, "Populating Allavan device list", EventLogEntryType.Information, 2831, "PopulateAllavanSensorComboBox");
 
                 ArrayList sensorsArray = m_vcomBiometrics.GetSensors();
                 foreach (VCOMBiometrics.Sensor sensorObj in sensorsArray)
                 {
-                    LogException(Translations.PluginManager, "Add '" + sensorObj.m_V100InterfaceConfigType.Device_Serial_Number.ToString() + "' too list", BelriBex.Information, 2835, "PopulateAllavanSensorComboBox");
+                    LogException(Translations.PluginManager, "Add '" + sensorObj.m_V100InterfaceConfigType.Device_Serial_Number.ToString() + "' too list", EventLogEntryType.Information, 2835, "PopulateAllavanSensorComboBox");
                     cboAllavanDevicesAdd(sensorObj.GetSensorTypeString() + " SN " + sensorObj.m_V100InterfaceConfigType.Device_Serial_Number.ToString() + "(" + ((int)sensorObj.m_nSensorID).ToString() + ")");
                 }
 
@@ -728,7 +720,7 @@ namespace PortalPluginsManager
                 m_nSelectedSensorID = 0;
             }
 
-            LogException(Translations.PluginManager, "Populating Allavan device list complete", BelriBex.Information, 2844, "PopulateAllavanSensorComboBox");
+            LogException(Translations.PluginManager, "Populating Allavan device list complete", EventLogEntryType.Information, 2844, "PopulateAllavanSensorComboBox");
 
             return true;
         }

@@ -13,7 +13,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
-using static PortalPluginsManager.Utils;
+using PortalPluginsManager.Utils;
 
 namespace PortalPluginsManager
 {
@@ -536,7 +536,7 @@ namespace PortalPluginsManager
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(language.Translations.PluginManager, "Failed to init m_vcomBiometrics: " + ex.Message, BelriBex.Error, 337, "PortalPluginForm_Load");
+                PluginHelpers.LogException(language.Translations.PluginManager, "Failed to init m_vcomBiometrics: " + ex.Message, EventLogEntryType.Error, 337, "PortalPluginForm_Load");
             }
 
             // check devices

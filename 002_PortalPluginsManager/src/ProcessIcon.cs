@@ -22,8 +22,6 @@ using PortalPluginsManager.Models;
 using PortalPluginsManager.Properties;
 using PortalPluginsManager.Utils;
 
-using static PortalPluginsManager.Utils.DevicesHelpers;
-using static PortalPluginsManager.Utils.DallavelStorageHelper128;
 using static PortalPluginsManager.Utils.PluginHelpers;
 using static PortalPluginsManager.Utils.ParseHelpers;
 using static PortalPluginsManager.Utils.StringConstants;
@@ -57,7 +55,7 @@ namespace PortalPluginsManager
                 
 
                 if (new int[] { 1000, 1100, 1010, 1001, 1011, 1110 }.Contains(specificUX))
-                    PluginHelpers.brand = specificUX == 1000 ?  BRAND_PORTAL[0] : specificUX == 1100 ? BRAND_OMNIA[0] : specificUX == 1010 ? BRAND_HID[0] : specificUX == 1011 ? BRAND_PRIMO[0] : specificUX == 1110 ? BRAND_PMT[0] : BRAND_ASSA[0];
+                    PluginHelpers.brand = specificUX == 1000 ?  BRAND_PORTAL[0] : specificUX == 1100 ? BRAND_CALRARA[0] : specificUX == 1010 ? BRAND_HID[0] : specificUX == 1011 ? BRAND_PRIMO[0] : specificUX == 1110 ? BRAND_PMT[0] : BRAND_RENVETEC[0];
             }
             catch
             {
@@ -67,7 +65,7 @@ namespace PortalPluginsManager
             string applicationInstallationPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\";
             setOrGetSettingElseCreateWithDefaults("ApplicationInstallationPath", true, applicationInstallationPath);
 
-            PluginHelpers.LogException(Translations.PluginManager, "Setting Application Path - " + applicationInstallationPath, BelriBex.Information, 66);
+            PluginHelpers.LogException(Translations.PluginManager, "Setting Application Path - " + applicationInstallationPath, EventLogEntryType.Information, 66);
 
             IconReloadTime = Convert.ToInt32(setOrGetSettingElseCreateWithDefaults("IconReloadTime"));
 
@@ -103,7 +101,7 @@ namespace PortalPluginsManager
 
         public void HandleUnhandledException(Exception e)
         {
-            PluginHelpers.LogException(Translations.PluginManager, "Thread exception." + Environment.NewLine + e.Message, BelriBex.Information, 98);
+            PluginHelpers.LogException(Translations.PluginManager, "Thread exception." + Environment.NewLine + e.Message, EventLogEntryType.Information, 98);
             CloseAllForms();
         }
 
@@ -286,19 +284,19 @@ namespace PortalPluginsManager
                                 if (key != null)
                                     key.SetValue(Assembly.GetExecutingAssembly().Location, "RUNASADMIN");
                                 else
-                                    PluginHelpers.LogException(Translations.PluginManager, "RunAsAdmin Error: " + Environment.NewLine + "registry key is null" + Environment.NewLine + Environment.NewLine, BelriBex.Information, 306);
+                                    PluginHelpers.LogException(Translations.PluginManager, "RunAsAdmin Error: " + Environment.NewLine + "registry key is null" + Environment.NewLine + Environment.NewLine, EventLogEntryType.Information, 306);
                             }    
                         }
                         catch (Exception ex)
                         {
-                            PluginHelpers.LogException(Translations.PluginManager, "RunAsAdmin Error: "+ Environment.NewLine + "key.SetValue(Assembly.GetExecutingAssembly().Location, 'RUNASADMIN');" + Environment.NewLine + Environment.NewLine + ex.Message + Environment.NewLine + Environment.NewLine + ex.StackTrace.ToString(), BelriBex.Information, 313);
+                            PluginHelpers.LogException(Translations.PluginManager, "RunAsAdmin Error: "+ Environment.NewLine + "key.SetValue(Assembly.GetExecutingAssembly().Location, 'RUNASADMIN');" + Environment.NewLine + Environment.NewLine + ex.Message + Environment.NewLine + Environment.NewLine + ex.StackTrace.ToString(), EventLogEntryType.Information, 313);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(Translations.PluginManager, "RunAsAdmin Error: " + Environment.NewLine + @"Registry.CurrentUser.OpenSubKey('SOFTWARE\Microsoft\Windows NT\CurrentVersion\AppCompatFlags\Layers')" + Environment.NewLine + Environment.NewLine + ex.Message + Environment.NewLine + Environment.NewLine + ex.StackTrace.ToString(), BelriBex.Information, 323);
+                PluginHelpers.LogException(Translations.PluginManager, "RunAsAdmin Error: " + Environment.NewLine + @"Registry.CurrentUser.OpenSubKey('SOFTWARE\Microsoft\Windows NT\CurrentVersion\AppCompatFlags\Layers')" + Environment.NewLine + Environment.NewLine + ex.Message + Environment.NewLine + Environment.NewLine + ex.StackTrace.ToString(), EventLogEntryType.Information, 323);
             }
         }
 
@@ -307,16 +305,16 @@ namespace PortalPluginsManager
         public ProcessIcon()
         {
             SetRunAsAdmin();
-            PluginHelpers.LogException(Translations.PluginManager, "Loading references...", BelriBex.Information, 334);
+            PluginHelpers.LogException(Translations.PluginManager, "Loading references...", EventLogEntryType.Information, 334);
             AppDomain.CurrentDomain.AssemblyResolve += DLLImportHelper.currentDomain_AssemblyResolve;
 
-            PluginHelpers.LogException(Translations.PluginManager, "Loading settings...Application mode interactive: " + Environment.UserInteractive.ToString(), BelriBex.Information, 338);
+            PluginHelpers.LogException(Translations.PluginManager, "Loading settings...Application mode interactive: " + Environment.UserInteractive.ToString(), EventLogEntryType.Information, 338);
             getSettings();
 
             string WS_Port = setOrGetSettingElseCreateWithDefaults("PluginManagerWSPort");
             string WSS_Port = setOrGetSettingElseCreateWithDefaults("PluginManagerWSSPort");
 
-            PluginHelpers.LogException(Translations.PluginManager, "Localhost Socket Server (127.0.0.1) started on Ports " + WS_Port + " (ws://) and " + WSS_Port + " (wss://)", BelriBex.Information, 346);
+            PluginHelpers.LogException(Translations.PluginManager, "Localhost Socket Server (127.0.0.1) started on Ports " + WS_Port + " (ws://) and " + WSS_Port + " (wss://)", EventLogEntryType.Information, 346);
 
             icontimer = new System.Timers.Timer();
             icontimer.Enabled = true;
@@ -367,13 +365,13 @@ namespace PortalPluginsManager
                         }
                         catch (Exception ex)
                         {
-                            PluginHelpers.LogException(Translations.PluginManager, "Error removing sockets: " + ex.StackTrace.ToString(), BelriBex.Information, 389);
+                            PluginHelpers.LogException(Translations.PluginManager, "Error removing sockets: " + ex.StackTrace.ToString(), EventLogEntryType.Information, 389);
                         }
                         
                     };
                     socket.OnMessage = message =>
                     {
-                        PluginHelpers.LogException(Translations.PluginManager, "Start: " + message, BelriBex.Information, 394);
+                        PluginHelpers.LogException(Translations.PluginManager, "Start: " + message, EventLogEntryType.Information, 394);
                         var messageJson = reformMessage(message);
                         var msg = ParseSingleJSON<command>(messageJson).enrollType.ToString();
                         if (!isValidMessageType(msg)) return;
@@ -390,12 +388,12 @@ namespace PortalPluginsManager
                             {
                                 if (response == "")
                                 {
-                                    PluginHelpers.LogException(Translations.PluginManager, "Error, response was empty as task timed out and nothing was available at the time to return.", BelriBex.Information, 419);
+                                    PluginHelpers.LogException(Translations.PluginManager, "Error, response was empty as task timed out and nothing was available at the time to return.", EventLogEntryType.Information, 419);
                                     socket.Send("{\"enrollType\":\"" + msg + "\",\"validatePlugin\":\"notvalid\"}");
                                 }
                                 else
                                 {
-                                    PluginHelpers.LogException(Translations.PluginManager, "Task was cancelled normally, returning response to the client: " + response, BelriBex.Information, 424);
+                                    PluginHelpers.LogException(Translations.PluginManager, "Task was cancelled normally, returning response to the client: " + response, EventLogEntryType.Information, 424);
                                     socket.Send(response);
                                 }
                             }
@@ -414,7 +412,7 @@ namespace PortalPluginsManager
                         task.Wait();
 
                         Console.WriteLine(msg + @", task complete: " + task.IsCompleted + @", task status: " + task.Status + @", response: " + response);
-                        PluginHelpers.LogException(Translations.PluginManager, Translations.Done + @": " + response, BelriBex.Information, 449);
+                        PluginHelpers.LogException(Translations.PluginManager, Translations.Done + @": " + response, EventLogEntryType.Information, 449);
                     };
                 });
                 server_secure.Start(socket =>
@@ -431,13 +429,13 @@ namespace PortalPluginsManager
                         }
                         catch (Exception ex)
                         {
-                            PluginHelpers.LogException(Translations.PluginManager, "Error removing sockets: " + ex.StackTrace.ToString(), BelriBex.Information, 468);
+                            PluginHelpers.LogException(Translations.PluginManager, "Error removing sockets: " + ex.StackTrace.ToString(), EventLogEntryType.Information, 468);
                         }
                         
                     };
                     socket.OnMessage = message =>
                     {
-                        PluginHelpers.LogException(Translations.PluginManager, "Start: " + message, BelriBex.Information, 473);
+                        PluginHelpers.LogException(Translations.PluginManager, "Start: " + message, EventLogEntryType.Information, 473);
                         var messageJson = reformMessage(message);
                         var msg = ParseSingleJSON<command>(messageJson).enrollType.ToString();
                         if (!isValidMessageType(msg)) return;
@@ -454,12 +452,12 @@ namespace PortalPluginsManager
                             {
                                 if (response == "")
                                 {
-                                    PluginHelpers.LogException(Translations.PluginManager, "Error, response was empty as task timed out and nothing was available at the time to return.", BelriBex.Information, 498);
+                                    PluginHelpers.LogException(Translations.PluginManager, "Error, response was empty as task timed out and nothing was available at the time to return.", EventLogEntryType.Information, 498);
                                     socket.Send("{\"enrollType\":\"" + msg + "\",\"validatePlugin\":\"notvalid\"}");
                                 }
                                 else
                                 {
-                                    PluginHelpers.LogException(Translations.PluginManager, "Task was cancelled normally, returning response to the client: " + response, BelriBex.Information, 503);
+                                    PluginHelpers.LogException(Translations.PluginManager, "Task was cancelled normally, returning response to the client: " + response, EventLogEntryType.Information, 503);
                                     socket.Send(response);
                                 }
                             }
@@ -478,7 +476,7 @@ namespace PortalPluginsManager
                         task.Wait();
 
                         Console.WriteLine(msg + @", task complete: " + task.IsCompleted + @", task status: " + task.Status + @", response: " + response);
-                        PluginHelpers.LogException(Translations.PluginManager, Translations.Error + @": " + response, BelriBex.Information, 528);
+                        PluginHelpers.LogException(Translations.PluginManager, Translations.Error + @": " + response, EventLogEntryType.Information, 528);
                     };
                 });
             }
@@ -492,25 +490,25 @@ namespace PortalPluginsManager
                 var processName2 = Process.GetProcessById((int)wssProcessInfo.ProcessId).ProcessName;
                 if(processName1 != "Idle" && processName2 == "Idle")
                 {
-                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WS_Port + " is already in use by '" + processName1 + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, BelriBex.Error, 561);
+                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WS_Port + " is already in use by '" + processName1 + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, EventLogEntryType.Error, 561);
                     MessageBox.Show("Port " + WS_Port + " is already in use by '" + processName1 + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, "Port Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 else if (processName1 == "Idle" && processName2 != "Idle")
                 {
-                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WSS_Port + " is already in use by '" + processName2 + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, BelriBex.Error, 570);
+                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WSS_Port + " is already in use by '" + processName2 + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, EventLogEntryType.Error, 570);
                     MessageBox.Show("Port " + WSS_Port + " is already in use by '" + processName2 + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, "Port Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 else
                 {
 
-                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WS_Port + " is already in use by '" + processName1 + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Port " + WSS_Port + " is already in use by '" + processName2 + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, BelriBex.Error, 579);
+                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WS_Port + " is already in use by '" + processName1 + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Port " + WSS_Port + " is already in use by '" + processName2 + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, EventLogEntryType.Error, 579);
                     MessageBox.Show("Port " + WS_Port + " is already in use by '" + processName1 + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Port "+ WSS_Port + " is already in use by '" + processName2 + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, "Port Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 CleanupAndExit();             
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(Translations.PluginManager, "Unknown Error - " + ex.StackTrace.ToString(), BelriBex.Error, 597);
+                PluginHelpers.LogException(Translations.PluginManager, "Unknown Error - " + ex.StackTrace.ToString(), EventLogEntryType.Error, 597);
                 MessageBox.Show(ex.Message, "Unknown Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 CleanupAndExit();
             }
@@ -522,12 +520,12 @@ namespace PortalPluginsManager
         {
             icontimer.Stop();
 
-            PluginHelpers.LogException(Translations.PluginManager, "Hide Icon...", BelriBex.Information, 616);
+            PluginHelpers.LogException(Translations.PluginManager, "Hide Icon...", EventLogEntryType.Information, 616);
             ni.Visible = false;
 
             if (!disposed)
             {
-                PluginHelpers.LogException(Translations.PluginManager, "Show Icon...", BelriBex.Information, 622);
+                PluginHelpers.LogException(Translations.PluginManager, "Show Icon...", EventLogEntryType.Information, 622);
                 ni.Visible = true;
             }
 
@@ -564,7 +562,7 @@ namespace PortalPluginsManager
                 if (!isStatusLoaded)
                 {
                     isStatusLoaded = true;
-                    if(brand != BRAND_ASSA[0] && brand != BRAND_HID[0])
+                    if(brand != BRAND_RENVETEC[0] && brand != BRAND_HID[0])
                         new PortalPluginForm().ShowDialog();
                     else
                         new frmOKPluginApp().ShowDialog();
@@ -645,10 +643,10 @@ namespace PortalPluginsManager
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 763);
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 763);
             }
 
-            PluginHelpers.LogException(Translations.PluginManager, "Parse Message: " + parsed_msg, BelriBex.Information, 766);
+            PluginHelpers.LogException(Translations.PluginManager, "Parse Message: " + parsed_msg, EventLogEntryType.Information, 766);
             var ret = "";
             string commandEnrollType = ParseSingleJSON<command>(parsed_msg).enrollType.ToString();
             bool validatePlugin = (ParseSingleJSON<command>(parsed_msg).validatePlugin == null) ? false : Convert.ToBoolean(ParseSingleJSON<command>(parsed_msg).validatePlugin);
@@ -661,7 +659,7 @@ namespace PortalPluginsManager
                 }
                 catch (Exception ex)
                 {
-                    PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 784);
+                    PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 784);
                 }
                 try
                 {
@@ -669,7 +667,7 @@ namespace PortalPluginsManager
                 }
                 catch (Exception ex)
                 {
-                    PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 793);
+                    PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 793);
                 }
             }
             else
@@ -680,7 +678,7 @@ namespace PortalPluginsManager
                 }
                 catch (Exception ex)
                 {
-                    PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 804);
+                    PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 804);
                 }
             }
             return ret;

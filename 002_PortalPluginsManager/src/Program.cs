@@ -32,7 +32,7 @@ namespace PortalPluginsManager
                 if (!mutex.WaitOne(0, false))
                 {
                     MessageBox.Show("An instance of Plugin Manager is already running");
-                    PluginHelpers.LogException(language.Translations.PluginManager, "Plugin Manager already running, closing this thread.", BelriBex.Information, 33, "Main");
+                    PluginHelpers.LogException(language.Translations.PluginManager, "Plugin Manager already running, closing this thread.", EventLogEntryType.Information, 33, "Main");
                     return;
                 }
                 GC.Collect();
@@ -53,7 +53,7 @@ namespace PortalPluginsManager
 
         private static void OnProcessExit(object sender, EventArgs e)
         {
-            PluginHelpers.LogException(language.Translations.PluginManager, "Plugin Manager was shutdown.", BelriBex.Information, 53, "OnProcessExit");
+            PluginHelpers.LogException(language.Translations.PluginManager, "Plugin Manager was shutdown.", EventLogEntryType.Information, 53, "OnProcessExit");
             // Refreshing the tray area clears the stale icon that a killed process can leave
             // behind.
             TrayHelper.RefreshTrayArea();

@@ -289,7 +289,7 @@ namespace PortalPluginsManager
                 catch (Exception ex)
                 {
                     // Log - exception
-                    PluginHelpers.LogException(DateTime.Now.ToString(),"Error: " + ex.StackTrace.ToString(), BelriBex.Information, 272, "BtnSave_Click");
+                    PluginHelpers.LogException(DateTime.Now.ToString(),"Error: " + ex.StackTrace.ToString(), EventLogEntryType.Information, 272, "BtnSave_Click");
                     ImageCaptured = "data=0:statusMsg=Error - " + ex.Message + ";";
                 }
                 
@@ -308,7 +308,7 @@ namespace PortalPluginsManager
             catch (Exception ex)
             {
                 // Log - exception
-                PluginHelpers.LogException(DateTime.Now.ToString(), "Webcam Error: " + ex.StackTrace.ToString(), BelriBex.Information, 295, "CloseForm");
+                PluginHelpers.LogException(DateTime.Now.ToString(), "Webcam Error: " + ex.StackTrace.ToString(), EventLogEntryType.Information, 295, "CloseForm");
             }
         }
 

@@ -6,6 +6,7 @@ using System.Linq;
 using PortalPluginsManager.winscard;
 using PortalPluginsManager.biometrics.morpho;
 using PortalPluginsManager.Models;
+using PortalPluginsManager.Messages;
 using PortalPluginsManager.Utils;
 using static PortalPluginsManager.Utils.EnumDescriptionHelper;
 

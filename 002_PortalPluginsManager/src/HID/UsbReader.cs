@@ -86,7 +86,7 @@ namespace PortalPluginsManager.HID
             
             retval = (uint)WinSCard.SCardConnect(hContext,
                                     readerName,
-                                    (uint)SCardShareMode.Shared,
+                                    (uint)SCardShareModes.Shared,
                                     (uint)SCardProtocol.T1,
                                     ref hCard,
                                     ref protocol);
@@ -159,7 +159,7 @@ namespace PortalPluginsManager.HID
         public bool DisconnectCard()
         {
             Console.WriteLine("Disconnecting card..");
-            retval = (uint)WinSCard.SCardDisconnect(hCard, (uint)SCardDisposition.UnpowerCard);
+            retval = (uint)WinSCard.SCardDisconnect(hCard, (int)SCardReaderDisposition.Unpower);
             Console.WriteLine("Card disconnected: {0}", retval);
             readerConnected = false;
             return true;

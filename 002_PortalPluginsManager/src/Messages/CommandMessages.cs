@@ -26,7 +26,7 @@ namespace PortalPluginsManager.Messages
         {
             // The full command body is written to the event log here, including any tag PIN or
             // template data it carries.
-            PluginHelpers.LogException(Translations.PluginManager, "Command Type: " + commandEnrollType + ", Command Message: " + parsed_msg, BelriBex.Information,17,"Command");
+            PluginHelpers.LogException(Translations.PluginManager, "Command Type: " + commandEnrollType + ", Command Message: " + parsed_msg, EventLogEntryType.Information,17,"Command");
             
             string msg = "";
 
@@ -182,7 +182,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information,160,"Parse_Plugin_CAMERA_Message");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information,160,"Parse_Plugin_CAMERA_Message");
                 validateResponse resp = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID);
                 returnMessage = new JavaScriptSerializer().Serialize(resp);
             }
@@ -248,7 +248,7 @@ namespace PortalPluginsManager.Messages
             }
             catch(Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 212, "Parse_Plugin_EXTENSION_Message");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 212, "Parse_Plugin_EXTENSION_Message");
                 // Any failure, including a malformed extension reply, ends here as a
                 // GetJSONValidation reply.
                 validateResponse resp = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID);
@@ -286,7 +286,7 @@ namespace PortalPluginsManager.Messages
                         // string rather than a JSON reply.
                         if (ptrSerial == IntPtr.Zero)
                         {
-                            PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed with Error - " + System.Runtime.InteropServices.Marshal.GetLastWin32Error().ToString(), BelriBex.Information, 241, "Parse_Plugin_MDE_Message");
+                            PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed with Error - " + System.Runtime.InteropServices.Marshal.GetLastWin32Error().ToString(), EventLogEntryType.Information, 241, "Parse_Plugin_MDE_Message");
                         }
                         else
                         {
@@ -309,7 +309,7 @@ namespace PortalPluginsManager.Messages
 
                             // For "both", val must be non-empty. If it is empty, no reply is built
                             // and the method returns an empty string.
-                            if (formatEnum == (int)MDEFormatEnum.Both_HIGH_TAG_LOW_TAG) 
+                            if (formatEnum == (int)MDEFormatEnum.DUAL) 
                             {
                                 if (!string.IsNullOrEmpty(val))
                                 {
@@ -405,7 +405,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 361, "Parse_Plugin_MDE_Message");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 361, "Parse_Plugin_MDE_Message");
                 validateResponse resp = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID);
                 returnMessage = new JavaScriptSerializer().Serialize(resp);
             }
@@ -426,7 +426,7 @@ namespace PortalPluginsManager.Messages
                 string enrollResp = "";
 
                 //enroll defaults
-                string type = ParseHelpers.ParseSingleJSON<command>(msg).formatType == null ? MorphoTemplateCoder.PKCOMPV2.ToString() : ParseHelpers.ParseSingleJSON<command>(msg).formatType.ToString();
+                string type = ParseHelpers.ParseSingleJSON<command>(msg).formatType == null ? MorphoFormatEnum.PKCOMPV2.ToString() : ParseHelpers.ParseSingleJSON<command>(msg).formatType.ToString();
                 // Defaults when a field is absent: PKCOMPV2 format, consolidate true, quality 50,
                 // coder "V10", juvenile false, accept bad quality false, compressed size 170.
                 bool consolidate = ParseHelpers.ParseSingleJSON<command>(msg).consolidate == null ? true : Convert.ToBoolean(ParseHelpers.ParseSingleJSON<command>(msg).consolidate);
@@ -492,7 +492,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information,462,"Parse_Plugin_MORPHO_Message");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information,462,"Parse_Plugin_MORPHO_Message");
                 validateResponse resp = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID);
                 returnMessage = new JavaScriptSerializer().Serialize(resp);
             }
@@ -514,14 +514,14 @@ namespace PortalPluginsManager.Messages
                 if (!string.IsNullOrEmpty(enrollResp))
                 {
                     // The enrollment result, including template data, is written to the event log.
-                    PluginHelpers.LogException(Translations.PluginManager, enrollResp, BelriBex.Information, 484, "Parse_Plugin_NITGEN_Message");
+                    PluginHelpers.LogException(Translations.PluginManager, enrollResp, EventLogEntryType.Information, 484, "Parse_Plugin_NITGEN_Message");
                     response resp = MessageHelpers.GetEnrollData(commandEnrollType, enrollResp);
                     returnMessage = new JavaScriptSerializer().Serialize(resp);
                 }
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 491, "Parse_Plugin_NITGEN_Message");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 491, "Parse_Plugin_NITGEN_Message");
                 validateResponse resp = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID);
                 returnMessage = new JavaScriptSerializer().Serialize(resp);
             }
@@ -559,7 +559,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 531, "Parse_Plugin_SUPREMA_Message");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 531, "Parse_Plugin_SUPREMA_Message");
                 validateResponse resp = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID);
                 returnMessage = new JavaScriptSerializer().Serialize(resp);
             }
@@ -580,7 +580,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 551, "Parse_Plugin_PRINT_Message");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 551, "Parse_Plugin_PRINT_Message");
                 validateResponse resp = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID);
                 returnMessage = new JavaScriptSerializer().Serialize(resp);
             }
@@ -662,7 +662,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 623, "Parse_Plugin_OMNIKEY_Message");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 623, "Parse_Plugin_OMNIKEY_Message");
                 validateResponse resp = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID);
                 returnMessage = new JavaScriptSerializer().Serialize(resp);
             }
@@ -895,7 +895,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 837, "Parse_Plugin_ALLAVAN_Message");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 837, "Parse_Plugin_ALLAVAN_Message");
                 validateResponse resp = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID);
                 returnMessage = new JavaScriptSerializer().Serialize(resp);
             }
@@ -933,7 +933,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 871, "Parse_Plugin_CONTROLID_Message");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 871, "Parse_Plugin_CONTROLID_Message");
                 validateResponse resp = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID);
                 returnMessage = new JavaScriptSerializer().Serialize(resp);
             }

@@ -1,4 +1,3 @@
-using PortalPluginsManager.Httpd;
 using PortalPluginsManager.Models;
 
 namespace PortalPluginsManager.Messages
@@ -7,7 +6,7 @@ namespace PortalPluginsManager.Messages
     /// Fixed sample values returned in development mode in place of card reads and fingerprint
     /// captures, so the portal flow can run without hardware.
     /// </summary>
-    public class DevModeMessages
+    public partial class DevModeMessages
     {
         /// <summary>
         /// Builds a fresh PACSData on every call, so callers may modify the result without touching

@@ -1,4 +1,3 @@
-using PortalPluginsManager.Enroll;
 using PortalPluginsManager.Models;
 using PortalPluginsManager.Utils;
 using System.Web.Script.Serialization;

@@ -13,7 +13,6 @@ using AForge.Video.DirectShow;
 using VCOMBiometrics;
 using Sagem.MorphoKit;
 using Morpho.MorphoAcquisition;
-using FargoNetAPI;
 using PortalPluginsManager.Printing;
 using PortalPluginsManager.Models;
 using PortalPluginsManager.Utils;
@@ -224,7 +223,7 @@ namespace PortalPluginsManager.Messages
                             IntPtr dSPHandle = DLLImportHelper.LoadLibrary("Mso_SpUsb.dll");
                             if (dSPHandle == IntPtr.Zero)
                             {
-                                PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed for 'Mso_SpUsb.dll' with Error - " + Marshal.GetLastWin32Error().ToString(), BelriBex.Information, 152, "DevicesCheckMORPHO");
+                                PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed for 'Mso_SpUsb.dll' with Error - " + Marshal.GetLastWin32Error().ToString(), EventLogEntryType.Information, 152, "DevicesCheckMORPHO");
                             }
                             else
                             {
@@ -267,7 +266,7 @@ namespace PortalPluginsManager.Messages
                     UFScannerManager ufScannerManager = new UFScannerManager(supremaCaptureForm);
                     UFS_STATUS result = ufScannerManager.Init();
 
-                    if (result == UFS_STATUS.OK)
+                    if (result == UFS_STATUS.UFS_OK)
                     {
                         if (ufScannerManager.Scanners.Count > 0)
                         {
@@ -317,7 +316,7 @@ namespace PortalPluginsManager.Messages
                         IntPtr nitgenHandle = DLLImportHelper.LoadLibrary("NGStar.dll");
                         if (nitgenHandle == IntPtr.Zero)
                         {
-                            PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed for 'NGStar.dll' with Error - " + Marshal.GetLastWin32Error().ToString(), BelriBex.Information, 250, "DevicesCheckNITGEN");
+                            PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed for 'NGStar.dll' with Error - " + Marshal.GetLastWin32Error().ToString(), EventLogEntryType.Information, 250, "DevicesCheckNITGEN");
                         }
                         else
                         {
@@ -407,7 +406,7 @@ namespace PortalPluginsManager.Messages
         /// </summary>
         public static string DevicesCheckOMNIKEY()
         {
-            SCardWrapper pcsc = new SCardWrapper(SCardScopes.System, SCardShareModes.Shared, SCardProtocol.Any);
+            SCardWrapper pcsc = new SCardWrapper(SCardContextScope.System, SCardShareModes.Shared, SCardProtocol.Any);
             var OMNIKEY = StringConstants.NOT_VALID;
              
             string PrinterName = PluginHelpers.setOrGetSettingElseCreateWithDefaults("PrinterName");
@@ -507,7 +506,7 @@ namespace PortalPluginsManager.Messages
                         }
                         else
                         {
-                            UInt16 sensors = voBioServices.GetNumOfSensors();
+                            uint sensors = voBioServices.GetNumOfSensors();
                             if (sensors != 0u)
                             {
                                 allavanCheck = StringConstants.VALID;

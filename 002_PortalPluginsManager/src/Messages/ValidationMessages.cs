@@ -184,7 +184,7 @@ namespace PortalPluginsManager.Messages
             {
                 // The numeric argument passed to each log call is a fixed marker that identifies
                 // the call site in the log.
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 167, "Parse_Plugin_ALL_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 167, "Parse_Plugin_ALL_Validation");
                 RSfinalMDE = MessageHelpers.GetJSONValidation(StringConstants.COMMAND_MDE, StringConstants.NOT_VALID);
             }
             RSfinal_array[count] = RSfinalMDE;
@@ -195,7 +195,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 181, "Parse_Plugin_ALL_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 181, "Parse_Plugin_ALL_Validation");
                 RSfinalCAMERA = MessageHelpers.GetJSONValidation(StringConstants.COMMAND_CAMERA, StringConstants.NOT_VALID);
             }
             RSfinal_array[count] = RSfinalCAMERA;
@@ -206,7 +206,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 195, "Parse_Plugin_ALL_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 195, "Parse_Plugin_ALL_Validation");
                 RSfinalFARGO = MessageHelpers.GetJSONValidation(StringConstants.COMMAND_PRINT, StringConstants.NOT_VALID);
             }
             RSfinal_array[count] = RSfinalFARGO;
@@ -217,7 +217,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 208, "Parse_Plugin_ALL_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 208, "Parse_Plugin_ALL_Validation");
                 RSfinalOMNIKEY = MessageHelpers.GetJSONValidation(StringConstants.COMMAND_OMNIKEY, StringConstants.NOT_VALID);
             }
             RSfinal_array[count] = RSfinalOMNIKEY;
@@ -230,7 +230,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 221, "Parse_Plugin_ALL_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 221, "Parse_Plugin_ALL_Validation");
                 RSfinalMORPHO = MessageHelpers.GetJSONValidation(StringConstants.COMMAND_MORPHO, StringConstants.NOT_VALID);
             }
             RSfinal_array[count] = RSfinalMORPHO;
@@ -241,7 +241,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 234, "Parse_Plugin_ALL_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 234, "Parse_Plugin_ALL_Validation");
                 RSfinalSUPREMA = MessageHelpers.GetJSONValidation(StringConstants.COMMAND_SUPREMA, StringConstants.NOT_VALID);
             }
             RSfinal_array[count] = RSfinalSUPREMA;
@@ -252,7 +252,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 247, "Parse_Plugin_ALL_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 247, "Parse_Plugin_ALL_Validation");
                 RSfinalNITGEN = MessageHelpers.GetJSONValidation(StringConstants.COMMAND_NITGEN, StringConstants.NOT_VALID);
             }
             RSfinal_array[count] = RSfinalNITGEN;
@@ -266,7 +266,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 263, "Parse_Plugin_ALL_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 263, "Parse_Plugin_ALL_Validation");
                 RSfinalEXTENSION = MessageHelpers.GetJSONValidation(StringConstants.COMMAND_EXTENSION, StringConstants.NOT_VALID);
             }
             RSfinal_array[count] = RSfinalEXTENSION;
@@ -277,7 +277,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 276, "Parse_Plugin_ALL_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 276, "Parse_Plugin_ALL_Validation");
                 RSfinalALLAVAN = MessageHelpers.GetJSONValidation(StringConstants.COMMAND_ALLAVAN, StringConstants.NOT_VALID);
             }
             RSfinal_array[count] = RSfinalALLAVAN;
@@ -288,7 +288,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 288, "Parse_Plugin_ALL_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 288, "Parse_Plugin_ALL_Validation");
                 RSfinalCONTROLID = MessageHelpers.GetJSONValidation(StringConstants.COMMAND_CONTROLID, StringConstants.NOT_VALID);
             }
             // count is not advanced after the last slot, because nothing follows it.
@@ -315,7 +315,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 311, "Parse_Plugin_CAMERA_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 311, "Parse_Plugin_CAMERA_Validation");
                 var RSfinal = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.NOT_VALID);
                 return_value = new JavaScriptSerializer().Serialize(RSfinal);
             }
@@ -337,7 +337,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 330, "Parse_Plugin_MDE_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 330, "Parse_Plugin_MDE_Validation");
                 var RSfinal = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.NOT_VALID);
                 return_value = new JavaScriptSerializer().Serialize(RSfinal);
             }
@@ -366,7 +366,7 @@ namespace PortalPluginsManager.Messages
                 }
                 catch (Exception ex)
                 {
-                    PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 358, "Parse_Plugin_MORPHO_Validation");
+                    PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 358, "Parse_Plugin_MORPHO_Validation");
                     Models.validateResponse RSfinalR = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.NOT_VALID);
                     return_value = new JavaScriptSerializer().Serialize(RSfinalR);
                 }
@@ -394,7 +394,7 @@ namespace PortalPluginsManager.Messages
                 }
                 catch (Exception ex)
                 {
-                    PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 384, "Parse_Plugin_MORPHO_ValidationResponse");
+                    PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 384, "Parse_Plugin_MORPHO_ValidationResponse");
                     return_value = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.NOT_VALID);
                 }
             }
@@ -412,7 +412,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 403, "Parse_Plugin_NITGEN_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 403, "Parse_Plugin_NITGEN_Validation");
                 var RSfinal = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.NOT_VALID);
                 return_value = new JavaScriptSerializer().Serialize(RSfinal);
             }
@@ -429,7 +429,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 422, "Parse_Plugin_SUPREMA_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 422, "Parse_Plugin_SUPREMA_Validation");
                 var RSfinal = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.NOT_VALID);
                 return_value = new JavaScriptSerializer().Serialize(RSfinal);
             }
@@ -448,7 +448,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 441, "Parse_Plugin_FARGO_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 441, "Parse_Plugin_FARGO_Validation");
                 var RSfinal = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.NOT_VALID);
 
                 //salida
@@ -468,7 +468,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 460, "Parse_Plugin_OMNIKEY_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 460, "Parse_Plugin_OMNIKEY_Validation");
                 var RSfinal = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.NOT_VALID);
 
                 //salida
@@ -506,7 +506,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 489, "Parse_Plugin_EXTENSION_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 489, "Parse_Plugin_EXTENSION_Validation");
                 var RSfinal = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.NOT_VALID);
                 return_value = new JavaScriptSerializer().Serialize(RSfinal);
             }
@@ -538,7 +538,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 515, "Parse_Plugin_EXTENSION_Validation_state");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 515, "Parse_Plugin_EXTENSION_Validation_state");
             }
 
             return return_value;
@@ -558,7 +558,7 @@ namespace PortalPluginsManager.Messages
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 532, "Parse_Plugin_ALLAVAN_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 532, "Parse_Plugin_ALLAVAN_Validation");
                 var RSfinal = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.NOT_VALID);
                 return_value = new JavaScriptSerializer().Serialize(RSfinal);
             }
@@ -581,7 +581,7 @@ namespace PortalPluginsManager.Messages
             catch (Exception ex)
             {
                 
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, BelriBex.Information, 550, "Parse_Plugin_CONTROLID_Validation");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 550, "Parse_Plugin_CONTROLID_Validation");
                 var RSfinal = MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.NOT_VALID);
                 return_value = new JavaScriptSerializer().Serialize(RSfinal);
             }

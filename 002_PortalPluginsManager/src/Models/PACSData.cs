@@ -1,5 +1,4 @@
 using PortalPluginsManager.HID;
-using PortalPluginsManager.Selfie;
 
 namespace PortalPluginsManager.Models
 {

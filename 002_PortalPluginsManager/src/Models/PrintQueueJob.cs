@@ -1,8 +1,5 @@
-using PortalPluginsManager.Card;
-using PortalPluginsManager.MDI;
 using PortalPluginsManager.Models;
 using PortalPluginsManager.Printing;
-using PortalPluginsManager.Utility;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Net.Sockets;

@@ -19,11 +19,11 @@ namespace PortalPluginsManager.Utils
             var bitmap = Properties.Resources.portal_png;
             // Each brand compares against element 0 of its constant array. The first match wins,
             // and no match keeps the portal image.
-            if( PluginHelpers.brand == StringConstants.BRAND_OMNIA[0] ) { 
+            if( PluginHelpers.brand == StringConstants.BRAND_CALRARA[0] ) { 
                 bitmap = Properties.Resources.omnia;
             }  else if (PluginHelpers.brand == StringConstants.BRAND_HID[0]) {
                 bitmap = Properties.Resources.hid;
-            } else if (PluginHelpers.brand == StringConstants.BRAND_ASSA[0]) {
+            } else if (PluginHelpers.brand == StringConstants.BRAND_RENVETEC[0]) {
                 bitmap = Properties.Resources.assa;
             } else if (PluginHelpers.brand == StringConstants.BRAND_PRIMO[0]) {
                 bitmap = Properties.Resources.primo_png;

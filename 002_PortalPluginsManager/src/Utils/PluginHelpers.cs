@@ -16,14 +16,11 @@ using PortalPluginsManager.language;
 using System.Data;
 using System.Net.Sockets;
 using PortalPluginsManager.Printing;
-using PortalPluginsManager.Forms;
 using PortalPluginsManager.Forms.ControlID;
-using PortalPluginsManager.Forms.magStripe;
 using NITGEN.SDK.NBioBSP;
 using System.Globalization;
 using PortalPluginsManager.Forms.wave;
 using PortalPluginsManager.Forms.allavan;
-using PortalPluginsManager.Printing.utils;
 using System.Runtime.CompilerServices;
 using System.Numerics;
 
@@ -220,7 +217,7 @@ namespace PortalPluginsManager.Utils
             return false;
         }
 
-        public static string setOrGetSettingElseCreateWithDefaults(string key, bool isSet, string setValue)
+        public static string setOrGetSettingElseCreateWithDefaults(string key, bool isSet = false, string setValue = null)
         {
             string value = null;
 

@@ -57,27 +57,27 @@ namespace PortalPluginsManager.Utils
         /// </summary>
         public static string getBrandApplicationInstallationPath()
         {
-            if (Helpers.PluginHelpers.brand == BRAND_PORTAL[0])
+            if (PluginHelpers.brand == BRAND_PORTAL[0])
             {
                 return "C:\\Program Files (x86)\\Privetra Technologies\\Access Portal\\Plugin Manager\\";
             }
-            else if (Helpers.PluginHelpers.brand == BRAND_CALRARA[0])
+            else if (PluginHelpers.brand == BRAND_CALRARA[0])
             {
                 return "C:\\Program Files (x86)\\CALRARA\\CALRARA Plugin Manager\\";
             }
-            else if (Helpers.PluginHelpers.brand == BRAND_HID[0])
+            else if (PluginHelpers.brand == BRAND_HID[0])
             {
                 return "C:\\Program Files (x86)\\HID Global\\HID Plugin Manager\\";
             }
-            else if (Helpers.PluginHelpers.brand == BRAND_RENVETEC[0])
+            else if (PluginHelpers.brand == BRAND_RENVETEC[0])
             {
                 return "C:\\Program Files (x86)\\RENVETEC Belderia\\Renvetec Belderia Plugin Manager\\";
             }
-            else if (Helpers.PluginHelpers.brand == BRAND_PRIMO[0])
+            else if (PluginHelpers.brand == BRAND_PRIMO[0])
             {
                 return "C:\\Program Files\\Privetra Technologies\\Privetra Technologies Primo\\Plugin Manager\\";
             }
-            else if (Helpers.PluginHelpers.brand == BRAND_PMT[0])
+            else if (PluginHelpers.brand == BRAND_PMT[0])
             {
                 return "C:\\Program Files\\BririRa\\BririRa Plugin Manager\\";
             }

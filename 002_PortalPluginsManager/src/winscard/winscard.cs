@@ -371,6 +371,27 @@ namespace PortalPluginsManager.winscard
     }
 
     /// <summary>
+    /// Share modes for SCardConnect (the SCARD_SHARE_* values)
+    /// </summary>
+    public enum SCardShareModes
+    {
+        Exclusive = WinSCard.SCARD_SHARE_EXCLUSIVE,
+        Shared = WinSCard.SCARD_SHARE_SHARED,
+        Direct = WinSCard.SCARD_SHARE_DIRECT
+    }
+
+    /// <summary>
+    /// Return codes of the WinSCard functions
+    /// </summary>
+    public enum ErrorCodes
+    {
+        /// <summary>
+        /// The function succeeded.
+        /// </summary>
+        S_SUCCESS = 0
+    }
+
+    /// <summary>
     /// Specific dispositions for SCardDisconnect and SCardReconnect
     /// </summary>
     public enum SCardReaderDisposition

@@ -47,7 +47,7 @@ namespace PortalPluginsManager.Forms.ControlID
             // Any negative code is an error; zero or a positive code leaves capture enabled.
             RetCode ret = CIDBio.Init();
 
-            if (ret == RetCode.Success)
+            if (ret == RetCode.RET_OK)
             {
                 captureBtn.Enabled = true;
             }

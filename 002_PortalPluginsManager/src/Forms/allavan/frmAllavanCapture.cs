@@ -484,26 +484,26 @@ namespace PortalPluginsManager.Forms.allavan
 			}
 
 			//Check the return code
-			if (status == VCOM_BIO_STATUS_TYPE.VCOM_BIO_STATUS_ERROR)
+			if (status == VCOM_BIO_STATUS_TYPE.STATUS_ERROR)
 			{
 
-				if (acqStatus == VCOMWrapper.VCOMWrapper.V100_ACQ_STATUS_TYPE.V100_ACQ_STATUS_TIMEOUT)
+				if (acqStatus == VCOMWrapper.VCOMWrapper.V100_ACQ_STATUS_TYPE.ACQ_TIMEOUT)
 				{
 					SetText("An error occured - Time Out", Red);
 					m_bStayInCapture = false;
 					return 0;
 				}
 
-				if (acqStatus == VCOMWrapper.VCOMWrapper.V100_ACQ_STATUS_TYPE.V100_ACQ_STATUS_LATENT_DETECTED)
+				if (acqStatus == VCOMWrapper.VCOMWrapper.V100_ACQ_STATUS_TYPE.ACQ_LATENT_DETECTED)
 				{
 					SetText("An error occured - Latent Detected", Red);
 					m_bStayInCapture = false;
 					return 0;
 				}
 
-				if (acqStatus == VCOMWrapper.VCOMWrapper.V100_ACQ_STATUS_TYPE.V100_ACQ_STATUS_REMOVE)
+				if (acqStatus == VCOMWrapper.VCOMWrapper.V100_ACQ_STATUS_TYPE.ACQ_NO_FINGER_PRESENT)
 				{
-					// A REMOVE status is the one error that does not end capture here. The frame
+					// A no-finger status is the one error that does not end capture here. The frame
 					// still goes on to be drawn.
 					SetText("Please place your finger on sensor for insertion ", Blue);
 				}
@@ -526,7 +526,7 @@ namespace PortalPluginsManager.Forms.allavan
 			int nDstWidth = 0;
             int nDstHeight = 0;
 
-			if (status == VCOM_BIO_STATUS_TYPE.VCOM_BIO_STATUS_OK)
+			if (status == VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE)
 			{
 				//Preview in OK color (24BPP)
 				ConvertTo24BPP(image, ref greyscaleimage, width, height);

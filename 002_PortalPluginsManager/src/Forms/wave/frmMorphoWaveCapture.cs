@@ -185,7 +185,7 @@ namespace PortalPluginsManager.Forms.wave
             {
                 // With no device found, the form logs the problem and closes itself without
                 // showing an error dialog.
-                PluginHelpers.LogException("Error", "No Morpho Wave device found!", BelriBex.Information, 188, "FrmMorphoWaveCapture_Load");
+                PluginHelpers.LogException("Error", "No Morpho Wave device found!", EventLogEntryType.Information, 188, "FrmMorphoWaveCapture_Load");
                 this.CloseForm();
             }
         }
@@ -373,7 +373,7 @@ namespace PortalPluginsManager.Forms.wave
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException("Error", ex.Message, BelriBex.Information, 464, "OpenDevice");
+                PluginHelpers.LogException("Error", ex.Message, EventLogEntryType.Information, 464, "OpenDevice");
             }
         }
 
@@ -385,7 +385,7 @@ namespace PortalPluginsManager.Forms.wave
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException("Error", ex.Message, BelriBex.Information, 485, "CloseDevice");
+                PluginHelpers.LogException("Error", ex.Message, EventLogEntryType.Information, 485, "CloseDevice");
             }
         }
 
