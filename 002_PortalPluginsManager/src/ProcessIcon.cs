@@ -41,7 +41,8 @@ namespace PortalPluginsManager
         public int PrintJobTimeoutInMilliseconds = 60000;
         public int IconReloadTime = 4000;
         static NotifyIcon ni;
-        System.Timers.Timer icontimer;
+        // A WinForms timer, so the tray icon is reloaded on the UI thread that owns it.
+        System.Windows.Forms.Timer icontimer;
         static string response = "";
         bool disposed;
 
@@ -316,10 +317,10 @@ namespace PortalPluginsManager
 
             PluginHelpers.LogException(Translations.PluginManager, "Localhost Socket Server (127.0.0.1) started on Ports " + WS_Port + " (ws://) and " + WSS_Port + " (wss://)", EventLogEntryType.Information, 346);
 
-            icontimer = new System.Timers.Timer();
+            icontimer = new System.Windows.Forms.Timer();
             icontimer.Enabled = true;
-            icontimer.Interval = TimeSpan.FromSeconds(IconReloadTime).TotalMilliseconds;
-            icontimer.Elapsed += icontimer_Elapsed;
+            icontimer.Interval = (int)TimeSpan.FromSeconds(IconReloadTime).TotalMilliseconds;
+            icontimer.Tick += icontimer_Elapsed;
 
             icontimer.Start();
 
@@ -516,7 +517,7 @@ namespace PortalPluginsManager
             #endregion
         }
 
-        private void icontimer_Elapsed(object sender, ElapsedEventArgs e)
+        private void icontimer_Elapsed(object sender, EventArgs e)
         {
             icontimer.Stop();
 

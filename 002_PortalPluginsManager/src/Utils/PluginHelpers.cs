@@ -221,10 +221,14 @@ namespace PortalPluginsManager.Utils
         {
             string value = null;
 
+            // The file is read on every call: RefreshSection does not reload the cached section
+            // on every runtime, and a stale cache would hide keys added or saved since.
+            KeyValueConfigurationCollection settings = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings;
+
             // A missing key is written to the exe's config file, using either the given value or
             // the default from AppSettingsDefaults. Readers therefore never see null for a known
             // key.
-            if (ConfigurationManager.AppSettings[key] == null)
+            if (settings[key] == null)
             {
                 var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
@@ -260,7 +264,7 @@ namespace PortalPluginsManager.Utils
                 }
                 else
                 {
-                    value = ConfigurationManager.AppSettings[key];
+                    value = settings[key].Value;
                 }
             }
 
