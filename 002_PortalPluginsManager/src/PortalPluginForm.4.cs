@@ -370,7 +370,7 @@ namespace PortalPluginsManager
 
         private void ResetOmnikey()
         {
-            Uri uri = new Uri("http://192.168.63.99/cjax");
+            Uri uri = new Uri(PluginHelpers.setOrGetSettingElseCreateWithDefaults("OmnikeyLanReaderAddress"));
             // The WebClient is disposed as soon as UploadStringAsync returns, before the reply
             // arrives. Completion still comes through the handler.
             using (WebClient wc = new WebClient())
@@ -385,7 +385,7 @@ namespace PortalPluginsManager
 
         private void getOmnikeyATR()
         {
-            Uri uri = new Uri("http://192.168.63.99/cjax");
+            Uri uri = new Uri(PluginHelpers.setOrGetSettingElseCreateWithDefaults("OmnikeyLanReaderAddress"));
             using (WebClient wc = new WebClient())
             {
                 wc.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";

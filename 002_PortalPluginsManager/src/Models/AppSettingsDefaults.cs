@@ -101,6 +101,7 @@ namespace PortalPluginsManager.Models
         /// </summary>
         public static string[] CardReadWriteTimeoutInMilliseconds = { "CardReadWriteTimeoutInMilliseconds", "30000" };
         private static string[] ReverseMifareCsn = { "ReverseMifareCsn", "false" };
+        private static string[] OmnikeyLanReaderAddress = { "OmnikeyLanReaderAddress", "http://192.168.63.99/cjax" };
 
         /// <summary>
         /// Ordinal, case-sensitive match of key names. A field declared above but missing from this
@@ -157,6 +158,7 @@ namespace PortalPluginsManager.Models
             else if (key == CardReadWriteTimeoutInMilliseconds[0]) { return CardReadWriteTimeoutInMilliseconds[1]; }
             else if (key == MorphoTemplateType[0]) { return MorphoTemplateType[1]; }
             else if (key == ReverseMifareCsn[0]) { return ReverseMifareCsn[1]; }
+            else if (key == OmnikeyLanReaderAddress[0]) { return OmnikeyLanReaderAddress[1]; }
             // An empty string, never null, is returned for a key not listed.
             return "";
         }
