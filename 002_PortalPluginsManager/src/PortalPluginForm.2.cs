@@ -524,7 +524,8 @@ namespace PortalPluginsManager
        {
             MethodInvoker method;
             method = delegate 
-            { 
+            {
+                MDELabel.Text = labelText;
           };
           this.Invoke(method);
       }
@@ -534,6 +535,7 @@ namespace PortalPluginsManager
             MethodInvoker method;
             method = delegate
             {
+                DevicesTextBox.Text = Text;
           };
           this.Invoke(method);
       }
@@ -544,6 +546,7 @@ namespace PortalPluginsManager
           
             method = delegate
             {
+                txtExtensionResults.Text = Text;
           };
           this.Invoke(method);
       }
@@ -553,6 +556,7 @@ namespace PortalPluginsManager
             MethodInvoker method;
             method = delegate
             {
+                txtCardScanResult.Text = Text;
              };
              this.Invoke(method);
       }
@@ -562,6 +566,7 @@ namespace PortalPluginsManager
             MethodInvoker method;
             method = delegate
             {
+                txtOmnikeyMessages.Text = Text;
             };
             // Any exception from Invoke is swallowed here, including the one thrown when the form
             // has no handle or has been disposed.
@@ -578,6 +583,8 @@ namespace PortalPluginsManager
     private void TestMDEButtonEnable(bool status){
         MethodInvoker method;
         method = delegate {
+            TestMDEButton.Enabled = status;
+            btnMDETestImprox.Enabled = status;
       };
       this.Invoke(method);
   }
@@ -586,12 +593,14 @@ namespace PortalPluginsManager
  private void TestSagemButtonEnable(bool status){
     MethodInvoker method;
     method = delegate {
+        TestSagemButton.Enabled = status;
   };
   this.Invoke(method);
 }
 private void btnTestSagemCFV170Enable(bool status){
     MethodInvoker method;
     method = delegate {
+        btnTestSagemCFV170.Enabled = status;
   };
   this.Invoke(method);
 }
@@ -599,19 +608,22 @@ private void btnTestSagemCFV170Enable(bool status){
 private void SagemLabelChange(string labelText){
     MethodInvoker method;
     method = delegate 
-        { 
+        {
+        SagemStatusLabel.Text = labelText;
   };
   this.Invoke(method);
 }
 private void TestSupremaButtonEnable(bool status){
     MethodInvoker method;
     method = delegate {
+        TestSupremaButton.Enabled = status;
   };
   this.Invoke(method);
 }
 private void TestNitgenButtonEnable(bool status){
     MethodInvoker method;
     method = delegate {
+        TestNitgenButton.Enabled = status;
    };
    this.Invoke(method);
 }
@@ -619,6 +631,9 @@ private void TestNitgenButtonEnable(bool status){
 private void TestPrinterEnable(bool status){
     MethodInvoker method;
     method = delegate {
+        btnPrinterDebugOnly.Enabled = status;
+        btnEjectCard.Enabled = status;
+        btnOmnikeyDebug.Enabled = status;
    };
    this.Invoke(method);
 }
@@ -626,19 +641,25 @@ private void TestPrinterEnable(bool status){
 private void btnTestOmnikeyEnable(bool status){
   MethodInvoker method;
   method = delegate {
+      btnTestOmnikey.Enabled = status;
+      btnWriteToCard.Enabled = status;
+      btnReadCardData.Enabled = status;
+      btnClearDataFromCard.Enabled = status;
   };
   this.Invoke(method);
 }
 private void MagstripeLabelChange(string labelText){
     MethodInvoker method;
     method = delegate 
-    { 
+    {
+        lblMagstripeStatus.Text = labelText;
     };
     this.Invoke(method);
 }
 private void TestMagstripeButtonEnable(bool status){
     MethodInvoker method;
     method = delegate {
+        btnTestMagstripe.Enabled = status;
   };
   this.Invoke(method);
 }
@@ -649,7 +670,8 @@ private void TestMagstripeButtonEnable(bool status){
 private void ExtensionLabelChange(string labelText){
     MethodInvoker method;
     method = delegate 
-    { 
+    {
+        lblExtension.Text = labelText;
   };
   this.Invoke(method);
 }
@@ -686,7 +708,8 @@ private void ExtensionControlsEnable(bool value)
 private void CameraLabelChange(string labelText){
     MethodInvoker method;
     method = delegate 
-    { 
+    {
+        lblCameraStatus.Text = labelText;
   };
   this.Invoke(method);
 }
@@ -696,6 +719,7 @@ private void TestBtnTakePhotoEnable(bool status)
     MethodInvoker method;
     method = delegate
     {
+        btnTakePhoto.Enabled = status;
    };
    this.Invoke(method);
 }
@@ -703,6 +727,7 @@ private void TestBtnTakePhotoEnable(bool status)
 private void TestAllavanButtonEnable(bool status){
     MethodInvoker method;
     method = delegate {
+        btnTestAllavan.Enabled = status;
    };
    this.Invoke(method);
 }
@@ -712,6 +737,7 @@ private void TestControlIDButtonEnable(bool status)
     MethodInvoker method;
     method = delegate
     {
+        btnTestControlid.Enabled = status;
     };
     this.Invoke(method);
 }
@@ -721,6 +747,7 @@ private void cboAllavanDevicesAdd(string text)
     MethodInvoker method;
     method = delegate
     {
+        cboAllavanDevices.Items.Add(text);
     };
     // The handle is created here before Invoke, unlike the label and button helpers above, which
     // have no such check.

@@ -12,7 +12,48 @@ namespace System.Management
             new Dictionary<string, Func<IEnumerable<IDictionary<string, object>>>>(StringComparer.OrdinalIgnoreCase)
             {
                 { "Win32_Process", Win32_Process },
+                { "Win32_SerialPort", Win32_SerialPort },
             };
+
+        /// <summary>
+        /// The folder the stand-in devices use (PORTAL_DEVICES, else "devices" beside the program).
+        /// </summary>
+        internal static string Devices
+        {
+            get { return Environment.GetEnvironmentVariable("PORTAL_DEVICES") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices"); }
+        }
+
+        /// <summary>
+        /// The serial ports: this machine's hardware ports (/sys/class/tty entries with a device),
+        /// and the stand-in serial devices, each announced by a file in devices/ports/ holding its
+        /// port path on the first line and its description on the second. DeviceID is the path
+        /// the port opens with.
+        /// </summary>
+        private static IEnumerable<IDictionary<string, object>> Win32_SerialPort()
+        {
+            var ports = new List<IDictionary<string, object>>();
+            if (Directory.Exists("/sys/class/tty"))
+            {
+                foreach (string tty in Directory.GetDirectories("/sys/class/tty").Where(t => Directory.Exists(Path.Combine(t, "device"))))
+                {
+                    string name = Path.GetFileName(tty);
+                    string product = Path.Combine(tty, "device", "..", "product");
+                    string description = File.Exists(product) ? File.ReadAllText(product).Trim() : "Communications Port";
+                    ports.Add(new Dictionary<string, object> { { "DeviceID", "/dev/" + name }, { "Name", description + " (/dev/" + name + ")" }, { "Description", description } });
+                }
+            }
+            string announced = Path.Combine(Devices, "ports");
+            if (Directory.Exists(announced))
+            {
+                foreach (string file in Directory.GetFiles(announced))
+                {
+                    string[] lines = File.ReadAllLines(file);
+                    if (lines.Length >= 2 && File.Exists(lines[0]))
+                        ports.Add(new Dictionary<string, object> { { "DeviceID", lines[0] }, { "Name", lines[1] + " (" + lines[0] + ")" }, { "Description", lines[1] } });
+                }
+            }
+            return ports;
+        }
 
         /// <summary>
         /// The running processes (/proc): ProcessId, Name (the program's file name) and CommandLine.
