@@ -461,7 +461,7 @@ namespace PortalPluginsManager
                             success = true;
 
                             // The tag type is the two hex characters at offset 16. In the sample
-                            // reply above they are "02". Leading zeros are trimmed, so "00"
+                            // reply above they are "00": leading zeros are trimmed, so "00"
                             // becomes empty and is treated as no tag.
                             tag_type = comm.DataStream.ToString().Substring(16, 2).TrimStart(new char[] { '0' });
                             if (tag_type.Length > 0)

@@ -583,10 +583,8 @@ namespace PortalPluginsManager.Utils
                             LogException(DateTime.Now.ToString(), "MDE read, CMD sync done. " + comm.DataStream.ToString(), EventLogEntryType.Information);
                         }
 
-                        // Timeout loop counter: each pass sleeps 100 ms, so the setting counts
-                        // passes, not milliseconds. A value of 50 allows about 5 seconds before
-                        // the sync is logged as failed.
-                        cardCaptureTimeoutInMilliseconds--;
+                        // Each pass sleeps 100 ms and counts 100 ms off the setting.
+                        cardCaptureTimeoutInMilliseconds -= 100;
                         System.Threading.Thread.Sleep(100);
                     }
                     while (!doneReading && cardCaptureTimeoutInMilliseconds > 0);
@@ -680,9 +678,8 @@ namespace PortalPluginsManager.Utils
                             }
                         }
 
-                        // Each pass here sleeps 500 ms, so the same setting value waits five times
-                        // longer than it does in cmdSynchronise.
-                        cardCaptureTimeoutInMilliseconds--;
+                        // Each pass sleeps 500 ms and counts 500 ms off the setting.
+                        cardCaptureTimeoutInMilliseconds -= 500;
                         System.Threading.Thread.Sleep(500);
                     }
                     while (!doneReading && cardCaptureTimeoutInMilliseconds > 0);
