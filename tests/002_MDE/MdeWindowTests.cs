@@ -50,6 +50,11 @@ namespace PortalPlugins.Tests.Mde
         }
     }
 
+    /// <summary>
+    /// In the collection of the tests that run the program's code in this process, which share
+    /// its settings file, plugin folders and PORTAL_DEVICES, so they do not run side by side.
+    /// </summary>
+    [Collection("In-process program")]
     public class MdeWindowTests : IClassFixture<InProcessReader>
     {
         private readonly InProcessReader reader;
