@@ -93,8 +93,6 @@ namespace PortalPluginsManager
             // Green when enabled, red when not. This runs through Invoke, so it needs a created
             // window handle.
             ExtensionLabelImageVisible(PluginExtensionEnabled);
-            // Disabling also disables chkEnableExtension itself, so the user cannot turn the
-            // extension back on from this tab until something re-enables the controls.
             ExtensionControlsEnable(PluginExtensionEnabled);
             #endregion
 
@@ -238,13 +236,9 @@ namespace PortalPluginsManager
         // Extension Tab Controls
         private void chkExtensionEnabledSet(bool value)
         {
-            // Both branches set the red image, so the value does not change what is shown.
             MethodInvoker method;
             method = delegate { 
-                if (value)
-                    pbExtensionStatus.Image = PortalPluginsManager.Properties.Resources.Status_LED_RED_A_16;
-                else
-                    pbExtensionStatus.Image = PortalPluginsManager.Properties.Resources.Status_LED_RED_A_16;
+                chkEnableExtension.Checked = value;
             };
             // Invoke throws if the form has no window handle yet. Forcing CreateControl first lets
             // this run before the form is shown. Invoke blocks the calling thread until the UI
@@ -696,7 +690,7 @@ private void ExtensionControlsEnable(bool value)
         method = delegate
        {
            // cbExtensionClassNames is not in this list, so its Enabled state is left as it was.
-           chkEnableExtension.Enabled = value;
+           // chkEnableExtension is not either: it is how the extension is switched on.
            cbSelectExtension.Enabled = value;
            txtExtensionName.Enabled = value;
            cbMethodName.Enabled = value;

@@ -573,7 +573,10 @@ namespace PortalPluginsManager
                 else
                 {
                     // bring your form to the front
-                    Application.OpenForms["PortalPluginForm"].BringToFront();
+                    if (brand != BRAND_RENVETEC[0] && brand != BRAND_HID[0])
+                        Application.OpenForms["PortalPluginForm"].BringToFront();
+                    else
+                        Application.OpenForms["frmOKPluginApp"].BringToFront();
                 }
             }
         }
