@@ -55,6 +55,15 @@ namespace PortalPlugins.Tests.CameraMagstripe
             return Wait(() => Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => f.IsHandleCreated && which(f)));
         }
 
+        /// <summary>Opens the status window as the tray does, on its Diagnostics tab.</summary>
+        public static Form StatusWindow()
+        {
+            Run(() => Application.Run(new PortalPluginForm()));
+            Form status = OpenForm(f => f is PortalPluginForm && f.Visible);
+            On(status, () => Control<TabControl>(status, "PluginStatusTabControl").SelectedTab = Control<TabPage>(status, "DiagnosticsTabPage"));
+            return status;
+        }
+
         public static T Control<T>(Form form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true)[0];
@@ -139,6 +148,31 @@ namespace PortalPlugins.Tests.CameraMagstripe
         {
             using (Bitmap image = Quadrants(new Random()))
                 Assert.Equal("data=0:statusMsg=Error - Image capture cancelled;", Capture(image, "btnCancel"));
+        }
+
+        [Fact]
+        public void TakePhotoButtonReportsTheCapture()
+        {
+            Ui.Install("camera");
+            string camera = Path.Combine(Ui.Devices, "camera");
+            Directory.CreateDirectory(camera);
+            Form status = Ui.StatusWindow();
+            try
+            {
+                Ui.Wait(() => Ui.On(status, () => Ui.Control<Label>(status, "lblCameraStatus").Text == "Camera Online"));
+                using (Bitmap image = Quadrants(new Random()))
+                    image.Save(Path.Combine(camera, "face.png"));
+                Ui.Click(status, "btnTakePhoto");
+                Form form = Ui.OpenForm(f => f is frmWebCamCapture);
+                Ui.Wait(() => Ui.On(form, () => Ui.Control<PictureBox>(form, "pbImage").Image != null));
+                Ui.Click(form, "btnSave");
+                Ui.Wait(() => Ui.On(status, () => Ui.Control<TextBox>(status, "DevicesTextBox").Text == "Image capture successful"));
+            }
+            finally
+            {
+                status.Invoke((MethodInvoker)status.Close);
+                Directory.Delete(camera, true);
+            }
         }
 
         [Fact]

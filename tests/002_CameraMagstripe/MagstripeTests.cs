@@ -94,6 +94,26 @@ namespace PortalPlugins.Tests.CameraMagstripe
         }
 
         [Fact]
+        public void StatusWindowLightsTheEncoderAndItsButtonOpensTheDialog()
+        {
+            Ui.Install("magstripe");
+            Form status = Ui.StatusWindow();
+            try
+            {
+                string port = File.ReadAllLines(announcement)[0];
+                Ui.Wait(() => Ui.On(status, () => Ui.Control<Label>(status, "lblMagstripeStatus").Text == "Magstripe (" + port + ")"));
+                Ui.Click(status, "btnTestMagstripe");
+                Form form = Ui.OpenForm(f => f is frmMagstripe);
+                Status(form, "Ready");
+                form.Invoke((MethodInvoker)form.Close);
+            }
+            finally
+            {
+                status.Invoke((MethodInvoker)status.Close);
+            }
+        }
+
+        [Fact]
         public void ANonDigitInTrack2IsRefused()
         {
             Form form = Open();
