@@ -51,12 +51,13 @@ namespace PortalPlugins.Tests.Window
         private static void FromTray(string formName, Action<Form> whileOpen)
         {
             Exception failure = null;
+            Form[] before = Application.OpenForms.Cast<Form>().ToArray();
             var user = new Thread(() =>
             {
                 Form form = null;
                 try
                 {
-                    WaitFor(() => (form = Application.OpenForms[formName]) != null && form.Visible);
+                    WaitFor(() => (form = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(f => f.Name == formName && !before.Contains(f))) != null && form.Visible);
                     whileOpen(form);
                 }
                 catch (Exception e)
@@ -80,6 +81,8 @@ namespace PortalPlugins.Tests.Window
             string devices = Path.Combine(Path.GetTempPath(), "portal-window-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("PORTAL_DEVICES", devices);
             PluginHelpers.setOrGetSettingElseCreateWithDefaults("PluginManagerStatusCheck", true, "500");
+            if (Directory.Exists(camera))
+                Directory.Delete(camera, true);
             try
             {
                 FromTray("PortalPluginForm", form =>
@@ -87,12 +90,17 @@ namespace PortalPlugins.Tests.Window
                     WaitFor(() => Light(form, "pbCameraStatus").R > 0x80);
                     Directory.CreateDirectory(camera);
                     WaitFor(() => Light(form, "pbCameraStatus").B > 0x80);
+                    Directory.CreateDirectory(Path.Combine(devices, "camera"));
+                    WaitFor(() => Light(form, "pbCameraStatus").G > 0x80);
                 });
             }
             finally
             {
                 Environment.SetEnvironmentVariable("PORTAL_DEVICES", null);
-                Directory.Delete(camera, true);
+                if (Directory.Exists(camera))
+                    Directory.Delete(camera, true);
+                if (Directory.Exists(devices))
+                    Directory.Delete(devices, true);
                 PluginHelpers.setOrGetSettingElseCreateWithDefaults("PluginManagerStatusCheck", true, "30000");
             }
         }
@@ -120,8 +128,7 @@ namespace PortalPlugins.Tests.Window
         {
             using (var form = new PortalPluginForm())
             {
-                IntPtr handle = form.Handle;
-                Call(form, "getSettings");
+                form.Show();
                 Control<TextBox>(form, "StatusTimerCheckTextBox").Text = "4321";
                 Control<TextBox>(form, "txtPrintJobRetry").Text = "7000";
                 Control<CheckBox>(form, "reversemifarebox").Checked = true;
@@ -132,8 +139,7 @@ namespace PortalPlugins.Tests.Window
             }
             using (var restarted = new PortalPluginForm())
             {
-                IntPtr handle = restarted.Handle;
-                Call(restarted, "getSettings");
+                restarted.Show();
                 Assert.Equal("4321", Control<TextBox>(restarted, "StatusTimerCheckTextBox").Text);
                 Assert.Equal("7000", Control<TextBox>(restarted, "txtPrintJobRetry").Text);
                 Assert.Equal("true", PluginHelpers.setOrGetSettingElseCreateWithDefaults("ReverseMifareCsn"));
@@ -153,7 +159,7 @@ namespace PortalPlugins.Tests.Window
             {
                 using (var form = new PortalPluginForm())
                 {
-                    IntPtr handle = form.Handle;
+                    form.Show();
                     Control<CheckBox>(form, "chkEnableExtension").Checked = true;
                     Assert.True(Control<ComboBox>(form, "cbSelectExtension").Enabled);
                     Control<TextBox>(form, "txtExtensionName").Text = "Example";
@@ -171,8 +177,7 @@ namespace PortalPlugins.Tests.Window
                 Assert.Equal("pluginMessage", PluginHelpers.setOrGetSettingElseCreateWithDefaults("Plugin_Extension_Assembly_Class_MethodName"));
                 using (var again = new PortalPluginForm())
                 {
-                    IntPtr handle = again.Handle;
-                    Call(again, "getExtensionSettings");
+                    again.Show();
                     Assert.True(Control<CheckBox>(again, "chkEnableExtension").Checked);
                     Assert.Equal("Extension", Control<ComboBox>(again, "cbExtensionClassNames").Text);
                 }

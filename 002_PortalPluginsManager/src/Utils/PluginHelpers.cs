@@ -217,6 +217,9 @@ namespace PortalPluginsManager.Utils
             return false;
         }
 
+        // One call at a time: the status window's timer and the WebSocket commands use the settings
+        // file from their own threads, and a read during another call's save finds it half written.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static string setOrGetSettingElseCreateWithDefaults(string key, bool isSet = false, string setValue = null)
         {
             string value = null;
