@@ -13,6 +13,8 @@ namespace System.Management
             {
                 { "Win32_Process", Win32_Process },
                 { "Win32_SerialPort", Win32_SerialPort },
+                { "Win32_Printer", Win32_Printer },
+                { "Win32_PrintJob", Win32_PrintJob },
             };
 
         /// <summary>

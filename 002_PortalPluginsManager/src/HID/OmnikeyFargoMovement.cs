@@ -92,9 +92,9 @@ namespace PortalPluginsManager.HID
                 curActivity = CurrentActivity.Idle;
             }
 
-            // This applies only when the HDP loop ended early with the printer still busy. For any
-            // other printer the activity is Idle here, so the result stays false.
-            if (iRetry != 0 && curActivity != CurrentActivity.Idle)
+            // A printer that is not polled (no "HDP" in the name) is Idle here with its retries
+            // left, so the dock counts as done once MoveTo has returned.
+            if (iRetry != 0 && curActivity == CurrentActivity.Idle)
             {
                 bRet = true;
             }

@@ -132,7 +132,7 @@ namespace PortalPluginsManager.Printing
             int sent = 0;  // how many bytes is already sent
             do
             {
-                if (startTime > startTime.AddSeconds(timeout))
+                if (DateTime.UtcNow > startTime.AddSeconds(timeout))
                     throw new Exception("Timeout.");
                 try
                 {
@@ -175,7 +175,7 @@ namespace PortalPluginsManager.Printing
             socket.ReceiveTimeout = timeout * 1000;
             do
             {
-                if (startTime > startTime.AddSeconds(timeout))
+                if (DateTime.UtcNow > startTime.AddSeconds(timeout))
                     throw new Exception("Timeout.");
                 try
                 {

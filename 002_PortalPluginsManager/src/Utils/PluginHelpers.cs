@@ -1499,11 +1499,11 @@ namespace PortalPluginsManager.Utils
 
             if (!status.Contains("tagCode"))
             {
-                status.Replace("}".Trim(), ",\"tagCode\":'" + tagCode + "\"}");
+                status = status.Replace("}".Trim(), ",\"tagCode\":\"" + tagCode + "\"}");
             }
             if (!status.Contains("tagType"))
             {
-                status.Replace(",'status':".Trim(), ",\"tagType\":\"" + tagType + "\",'status':");
+                status = status.Replace(",'status':".Trim(), ",\"tagType\":\"" + tagType + "\",'status':");
             }
 
             return status;
