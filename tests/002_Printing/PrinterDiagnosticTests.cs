@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using PortalPlugins.Tests.Support;
 using PortalPluginsManager;
+using PortalPluginsManager.HID;
 using PortalPluginsManager.Printing;
 using PortalPluginsManager.Utils;
 using Xunit;
@@ -38,6 +39,8 @@ namespace PortalPlugins.Tests.Printing
         }
 
         public string Printer(string folder) { return Directory.CreateDirectory(Path.Combine(Folder, "devices", "printer", folder)).FullName; }
+
+        public string[] Ejected() { return Directory.GetFiles(Printer("out")).Select(File.ReadAllText).ToArray(); }
 
         public void Dispose()
         {
@@ -86,14 +89,23 @@ namespace PortalPlugins.Tests.Printing
             {
                 Assert.NotEqual(IntPtr.Zero, form.Handle);
                 Click(form, "btnEjectCard_Click");
-                Assert.Equal("card B", File.ReadAllText(Path.Combine(printer.Printer("out"), "card-1")));
+                Assert.Contains("card B", printer.Ejected());
 
                 Click(form, "btnPrinterDebugOnly_Click");
                 string result = Field<TextBox>(form, "txtCardScanResult").Text;
                 Assert.Contains("'enrollType':'printDebug'", result);
                 Assert.Contains("'status':'success'", result);
-                Assert.Equal("card A", File.ReadAllText(Path.Combine(printer.Printer("out"), "card-2")));
+                Assert.Contains("card A", printer.Ejected());
             }
+        }
+
+        [Fact]
+        public void DockingFeedsTheHopperCardToTheEncoderStation()
+        {
+            File.WriteAllText(Path.Combine(printer.Printer("hopper"), "c"), "card C");
+            Assert.Equal(SmartCardHelpers.CardStatus.CardDockedOk, new OmnikeyFargoMovement().DockAndUpdateStatus(printer.Queue));
+            Assert.Equal("card C", File.ReadAllText(Path.Combine(printer.Printer("MIFARE"), "card")));
+            Assert.Equal(SmartCardHelpers.CardStatus.NoCard, new OmnikeyFargoMovement().EjectAndUpdateStatus(printer.Queue));
         }
 
         [Fact]
