@@ -619,6 +619,7 @@ namespace PortalPluginsManager
             this.minQualityTrackBar.TabIndex = 28;
             this.minQualityTrackBar.TickFrequency = 5;
             this.minQualityTrackBar.Value = 80;
+            this.minQualityTrackBar.Scroll += new System.EventHandler(this.minQualityTrackBar_Scroll);
             // 
             // requiredQuality
             // 

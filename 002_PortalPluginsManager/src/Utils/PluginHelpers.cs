@@ -1269,7 +1269,7 @@ namespace PortalPluginsManager.Utils
 
             if (!string.IsNullOrEmpty(NitgenTemplateRightMiddle))
             {
-                concatNitgenTemplate.Append("Number=3:data=" + NitgenTemplateRightMiddle + ":templateQuality =0:finger=RIGHT_MIDDLE;");
+                concatNitgenTemplate.Append("Number=3:data=" + NitgenTemplateRightMiddle + ":templateQuality=0:finger=RIGHT_MIDDLE;");
             }
             else
             {
@@ -1278,7 +1278,7 @@ namespace PortalPluginsManager.Utils
 
             if (!string.IsNullOrEmpty(NitgenTemplateRightRing))
             {
-                concatNitgenTemplate.Append("Number=4:data=" + NitgenTemplateRightRing + ":templateQuality =0:finger=RIGHT_RING;");
+                concatNitgenTemplate.Append("Number=4:data=" + NitgenTemplateRightRing + ":templateQuality=0:finger=RIGHT_RING;");
             }
             else
             {
@@ -1287,7 +1287,7 @@ namespace PortalPluginsManager.Utils
 
             if (!string.IsNullOrEmpty(NitgenTemplateRightPinky))
             {
-                concatNitgenTemplate.Append("Number=5:data=" + NitgenTemplateRightPinky + ":templateQuality =0:finger=RIGHT_LITTLE;");
+                concatNitgenTemplate.Append("Number=5:data=" + NitgenTemplateRightPinky + ":templateQuality=0:finger=RIGHT_LITTLE;");
             }
             else
             {
@@ -1296,7 +1296,7 @@ namespace PortalPluginsManager.Utils
 
             if (!string.IsNullOrEmpty(NitgenTemplateLeftThumb))
             {
-                concatNitgenTemplate.Append("Number=6:data=" + NitgenTemplateLeftThumb + ":templateQuality =0:finger=LEFT_THUMB;");
+                concatNitgenTemplate.Append("Number=6:data=" + NitgenTemplateLeftThumb + ":templateQuality=0:finger=LEFT_THUMB;");
             }
             else
             {
@@ -1305,7 +1305,7 @@ namespace PortalPluginsManager.Utils
 
             if (!string.IsNullOrEmpty(NitgenTemplateLeftIndex))
             {
-                concatNitgenTemplate.Append("Number=7:data=" + NitgenTemplateLeftIndex + ":templateQuality =0:finger=LEFT_INDEX;");
+                concatNitgenTemplate.Append("Number=7:data=" + NitgenTemplateLeftIndex + ":templateQuality=0:finger=LEFT_INDEX;");
             }
             else
             {
@@ -1314,7 +1314,7 @@ namespace PortalPluginsManager.Utils
 
             if (!string.IsNullOrEmpty(NitgenTemplateLeftMiddle))
             {
-                concatNitgenTemplate.Append("Number=8:data=" + NitgenTemplateLeftMiddle + ":templateQuality =0:finger=LEFT_MIDDLE;");
+                concatNitgenTemplate.Append("Number=8:data=" + NitgenTemplateLeftMiddle + ":templateQuality=0:finger=LEFT_MIDDLE;");
             }
             else
             {
@@ -1323,7 +1323,7 @@ namespace PortalPluginsManager.Utils
 
             if (!string.IsNullOrEmpty(NitgenTemplateLeftRing))
             {
-                concatNitgenTemplate.Append("Number=9:data=" + NitgenTemplateLeftRing + ":templateQuality =0:finger=LEFT_RING;");
+                concatNitgenTemplate.Append("Number=9:data=" + NitgenTemplateLeftRing + ":templateQuality=0:finger=LEFT_RING;");
             }
             else
             {
@@ -1332,7 +1332,7 @@ namespace PortalPluginsManager.Utils
 
             if (!string.IsNullOrEmpty(NitgenTemplateLeftPinky))
             {
-                concatNitgenTemplate.Append("Number=10:data=" + NitgenTemplateLeftPinky + ":templateQuality =0:finger=LEFT_LITTLE;");
+                concatNitgenTemplate.Append("Number=10:data=" + NitgenTemplateLeftPinky + ":templateQuality=0:finger=LEFT_LITTLE;");
             }
             else
             {
