@@ -26,13 +26,16 @@ namespace FingerSensor
 
         public Bitmap ToBitmap()
         {
-            var bmp = new Bitmap(Width, Height);
+            var bmp = new Bitmap(Width, Height, PixelFormat.Format32bppArgb);
+            BitmapData data = bmp.LockBits(new Rectangle(0, 0, Width, Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
             for (int y = 0; y < Height; y++)
+            {
+                int[] row = new int[Width];
                 for (int x = 0; x < Width; x++)
-                {
-                    int g = Grey[y * Width + x];
-                    bmp.SetPixel(x, y, Color.FromArgb(g, g, g));
-                }
+                    row[x] = Color.FromArgb(Grey[y * Width + x], Grey[y * Width + x], Grey[y * Width + x]).ToArgb();
+                Marshal.Copy(row, 0, data.Scan0 + y * data.Stride, Width);
+            }
+            bmp.UnlockBits(data);
             return bmp;
         }
     }

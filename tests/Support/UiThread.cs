@@ -13,12 +13,12 @@ namespace PortalPlugins.Tests.Support
     /// </summary>
     public static class UiThread
     {
+        private static readonly ManualResetEvent ready = new ManualResetEvent(false);
         private static Control pump;
 
         [ModuleInitializer]
         internal static void Start()
         {
-            var ready = new ManualResetEvent(false);
             var thread = new Thread(() =>
             {
                 pump = new Control();
@@ -37,6 +37,7 @@ namespace PortalPlugins.Tests.Support
         /// </summary>
         public static Func<T> Run<T>(Func<T> work)
         {
+            ready.WaitOne();
             T result = default(T);
             Exception error = null;
             var done = new ManualResetEvent(false);
