@@ -67,15 +67,16 @@ namespace PortalPlugins.Tests.Biometrics
                 Assert.Matches("^\\{\"enrollType\":\"suprema\",\"enrollData\":\"Number=1:data=[0-9A-F]{768}:formatType=UFM_TEMPLATE_TYPE_SUPREMA:templateQuality=100:finger=UNKNOWN_FINGER;Number=2:data=[0-9A-F]{768}:", reply);
                 Assert.NotEqual(Data(reply, 1), Data(reply, 2));
 
-                // Finger 2 (right index) and an unnamed finger that takes the first free ID.
+                // Finger 7 (left index) and an unnamed finger that takes the first free ID.
                 string nitgen = Path.Combine(run.Devices, "nitgen");
-                PutFinger(nitgen, "2.png", across: true);
+                PutFinger(nitgen, "7.png", across: true);
                 PutFinger(nitgen, "x.png", across: false);
                 reply = run.Ask("{\"enrollType\":\"nitgen\"}");
-                Assert.Matches("Number=1:data=[0-9A-F]{20,}:templateQuality=0:finger=RIGHT_THUMB;Number=2:data=[0-9A-F]{20,}:templateQuality=0:finger=RIGHT_INDEX;Number=3:data=0:templateQuality=0:finger=RIGHT_MIDDLE;", reply);
-                Assert.NotEqual(Data(reply, 1), Data(reply, 2));
-                // The same image gives the same template on either scanner.
-                Assert.Contains(Data(reply, 2).Substring(2), Data(run.Ask("{\"enrollType\":\"suprema\",\"finger\":\"right_index\"}"), 7));
+                Assert.Matches("Number=1:data=[0-9A-F]{20,}:templateQuality=0:finger=RIGHT_THUMB;Number=2:data=0:templateQuality=0:finger=RIGHT_INDEX;", reply);
+                Assert.Matches("Number=7:data=[0-9A-F]{20,}:templateQuality=0:finger=LEFT_INDEX;", reply);
+                Assert.NotEqual(Data(reply, 1), Data(reply, 7));
+                // The same image (a.png, the next in turn) gives the same template on either scanner.
+                Assert.Contains(Data(reply, 7).Substring(2), Data(run.Ask("{\"enrollType\":\"suprema\",\"finger\":\"right_index\"}"), 7));
             }
         }
     }
