@@ -789,7 +789,7 @@ namespace VCOMWrapper
 		} // VCOM_ID_PARAMETERS_VERIFICATION_RULES
 
 		/// <summary>
-		/// The values are implicit and run from 0 to 11 in declaration order. Inserting a member
+		/// The values are implicit and run from 0 to 15 in declaration order. Inserting a member
 		/// shifts every later value, and that breaks both the native mapping and
 		/// _V100_SENSOR_TYPE_STR.
 		/// </summary>

@@ -19,7 +19,7 @@ namespace VCOMBiometrics
             VCOMWrapper.VCOMWrapper.V100_INTERFACE_CONFIGURATION_TYPE V100InterfaceConfigType, bool sensorSupportsID, 
             DBGroupRecord[] dbGroupRecords)
         {
-            // Starts as SENSOR_TYPE_NONE so the type has a defined value if the type query below
+            // Starts as UNKNOWN_LUMI_DEVICE so the type has a defined value if the type query below
             // leaves it unset.
             m_sensorType = VCOMWrapper.VCOMWrapper._V100_SENSOR_TYPE.UNKNOWN_LUMI_DEVICE;
             m_nSensorID = nSensorID;

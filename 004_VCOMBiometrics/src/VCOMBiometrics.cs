@@ -262,7 +262,7 @@ namespace VCOMBiometrics
             }
 
             // The create call only starts the operation. The outcome comes from the device status
-            // once it reaches IDLE.
+            // once it reaches OP_COMPLETE.
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, ls.m_V100InterfaceConfigType, null);
             if (eOPErr != V100_OP_ERROR.STATUS_OK)
             {
@@ -695,8 +695,8 @@ namespace VCOMBiometrics
         }
 
         /// <summary>
-        /// This polls the device every 100 ms until it leaves acquisition mode. IDLE returns the
-        /// operation's error code, taken from nParameter, and BUSY returns that code at once.
+        /// This polls the device every 100 ms until it leaves acquisition mode. OP_COMPLETE returns
+        /// the operation's error code, taken from nParameter, and OP_ERROR returns that code at once.
         /// </summary>
         private V100_OP_ERROR WaitForOperationCompletion(ref V100_DEVICE_TRANSPORT_INFO pDev, V100_INTERFACE_CONFIGURATION_TYPE V100InterfaceConfigType, IDCallbackDelegate callbackFunc)
         {
@@ -772,7 +772,7 @@ namespace VCOMBiometrics
                                 break;
                             }
                             // A timeout during acquisition does not end the loop. The wait goes on
-                            // until the device reports IDLE or BUSY.
+                            // until the device reports OP_COMPLETE or OP_ERROR.
                             case V100_ACQ_STATUS_TYPE.ACQ_TIMEOUT:
                             {
                                 break;

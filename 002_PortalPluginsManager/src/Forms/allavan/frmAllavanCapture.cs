@@ -166,14 +166,19 @@ namespace PortalPluginsManager.Forms.allavan
             try
             {
                 m_DelegateSetWorkingDBText = new SetWorkingDBText(SetDBGrpSelectedTxt);
-                m_vcomBiometrics = new VCOMBiometrics.VCOMBiometrics(SetDBGrpSelectedTxt);
+                // The DialogCloser closes the SDK's "no sensors" message box; the worker then
+                // ends on the uninitialised SDK object.
+                using (var dialogCloser = new DialogCloser())
+                {
+                    m_vcomBiometrics = new VCOMBiometrics.VCOMBiometrics(SetDBGrpSelectedTxt);
+                }
                 m_nSelectedSensorID = 0;
             }
             catch
             {
-                // If the SDK object cannot be built, the form closes at once. The rest of Load
-                // still runs after this call.
+                // If the SDK object cannot be built, the form closes at once and Load ends here.
                 CloseForm();
+                return;
             }
 
             highlightFingerEnrolling(FingerEnroll == BiometricFingerPosition.UNKNOWN_FINGER);
@@ -202,7 +207,10 @@ namespace PortalPluginsManager.Forms.allavan
                 System.Threading.ThreadStart(EnrollAndVerifyThreadFunction));
 
             m_EnrollNVerifyThread.Name = "EnrollNVerifyThread";
-            m_EnrollNVerifyThread.Start();
+            // The worker starts once Load has returned and the window exists, so its first Invoke
+            // onto this form is marshalled to the UI thread (a runtime may raise Load while it is
+            // still creating the window, before the form can tell another thread apart).
+            BeginInvoke((MethodInvoker)m_EnrollNVerifyThread.Start);
         }
 
         private void EnrollAndVerifyThreadFunction()
@@ -566,17 +574,14 @@ namespace PortalPluginsManager.Forms.allavan
 			int newWidth = 0;
 			int newHeight = 0;
 			// size.Width is the aspect ratio of the image and size.Height that of the picture box.
-			// Within a 7% difference the image is stretched to the box. When the image is
-			// narrower, the width is fitted and the height follows. For example, a box of 287x353
-			// and an image of 352x544 give 0.647 against 0.813, a difference of about 26%, so the
-			// new size is 287 by 287/0.647 ≈ 443.
+			// Within a 7% difference the image is stretched to the box. Otherwise the width is
+			// fitted and the height follows. For example, a box of 287x353 and an image of 352x544
+			// give 0.647 against 0.813, a difference of about 26%, so the new size is 287 by
+			// 287/0.647 ≈ 443.
 			if (Math.Abs((size.Width - size.Height) / size.Width) > 0.070) //Resize image to dilate without loss in quality
 			{
-				if (size.Width < 1)
-				{
-					newWidth = pbEnrollFingerDisplay.Width;
-					newHeight = (int)((float)pbEnrollFingerDisplay.Width / size.Width);
-				}
+				newWidth = pbEnrollFingerDisplay.Width;
+				newHeight = (int)((float)pbEnrollFingerDisplay.Width / size.Width);
 			}
 			else
 			{
