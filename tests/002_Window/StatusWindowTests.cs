@@ -45,33 +45,25 @@ namespace PortalPlugins.Tests.Window
         }
 
         /// <summary>
-        /// Runs the tray's "Plugin Status" item; while the window it opens is up, whileOpen runs on
-        /// another thread, then the window is closed as a user closes it.
+        /// Runs the tray's "Plugin Status" item on the UI thread; while the window it opens is up,
+        /// whileOpen runs here, then the window is closed as a user closes it.
         /// </summary>
         private static void FromTray(string formName, Action<Form> whileOpen)
         {
-            Exception failure = null;
             Form[] before = Application.OpenForms.Cast<Form>().ToArray();
-            var user = new Thread(() =>
+            Func<int> closed = UiThread.Run(() => { Call(new ContextMenus(), "Status_Click", null, EventArgs.Empty); return 0; });
+            Form form = null;
+            try
             {
-                Form form = null;
-                try
-                {
-                    WaitFor(() => (form = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(f => f.Name == formName && !before.Contains(f))) != null && form.Visible);
-                    whileOpen(form);
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
+                WaitFor(() => (form = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(f => f.Name == formName && !before.Contains(f))) != null && form.Visible);
+                whileOpen(form);
+            }
+            finally
+            {
                 if (form != null)
                     form.Invoke((MethodInvoker)form.Close);
-            });
-            user.Start();
-            Call(new ContextMenus(), "Status_Click", null, EventArgs.Empty);
-            user.Join();
-            if (failure != null)
-                throw failure;
+            }
+            closed();
         }
 
         [Fact]
