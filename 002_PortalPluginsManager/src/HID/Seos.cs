@@ -165,17 +165,15 @@ namespace PortalPluginsManager.HID
             csnBytes = HexEncoding.stringToBytes(writeData);
 
             List<Tuple<Int32, String>> fields = new List<Tuple<Int32, String>>();
-            // Field 0 takes bytes 0 to buffer-1. Field 1 starts at buffer*2, not buffer. For
-            // example, with buffer 100, field 1 covers bytes 200 to 299 and field 0 covers 0 to
-            // 99.
+            // Field i takes bytes buffer*i to buffer*(i+1)-1.
             fields.Add(Tuple.Create<Int32, String>(0, HexEncoding.BytesToHexString(csnBytes.Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(1, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 2).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(2, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 3).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(3, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 4).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(4, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 5).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(5, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 6).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(6, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 7).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(7, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 8).Take(buffer).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(1, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 1).Take(buffer).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(2, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 2).Take(buffer).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(3, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 3).Take(buffer).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(4, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 4).Take(buffer).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(5, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 5).Take(buffer).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(6, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 6).Take(buffer).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(7, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 7).Take(buffer).ToArray())));
 
             // Clearing writes "00" to each object in turn and stops at the first failed status.
             if (writeData == "00" || clearDataFirst == true)
@@ -231,9 +229,8 @@ namespace PortalPluginsManager.HID
                         return false;
                     }
 
-                    // Every key starts with "C", so this returns after the first object, C0, is
-                    // written.
-                    if (key.Contains("C"))
+                    // Every object is written, the ones past the data empty.
+                    if (key == "C7")
                     {
                         Console.WriteLine("Write SEOS data OK");
                         return true;

@@ -797,12 +797,7 @@ namespace PortalPluginsManager.HID
                 string tmpPACSBinaryFull = tmpWiegandBitData.CID_FC + tmpWiegandBitData.Card_Number;
 
 
-                String tmpOmnikeyStandardWiegandOverride = PluginHelpers.setOrGetSettingElseCreateWithDefaults("OmnikeyStandardWiegand", false, null);
-
-
-                // The setting overrides the StandardWiegand argument, which this method does not
-                // read. Only the exact text "true" selects parsed fields.
-                if (tmpOmnikeyStandardWiegandOverride == "true")
+                if (StandardWiegand)
                 {
                     pACSData.CID_FC = HexEncoding.BinaryToDecimal(tmpWiegandBitData.CID_FC);
                     pACSData.CardNumber = HexEncoding.BinaryToDecimal(tmpWiegandBitData.Card_Number);
@@ -832,8 +827,7 @@ namespace PortalPluginsManager.HID
                     pACSData.DetectedCardType = tmpWiegandBitData.DetectedCardType;
                     pACSData.rawPacsDataNumberFullParity = bigInt.ToString();
                     pACSData.rawPacsDataHex = tmpPACSHex;
-                    // In this branch rawBits is the enum's own integer value, not its description.
-                    pACSData.rawBits = (int)tmpWiegandBitData.DetectedCardType;
+                    pACSData.rawBits = Convert.ToInt32(GetDescriptionFromEnumValue(tmpWiegandBitData.DetectedCardType));
                     PluginHelpers.LogException(DateTime.Now.ToString(), "getPACS() (Omnikey), returning full PACS:" + bigInt.ToString(), System.Diagnostics.EventLogEntryType.Information, 874, "getPACS");
                 }
             }

@@ -1614,7 +1614,7 @@ namespace PortalPluginsManager.Utils
 
             // Passing a card to write puts the capture form in programming mode. Without one, it
             // only reads.
-            using (frmFargoHIDCapture frmHID = new frmFargoHIDCapture(false, eject, false, true, isProgrammingCard, false, false, true, false))
+            using (frmFargoHIDCapture frmHID = new frmFargoHIDCapture(false, false, false, false, isProgrammingCard, false, false, true, false, eject: eject, isFargo: true))
             {
                 if (CardDataToWrite != null)
                 {
@@ -1651,7 +1651,7 @@ namespace PortalPluginsManager.Utils
                 isProgrammingCard = true;
             }
 
-            using (frmFargoHIDCapture frmHID = new frmFargoHIDCapture(false, false, false, isFargo, isProgrammingCard, false, false, standardWiegand, false))
+            using (frmFargoHIDCapture frmHID = new frmFargoHIDCapture(false, false, false, false, isProgrammingCard, false, false, true, false, isFargo: isFargo, standardWiegand: standardWiegand))
             {
                 if (CardDataToWrite != null)
                 {
