@@ -63,6 +63,11 @@ namespace PortalPlugins.Tests.Cards
             Set("PrinterName", "");
             Set("OMNIKEY_MIFARE_TLV_LEGACY_MODE", "true");
 
+            // Mono posts every WinForms asynchronous completion to the thread that first made a
+            // control in this process, which here may be any test's thread; without that context
+            // the window's own Invoke brings each answer to this thread.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             form = new PortalPluginForm();
             Assert.NotEqual(IntPtr.Zero, form.Handle);
         }
