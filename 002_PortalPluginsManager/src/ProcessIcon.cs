@@ -241,7 +241,7 @@ namespace PortalPluginsManager
             {
                 timeout = CardCaptureTimeoutInMilliseconds;
             }
-            else if (msg == COMMAND_MORPHO || msg == COMMAND_NITGEN || msg == COMMAND_SUPREMA 
+            else if (msg == COMMAND_MORPHO || msg == COMMAND_IDEMIA || msg == COMMAND_NITGEN || msg == COMMAND_SUPREMA 
                 || msg == COMMAND_ALLAVAN || msg == COMMAND_CONTROLID)
             {
                 timeout = FingerCaptureTimeoutInMilliseconds * 4;
@@ -582,7 +582,7 @@ namespace PortalPluginsManager
 
         private static bool isValidMessageType(string msg)
         {
-            if (msg == COMMAND_VALIDATE_ALL || msg == COMMAND_MDE || msg == COMMAND_MORPHO || msg == COMMAND_ALLAVAN
+            if (msg == COMMAND_VALIDATE_ALL || msg == COMMAND_MDE || msg == COMMAND_MORPHO || msg == COMMAND_IDEMIA || msg == COMMAND_ALLAVAN
                           || msg == COMMAND_NITGEN || msg == COMMAND_SUPREMA || msg == COMMAND_PRINT || msg == COMMAND_OMNIKEY
                           || msg == COMMAND_EXTENSION || msg == EXT_GET_FEATURES_REQUEST || msg == EXT_GET_SCHEMA_REQUEST 
                           || msg == COMMAND_CAMERA || msg == COMMAND_CONTROLID){

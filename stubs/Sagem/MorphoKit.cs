@@ -1,6 +1,9 @@
-// Stand-in for the Sagem MorphoKit SDK: only the members 002_PortalPluginsManager calls.
-// The scanner's behaviour is written by the Morpho issue.
+// Stand-in for the fingerprint template kit (Sagem.MorphoKit): only the members
+// 002_PortalPluginsManager calls. It counts the scanners of the acquisition stand-in and
+// converts and compresses the templates that stand-in makes (layout in FingerTemplate.cs).
 using System;
+using System.IO;
+using FingerprintStandIn;
 
 namespace Sagem.MorphoKit
 {
@@ -12,16 +15,44 @@ namespace Sagem.MorphoKit
 
     public class AcquisitionDevice
     {
-        public int GetNumberOfDevices() { throw new NotImplementedException(); }
+        /// <summary>
+        /// 1 while the scanner's input folder exists, else 0.
+        /// </summary>
+        public int GetNumberOfDevices()
+        {
+            return Directory.Exists(FingerTemplate.ScannerFolder) ? 1 : 0;
+        }
     }
 
     public class Converter
     {
-        public byte[] Convert(byte[] template, TemplateFormat from, byte index, TemplateFormat to) { throw new NotImplementedException(); }
+        /// <summary>
+        /// The same points in the other format (FMR: ISO_19794_2_FMR, PK_MAT: PKMAT). These
+        /// templates hold one view, so index must be 0.
+        /// </summary>
+        public byte[] Convert(byte[] template, TemplateFormat from, byte index, TemplateFormat to)
+        {
+            if (index != 0)
+                throw new ArgumentOutOfRangeException("index");
+            FingerTemplate decoded = FingerTemplate.Decode(template);
+            decoded.Format = to == TemplateFormat.FMR_V2011 ? 4 : 1;
+            decoded.Flags &= ~FingerTemplate.Compressed;
+            return decoded.Encode();
+        }
     }
 
     public class TemplateCompressor
     {
-        public byte[] Compress(byte[] template, int maxSize) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Exactly maxSize bytes: the strongest points that fit, 3 bytes each.
+        /// </summary>
+        public byte[] Compress(byte[] template, int maxSize)
+        {
+            if (maxSize < 8)
+                throw new ArgumentOutOfRangeException("maxSize");
+            FingerTemplate decoded = FingerTemplate.Decode(template);
+            decoded.Flags |= FingerTemplate.Compressed;
+            return decoded.Encode(maxSize);
+        }
     }
 }

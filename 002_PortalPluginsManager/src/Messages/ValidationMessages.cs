@@ -39,7 +39,7 @@ namespace PortalPluginsManager.Messages
                     return_value = new JavaScriptSerializer().Serialize(RSfinalR);
                 }
             }
-            else if (StringConstants.COMMAND_MORPHO == commandEnrollType)
+            else if (StringConstants.COMMAND_MORPHO == commandEnrollType || StringConstants.COMMAND_IDEMIA == commandEnrollType)
             {
                 if (PluginHelpers.GetPluginValidation(StringConstants.COMMAND_MORPHO) == StringConstants.VALID)
                 {
