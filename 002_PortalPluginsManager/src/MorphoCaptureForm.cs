@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
@@ -12,7 +11,7 @@ using PortalPluginsManager.Utils;
 namespace PortalPluginsManager
 {
     /// <summary>
-    /// Captures the finger it is asked for on the first Morpho scanner found and gives the template
+    /// Captures the finger it is asked for on the first scanner found and gives the template
     /// in MorphoTemplate as ":data=<hex>:formatType=<format>:templateQuality=<q>:finger=<finger>:enrollForDeviceType=<device>;".
     /// MorphoTemplate stays empty when no scanner is found or the capture is cancelled, times out
     /// or fails.
@@ -126,7 +125,7 @@ namespace PortalPluginsManager
             else
             {
                 // No error dialog: it would block an unattended capture.
-                PluginHelpers.LogException("Error", "No Morpho device found!", EventLogEntryType.Information);
+                PluginHelpers.LogException("Error", "No fingerprint scanner found!", EventLogEntryType.Information);
                 this.CloseForm();
             }
         }
@@ -312,23 +311,41 @@ namespace PortalPluginsManager
             else
                 SetCommandsEventsText("Place your " + EnumDescriptionHelper.GetDescriptionFromEnumValue(FingerSelected).ToLower() + " on the scanner");
 
-            // The capture blocks until the finger is seen, so it runs on a worker thread.
-            BackgroundWorker _worker = new BackgroundWorker();
-            _worker.DoWork += new DoWorkEventHandler(this.worker_DoEnroll);
-            _worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.worker_CompleteEnroll);
-            _worker.RunWorkerAsync();
+            // The capture blocks until the finger is seen, so it runs on a worker thread. Its end
+            // is handed back to this window's thread by BeginInvoke on the form itself.
+            System.Threading.Thread _worker = new System.Threading.Thread(this.worker_DoEnroll);
+            _worker.IsBackground = true;
+            _worker.Start();
         }
 
-        private void worker_DoEnroll(object sender, DoWorkEventArgs e)
+        private void worker_DoEnroll()
         {
-            e.Result = _device.Enroll(FingerSelected.ToString(), out enrolled_template, out enrolled_quality);
+            EnrollStatus status = EnrollStatus.Cancelled;
+            Exception error = null;
+            try
+            {
+                status = _device.Enroll(FingerSelected.ToString(), out enrolled_template, out enrolled_quality);
+            }
+            catch (Exception ex)
+            {
+                error = ex;
+            }
+
+            try
+            {
+                this.BeginInvoke(new MethodInvoker(() => worker_CompleteEnroll(status, error)));
+            }
+            catch (Exception)
+            {
+                // The form is already gone.
+            }
         }
 
         /// <summary>
         /// Runs on the UI thread. A template is compressed to CompressedSize when asked, and the
         /// form closes a second later; any other outcome closes it at once with no template.
         /// </summary>
-        private void worker_CompleteEnroll(object sender, RunWorkerCompletedEventArgs e)
+        private void worker_CompleteEnroll(EnrollStatus status, Exception error)
         {
             if (this.IsDisposed)
             {
@@ -337,12 +354,11 @@ namespace PortalPluginsManager
 
             try
             {
-                if (e.Error != null)
+                if (error != null)
                 {
-                    throw e.Error;
+                    throw error;
                 }
 
-                EnrollStatus status = (EnrollStatus)e.Result;
                 SetCaptureEventsText(status.ToString());
                 if (status == EnrollStatus.OK)
                 {
