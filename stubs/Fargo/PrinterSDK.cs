@@ -2,7 +2,9 @@
 // calls. The printer is the folder printer/ of the stand-in devices (PORTAL_DEVICES, else "devices"
 // beside the program); the card is a card file that moves between its subfolders as the calls say:
 //   printer/hopper/       cards waiting to be fed, taken in name order
-//   printer/<Station>/card  the card held at a station (MIFARE: the encoder, read by the reader stand-in)
+//   printer/<Station>/card  the card held at a station
+//   omnikey/card          the card held at the encoder station (MIFARE): the printer's encoder is
+//                         the reader stand-in, so it reads its card file
 //   printer/out/          ejected cards (card-1, card-2, ...)
 // The printer name must be a print queue of this machine (CUPS); no queue or no printer folder:
 // the calls throw, as with a printer that is not connected.
@@ -62,6 +64,8 @@ namespace Fargo.PrinterSDK
 
         public static string CardAt(string dir, Station station)
         {
+            if (station == Station.MIFARE)
+                return Path.Combine(Path.GetDirectoryName(dir), "omnikey", "card");
             return Path.Combine(dir, station.ToString(), "card");
         }
 

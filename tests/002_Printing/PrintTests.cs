@@ -46,7 +46,8 @@ namespace PortalPlugins.Tests.Printing
 
         public PrintRun()
         {
-            Run = new ProgramRun("print", "PrinterName=" + Queue, "PrintingPort=" + ProgramRun.FreePort(), "PrintJobRetryInMilliseconds=2000");
+            Run = new ProgramRun("print", "omnikey", "PrinterName=" + Queue, "OmnikeyName=OMNIKEY Card Reader 0", "PrintingPort=" + ProgramRun.FreePort(),
+                "PrintJobRetryInMilliseconds=2000", "CardCaptureTimeoutInMilliseconds=5000");
         }
 
         public string Printer(string folder) { return Directory.CreateDirectory(Path.Combine(Run.Devices, "printer", folder)).FullName; }
@@ -89,9 +90,9 @@ namespace PortalPlugins.Tests.Printing
         [Fact]
         public void CancelJobEjectsTheDockedCard()
         {
-            File.WriteAllText(Path.Combine(print.Printer("MIFARE"), "card"), "card B");
+            File.WriteAllText(Path.Combine(print.Printer("Station1"), "card"), "card B");
             Assert.Equal("success", print.Ask("{'enrollType':'print','printType':'CANCEL_JOB'}")["status"]);
-            Assert.False(File.Exists(Path.Combine(print.Printer("MIFARE"), "card")));
+            Assert.False(File.Exists(Path.Combine(print.Printer("Station1"), "card")));
             Assert.Contains("card B", print.Ejected());
         }
 
