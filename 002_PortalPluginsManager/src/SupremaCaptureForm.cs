@@ -97,8 +97,13 @@ namespace PortalPluginsManager
         /// </summary>
         private void SupremaCaptureForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // m_Scanner is null when no scanner was found at load, and this handler then throws on
-            // close.
+            // m_Scanner is null when no scanner was found at load: there is only the manager to
+            // release.
+            if (this.m_Scanner == null)
+            {
+                this.m_ScannerManager.Uninit();
+                return;
+            }
             UFS_STATUS uFS_STATUS = this.m_Scanner.AbortCapturing();
             uFS_STATUS = this.m_ScannerManager.Uninit();
             this.m_Scanner.CaptureEvent -= this.EnrollEvent;
@@ -368,9 +373,7 @@ namespace PortalPluginsManager
         private bool GetGetCurrentScanner(out UFScanner Scanner)
         {
             int nScanners = this.m_ScannerManager.Scanners.Count;
-            // Index 0 is read before the count is checked, so an empty list fails here before the
-            // check below is reached.
-            Scanner = this.m_ScannerManager.Scanners[0];
+            Scanner = nScanners > 0 ? this.m_ScannerManager.Scanners[0] : null;
 
             if (nScanners > 0)
             {

@@ -43,8 +43,9 @@ namespace PortalPlugins.Tests.Biometrics
                 string any = run.Ask("{\"enrollType\":\"any\",\"validatePlugin\":\"true\"}");
                 foreach (string device in new[] { "suprema", "nitgen", "controlid" })
                     Assert.Contains("\"enrollType\":\"" + device + "\",\"validatePlugin\":\"unplugged\"", any);
-                // No scanner: the code still answers with its ten fingers, none enrolled.
+                // No scanner: the code still answers, nitgen with its ten fingers, none enrolled.
                 Assert.Equal(10, Regex.Matches(run.Ask("{\"enrollType\":\"nitgen\"}"), ":data=0:templateQuality=0:").Count);
+                Assert.Contains("\"validatePlugin\":\"valid\"", run.Ask("{\"enrollType\":\"suprema\"}", timeoutMs: 10000));
 
                 foreach (string device in new[] { "suprema", "nitgen", "controlid" })
                     Directory.CreateDirectory(Path.Combine(run.Devices, device));
