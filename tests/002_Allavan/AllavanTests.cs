@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
@@ -14,6 +13,7 @@ using PortalPluginsManager.Forms.allavan;
 using PortalPluginsManager.Models;
 using VCOMBiometrics;
 using Xunit;
+using static PortalPlugins.Tests.Support.UiThread;
 using static VCOMWrapper.VCOMWrapper;
 
 namespace PortalPlugins.Tests.Allavan
@@ -22,6 +22,7 @@ namespace PortalPlugins.Tests.Allavan
     /// The fingerprint sensor behind `allavan` (003/004 over the VCOMExample.dll stand-in): a finger
     /// is a PGM image in devices/allavan/, several images are presented one per capture.
     /// </summary>
+    [Collection("In-process program")]
     public class AllavanTests
     {
         private const string Enrol = "{\"enrollType\":\"allavan\",\"finger\":\"right_index\"}";
@@ -106,22 +107,20 @@ namespace PortalPlugins.Tests.Allavan
         [Fact]
         public void ALandscapeFrameIsShownInsteadOfEndingTheCapture()
         {
-            using (var form = new frmAllavanCapture(BiometricFingerPosition.RIGHT_INDEX, BioEnrollDevice.SINGLE))
+            Do(() =>
             {
-                form.m_bStayInCapture = true;
-                Assert.Equal(0, form.PDEnrollandVerifyCallback(new byte[400 * 200], 400, 200, 1, 0, VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, V100_ACQ_STATUS_TYPE.ACQ_DONE));
-                var box = (PictureBox)Field(form, "pbEnrollFingerDisplay");
-                Assert.Equal(new Size(box.Width, box.Width / 2), box.Image.Size);
-            }
+                using (var form = new frmAllavanCapture(BiometricFingerPosition.RIGHT_INDEX, BioEnrollDevice.SINGLE))
+                {
+                    form.m_bStayInCapture = true;
+                    Assert.Equal(0, form.PDEnrollandVerifyCallback(new byte[400 * 200], 400, 200, 1, 0, VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, V100_ACQ_STATUS_TYPE.ACQ_DONE));
+                    var box = (PictureBox)Member(form, "pbEnrollFingerDisplay");
+                    Assert.Equal(new Size(box.Width, box.Width / 2), box.Image.Size);
+                }
+            });
         }
 
         // In-process: the status window of this test assembly's folder, with the plugin installed
         // and the sensor's folder given by PORTAL_DEVICES.
-
-        private static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-        }
 
         private static void WithStatusWindow(Action<string> test)
         {
@@ -142,12 +141,13 @@ namespace PortalPlugins.Tests.Allavan
             }
         }
 
-        private static PortalPluginForm Open()
+        private static void Open(Action<PortalPluginForm> use)
         {
-            var form = new PortalPluginForm();
-            form.Show();
-            Assert.False(form.IsDisposed, "the status window closed while loading");
-            return form;
+            Show(() => new PortalPluginForm(), form =>
+            {
+                Assert.False(form.IsDisposed, "the status window closed while loading");
+                use(form);
+            });
         }
 
         private static Color Pixel(Image image)
@@ -160,23 +160,21 @@ namespace PortalPlugins.Tests.Allavan
         {
             WithStatusWindow(devices =>
             {
-                using (var form = Open())
+                Open(form =>
                 {
-                    Assert.Equal(Pixel(PortalPluginsManager.Properties.Resources.Status_LED_BLUE_A_16), Pixel(((PictureBox)Field(form, "AllavanStatusPictureBox")).Image));
-                    Assert.Empty(((ComboBox)Field(form, "cboAllavanDevices")).Items);
-                    Assert.False(((Button)Field(form, "btnTestAllavan")).Enabled);
-                    form.Close();
-                }
+                    Assert.Equal(Pixel(PortalPluginsManager.Properties.Resources.Status_LED_BLUE_A_16), Pixel(((PictureBox)Member(form, "AllavanStatusPictureBox")).Image));
+                    Assert.Empty(((ComboBox)Member(form, "cboAllavanDevices")).Items);
+                    Assert.False(((Button)Member(form, "btnTestAllavan")).Enabled);
+                });
 
                 Directory.CreateDirectory(Path.Combine(devices, "allavan"));
                 File.WriteAllText(Path.Combine(devices, "allavan", "serial"), "4711");
-                using (var form = Open())
+                Open(form =>
                 {
-                    Assert.Equal(Pixel(PortalPluginsManager.Properties.Resources.Status_LED_GREEN_A_16), Pixel(((PictureBox)Field(form, "AllavanStatusPictureBox")).Image));
-                    Assert.Equal(new object[] { _V100_SENSOR_TYPE_STR[3] + " SN 4711(0)" }, ((ComboBox)Field(form, "cboAllavanDevices")).Items.Cast<object>());
-                    Assert.True(((Button)Field(form, "btnTestAllavan")).Enabled);
-                    form.Close();
-                }
+                    Assert.Equal(Pixel(PortalPluginsManager.Properties.Resources.Status_LED_GREEN_A_16), Pixel(((PictureBox)Member(form, "AllavanStatusPictureBox")).Image));
+                    Assert.Equal(new object[] { _V100_SENSOR_TYPE_STR[3] + " SN 4711(0)" }, ((ComboBox)Member(form, "cboAllavanDevices")).Items.Cast<object>());
+                    Assert.True(((Button)Member(form, "btnTestAllavan")).Enabled);
+                });
             });
         }
 
@@ -186,14 +184,13 @@ namespace PortalPlugins.Tests.Allavan
             WithStatusWindow(devices =>
             {
                 Present(devices, "finger.pgm", 3);
-                using (var form = Open())
+                Open(form =>
                 {
-                    ((TabControl)Field(form, "PluginStatusTabControl")).SelectedTab = (TabPage)Field(form, "DiagnosticsTabPage");
-                    ((Button)Field(form, "btnTestAllavan")).PerformClick();
-                    string text = ((TextBox)Field(form, "DevicesTextBox")).Text;
+                    ((TabControl)Member(form, "PluginStatusTabControl")).SelectedTab = (TabPage)Member(form, "DiagnosticsTabPage");
+                    ((Button)Member(form, "btnTestAllavan")).PerformClick();
+                    string text = ((TextBox)Member(form, "DevicesTextBox")).Text;
                     Assert.Matches("^Allavan Test Device Successful\\.\r?\nTemplate Data: Number=7:data=[0-9A-F]{86}\\.\\.\\.$", text);
-                    form.Close();
-                }
+                });
             });
         }
     }

@@ -1,25 +1,23 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using PortalPluginsManager;
 using PortalPluginsManager.Forms.ControlID;
 using PortalPluginsManager.Messages;
 using PortalPluginsManager.Models;
 using PortalPluginsManager.Utils;
-using PortalPlugins.Tests.Support;
 using Xunit;
+using static PortalPlugins.Tests.Support.UiThread;
 
 namespace PortalPlugins.Tests.Biometrics
 {
     /// <summary>
     /// The capture forms and the status window in this process, with the clicks a person makes.
     /// </summary>
+    [Collection("In-process program")]
     public class FingerprintFormTests : IDisposable
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
         private readonly string devices = Path.Combine(Path.GetTempPath(), "portal-fingers-" + Guid.NewGuid().ToString("N"));
 
         public FingerprintFormTests()
@@ -29,36 +27,9 @@ namespace PortalPlugins.Tests.Biometrics
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("PORTAL_DEVICES", null);
             if (Directory.Exists(devices))
                 Directory.Delete(devices, true);
-        }
-
-        private static T WaitFor<T>(Func<T> found)
-        {
-            DateTime end = DateTime.Now.AddSeconds(20);
-            T value;
-            while (Equals(value = found(), default(T)))
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Thread.Sleep(100);
-            }
-            return value;
-        }
-
-        private static Control Find(Form form, string name)
-        {
-            return form.Controls.Find(name, true)[0];
-        }
-
-        private static string TextOf(Form form, string name)
-        {
-            return (string)form.Invoke((Func<string>)(() => Find(form, name).Text));
-        }
-
-        private static void Click(Form form, string button)
-        {
-            WaitFor(() => (bool)form.Invoke((Func<bool>)(() => Find(form, button).Enabled)));
-            form.Invoke((MethodInvoker)(() => ((Button)Find(form, button)).PerformClick()));
         }
 
         [Fact]
@@ -66,12 +37,12 @@ namespace PortalPlugins.Tests.Biometrics
         {
             string folder = Path.Combine(devices, "controlid");
             FingerprintTests.PutFinger(folder, "finger.png", across: true, faint: true);
-            Func<string> reply = UiThread.Run(() => CommandMessages.Command("controlid", "{\"enrollType\":\"controlid\",\"finger\":\"right_index\"}"));
+            Func<string> reply = Run(() => CommandMessages.Command("controlid", "{\"enrollType\":\"controlid\",\"finger\":\"right_index\"}"));
 
-            Form form = WaitFor(() => Application.OpenForms.OfType<frmControlIDCapture>().FirstOrDefault());
+            Form form = OpenForm(f => f is frmControlIDCapture);
             Click(form, "captureBtn");
-            WaitFor(() => TextOf(form, "captureLog").Contains("Quality is too low"));
-            Assert.False((bool)form.Invoke((Func<bool>)(() => Find(form, "Done").Enabled)));
+            WaitFor(() => Text(form, "captureLog").Contains("Quality is too low"));
+            Assert.False(Do(() => Find<Button>(form, "Done").Enabled));
 
             FingerprintTests.PutFinger(folder, "finger.png", across: true);
             Click(form, "captureBtn");
@@ -84,18 +55,18 @@ namespace PortalPlugins.Tests.Biometrics
         public void SupremaFormTakesAFainterFingerOnceTheRequiredQualityIsLowered()
         {
             FingerprintTests.PutFinger(Path.Combine(devices, "suprema"), "finger.png", across: false, faint: true);
-            Func<string> template = UiThread.Run(() => PluginHelpers.enrollSuprema(2001, BiometricFingerPosition.LEFT_INDEX));
+            Func<string> template = Run(() => PluginHelpers.enrollSuprema(2001, BiometricFingerPosition.LEFT_INDEX));
 
-            Form form = WaitFor(() => Application.OpenForms.OfType<SupremaCaptureForm>().FirstOrDefault());
-            WaitFor(() => TextOf(form, "statusLabel") == "Template Quality is too low");
+            Form form = OpenForm(f => f is SupremaCaptureForm);
+            WaitFor(() => Text(form, "statusLabel") == "Template Quality is too low");
             Assert.Null(((SupremaCaptureForm)form).SupremaTemplate);
             // The person drags the required quality down to 50.
-            form.Invoke((MethodInvoker)(() =>
+            Do(() =>
             {
-                var bar = (TrackBar)Find(form, "minQualityTrackBar");
+                var bar = Find<TrackBar>(form, "minQualityTrackBar");
                 bar.Value = 50;
-                typeof(TrackBar).GetMethod("OnScroll", Private).Invoke(bar, new object[] { EventArgs.Empty });
-            }));
+                Member(bar, "OnScroll", EventArgs.Empty);
+            });
             Assert.Matches("^Number=4:data=[0-9A-F]{768}:formatType=UFM_TEMPLATE_TYPE_SUPREMA:templateQuality=(5[0-9]|[6-7][0-9]):finger=LEFT_INDEX;$", template());
         }
 
@@ -109,15 +80,15 @@ namespace PortalPlugins.Tests.Biometrics
             string[] buttons = { "TestSupremaButton", "TestNitgenButton", "btnTestControlID" };
             try
             {
-                Func<string[]> texts = UiThread.Run(() =>
+                Func<string[]> texts = Run(() =>
                 {
                     using (var window = new PortalPluginForm())
                     {
                         IntPtr handle = window.Handle;
                         Func<bool[]> lights = () =>
                         {
-                            typeof(PortalPluginForm).GetMethod("DevicesTryCatchChecks", Private).Invoke(window, null);
-                            return buttons.Select(b => Find(window, b).Enabled).ToArray();
+                            Member(window, "DevicesTryCatchChecks");
+                            return buttons.Select(b => Find<Button>(window, b).Enabled).ToArray();
                         };
                         Assert.Equal(new[] { false, false, false }, lights());
                         FingerprintTests.PutFinger(Path.Combine(devices, "suprema"), "finger.png", across: true);
@@ -127,13 +98,13 @@ namespace PortalPlugins.Tests.Biometrics
 
                         return new[] { "TestSupremaButton_Click", "TestNitgenButton_Click", "btnTestControlID_Click" }.Select(click =>
                         {
-                            typeof(PortalPluginForm).GetMethod(click, Private).Invoke(window, new object[] { null, EventArgs.Empty });
-                            return Find(window, "DevicesTextBox").Text;
+                            Member(window, click, null, EventArgs.Empty);
+                            return Find<TextBox>(window, "DevicesTextBox").Text;
                         }).ToArray();
                     }
                 });
                 // The person at the capture window: Enroll, then Confirm.
-                Form form = WaitFor(() => Application.OpenForms.OfType<frmControlIDCapture>().FirstOrDefault());
+                Form form = OpenForm(f => f is frmControlIDCapture);
                 Click(form, "captureBtn");
                 Click(form, "Done");
                 string[] results = texts();

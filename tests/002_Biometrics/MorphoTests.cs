@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
@@ -12,6 +10,7 @@ using PortalPlugins.Tests.Support;
 using PortalPluginsManager;
 using PortalPluginsManager.Messages;
 using Xunit;
+using static PortalPlugins.Tests.Support.UiThread;
 
 namespace PortalPlugins.Tests.Biometrics
 {
@@ -145,6 +144,7 @@ namespace PortalPlugins.Tests.Biometrics
     /// The status window and a cancelled capture, in this process: the plugin folder beside the
     /// program under test, the scanner's input in a folder of the test's own.
     /// </summary>
+    [Collection("In-process program")]
     public class MorphoWindowTests : IDisposable
     {
         private readonly string plugin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "morpho");
@@ -166,47 +166,10 @@ namespace PortalPlugins.Tests.Biometrics
             Directory.Delete(devices, true);
         }
 
-        /// <summary>
-        /// Runs the windows on one thread of their own that lives on, as the program's threads do:
-        /// the test runner's synchronization context would take the capture worker's completion
-        /// off the window, and windows on a later thread get no invokes once an earlier window
-        /// thread has ended.
-        /// </summary>
-        private static readonly BlockingCollection<Action> windowThread = StartWindowThread();
-
-        private static BlockingCollection<Action> StartWindowThread()
-        {
-            var work = new BlockingCollection<Action>();
-            new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true }.Start();
-            return work;
-        }
-
-        private static void OnWindowThread(Action action)
-        {
-            Exception failure = null;
-            var done = new ManualResetEvent(false);
-            windowThread.Add(() =>
-            {
-                try { action(); }
-                catch (Exception e) { failure = e; }
-                done.Set();
-            });
-            done.WaitOne();
-            if (failure != null)
-                throw new AggregateException(failure);
-        }
-
-        private static object Member(object o, string name, params object[] args)
-        {
-            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
-            FieldInfo field = o.GetType().GetField(name, flags);
-            return field != null ? field.GetValue(o) : o.GetType().GetMethod(name, flags).Invoke(o, args);
-        }
-
         [Fact]
         public void LightAndTestButtonsFollowTheScanner()
         {
-            OnWindowThread(() =>
+            Do(() =>
             {
                 using (var form = new PortalPluginForm())
                 {
@@ -247,26 +210,13 @@ namespace PortalPlugins.Tests.Biometrics
         public void CancelledCaptureGivesTheValidationReply()
         {
             Directory.CreateDirectory(Path.Combine(devices, "morpho"));
-            bool cancelled = false;
-            var cancel = new Thread(() =>
-            {
-                Form capture = null;
-                for (int i = 0; i < 100 && (capture = Application.OpenForms.OfType<MorphoCaptureForm>().FirstOrDefault()) == null; i++)
-                    Thread.Sleep(100);
-                if (capture == null)
-                    return;
-                Thread.Sleep(300);
-                capture.Invoke(new MethodInvoker(() => ((Button)capture.Controls["btnCancel"]).PerformClick()));
-                cancelled = true;
-            });
-            cancel.Start();
             DateTime start = DateTime.Now;
-            string reply = null;
-            OnWindowThread(() => reply = CommandMessages.Command("morpho", "{\"enrollType\":\"morpho\"}"));
-            cancel.Join();
+            Func<string> reply = Run(() => CommandMessages.Command("morpho", "{\"enrollType\":\"morpho\"}"));
+            Form capture = OpenForm(f => f is MorphoCaptureForm);
+            Thread.Sleep(300);
+            Click(capture, "btnCancel");
 
-            Assert.True(cancelled);
-            Assert.Equal("valid", Fingers.Reply(reply)["validatePlugin"]);
+            Assert.Equal("valid", Fingers.Reply(reply())["validatePlugin"]);
             // Well before the capture timeout (5 s).
             Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(4));
         }

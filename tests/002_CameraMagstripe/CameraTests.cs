@@ -3,25 +3,26 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
-using PortalPlugins.Tests.Support;
 using PortalPluginsManager;
 using PortalPluginsManager.Messages;
 using PortalPluginsManager.Utils;
+using PortalPlugins.Tests.Support;
 using Xunit;
+using static PortalPlugins.Tests.Support.UiThread;
 
 namespace PortalPlugins.Tests.CameraMagstripe
 {
     /// <summary>
-    /// The program's forms run in this process on a thread of their own, as the program shows
-    /// them; the test finds the open form and clicks its buttons as a user would.
+    /// The camera command and the status window's photo test in this process: the test finds the
+    /// open capture window and clicks its buttons as a person would.
     /// </summary>
-    internal static class Ui
+    [Collection("In-process program")]
+    public class CameraTests
     {
         /// <summary>The stand-in devices folder the program's stand-ins use in this process.</summary>
-        public static readonly string Devices = Environment.GetEnvironmentVariable("PORTAL_DEVICES") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices");
+        public static readonly string Devices = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices");
 
         /// <summary>Installs a plugin beside the program (the plugin folder gate).</summary>
         public static void Install(string plugin)
@@ -29,80 +30,35 @@ namespace PortalPlugins.Tests.CameraMagstripe
             Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(typeof(PluginHelpers).Assembly.Location), plugin));
         }
 
-        public static Thread Run(Action action)
-        {
-            var thread = new Thread(() => action()) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            return thread;
-        }
-
-        public static T Wait<T>(Func<T> found, int seconds = 20)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            for (; ; Thread.Sleep(100))
-            {
-                T value = default(T);
-                try { value = found(); } catch (InvalidOperationException) { }
-                if (value != null && !value.Equals(false))
-                    return value;
-                Assert.True(DateTime.Now < end, "timed out waiting");
-            }
-        }
-
-        public static Form OpenForm(Func<Form, bool> which)
-        {
-            return Wait(() => Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => f.IsHandleCreated && which(f)));
-        }
-
-        /// <summary>Opens the status window as the tray does, on its Diagnostics tab.</summary>
+        /// <summary>Opens the status window on its Diagnostics tab.</summary>
         public static Form StatusWindow()
         {
-            Run(() => Application.Run(new PortalPluginForm()));
-            Form status = OpenForm(f => f is PortalPluginForm && f.Visible);
-            On(status, () => Control<TabControl>(status, "PluginStatusTabControl").SelectedTab = Control<TabPage>(status, "DiagnosticsTabPage"));
-            return status;
+            return Do(() =>
+            {
+                var status = new PortalPluginForm();
+                status.Show();
+                Find<TabControl>(status, "PluginStatusTabControl").SelectedTab = Find<TabPage>(status, "DiagnosticsTabPage");
+                return status;
+            });
         }
 
-        public static T Control<T>(Form form, string name) where T : Control
-        {
-            return (T)form.Controls.Find(name, true)[0];
-        }
-
-        /// <summary>Runs on the form's thread; a click is PerformClick there.</summary>
-        public static T On<T>(Form form, Func<T> action)
-        {
-            return (T)form.Invoke(action);
-        }
-
-        public static void Click(Form form, string button)
-        {
-            form.BeginInvoke((MethodInvoker)(() => Control<Button>(form, button).PerformClick()));
-        }
-    }
-
-    [Collection("In-process program")]
-    public class CameraTests
-    {
         /// <summary>
         /// Presents the image to the camera, sends the camera command as the WebSocket server
         /// hands it on, and answers the capture window with the button; returns the enrollData.
         /// </summary>
         private static string Capture(Bitmap image, string button)
         {
-            Ui.Install("camera");
-            string camera = Path.Combine(Ui.Devices, "camera");
+            Install("camera");
+            string camera = Path.Combine(Devices, "camera");
             Directory.CreateDirectory(camera);
             image.Save(Path.Combine(camera, "face.png"));
             try
             {
-                string reply = null;
-                Thread command = Ui.Run(() => reply = CommandMessages.Command("camera", "{\"enrollType\":\"camera\"}"));
-                Form form = Ui.OpenForm(f => f is frmWebCamCapture);
-                Ui.Wait(() => Ui.On(form, () => Ui.Control<PictureBox>(form, "pbImage").Image != null));
-                Ui.Click(form, button);
-                Assert.True(command.Join(20000));
-                var response = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(reply);
+                Func<string> reply = Run(() => CommandMessages.Command("camera", "{\"enrollType\":\"camera\"}"));
+                Form form = OpenForm(f => f is frmWebCamCapture);
+                WaitFor(() => Find<PictureBox>(form, "pbImage").Image != null);
+                Click(form, button);
+                var response = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(reply());
                 Assert.Equal("camera", response["enrollType"]);
                 return response["enrollData"];
             }
@@ -153,20 +109,20 @@ namespace PortalPlugins.Tests.CameraMagstripe
         [Fact]
         public void TakePhotoButtonReportsTheCapture()
         {
-            Ui.Install("camera");
-            string camera = Path.Combine(Ui.Devices, "camera");
+            Install("camera");
+            string camera = Path.Combine(Devices, "camera");
             Directory.CreateDirectory(camera);
-            Form status = Ui.StatusWindow();
+            Form status = StatusWindow();
             try
             {
-                Ui.Wait(() => Ui.On(status, () => Ui.Control<Label>(status, "lblCameraStatus").Text == "Camera Online"));
+                WaitFor(() => Text(status, "lblCameraStatus") == "Camera Online");
                 using (Bitmap image = Quadrants(new Random()))
                     image.Save(Path.Combine(camera, "face.png"));
-                Ui.Click(status, "btnTakePhoto");
-                Form form = Ui.OpenForm(f => f is frmWebCamCapture);
-                Ui.Wait(() => Ui.On(form, () => Ui.Control<PictureBox>(form, "pbImage").Image != null));
-                Ui.Click(form, "btnSave");
-                Ui.Wait(() => Ui.On(status, () => Ui.Control<TextBox>(status, "DevicesTextBox").Text == "Image capture successful"));
+                Click(status, "btnTakePhoto");
+                Form form = OpenForm(f => f is frmWebCamCapture);
+                WaitFor(() => Find<PictureBox>(form, "pbImage").Image != null);
+                Click(form, "btnSave");
+                WaitFor(() => Text(status, "DevicesTextBox") == "Image capture successful");
             }
             finally
             {

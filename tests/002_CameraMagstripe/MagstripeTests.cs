@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using PortalPlugins.Tests.Support;
 using PortalPluginsManager;
 using Xunit;
+using static PortalPlugins.Tests.Support.UiThread;
 
 namespace PortalPlugins.Tests.CameraMagstripe
 {
@@ -16,31 +17,31 @@ namespace PortalPlugins.Tests.CameraMagstripe
     [Collection("In-process program")]
     public class MagstripeTests : IDisposable
     {
-        private readonly string folder = Path.Combine(Ui.Devices, "magstripe");
+        private readonly string folder = Path.Combine(CameraTests.Devices, "magstripe");
         private readonly string card;
-        private readonly string announcement = Path.Combine(Ui.Devices, "ports", "magstripe");
+        private readonly string announcement = Path.Combine(CameraTests.Devices, "ports", "magstripe");
         private readonly Process encoder;
 
         public MagstripeTests()
         {
             Directory.CreateDirectory(folder);
             card = Path.Combine(folder, "card");
-            encoder = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(ProgramRun.Root, "stubs", "MSR206", "msr206.py") + "\" \"" + Ui.Devices + "\"") { UseShellExecute = false });
-            Ui.Wait(() => File.Exists(announcement));
+            encoder = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(ProgramRun.Root, "stubs", "MSR206", "msr206.py") + "\" \"" + CameraTests.Devices + "\"") { UseShellExecute = false });
+            WaitFor(() => File.Exists(announcement));
         }
 
         public void Dispose()
         {
             Directory.Delete(folder, true);
-            Ui.Wait(() => !File.Exists(announcement));
+            WaitFor(() => !File.Exists(announcement));
             encoder.Kill();
         }
 
         /// <summary>Opens the dialog as the test button does and waits for the encoder to be ready.</summary>
         private static Form Open()
         {
-            Ui.Run(() => { using (var dialog = new frmMagstripe()) dialog.ShowDialog(); });
-            Form form = Ui.OpenForm(f => f is frmMagstripe);
+            Run(() => { using (var dialog = new frmMagstripe()) return dialog.ShowDialog(); });
+            Form form = OpenForm(f => f is frmMagstripe);
             Status(form, "Ready");
             return form;
         }
@@ -48,12 +49,12 @@ namespace PortalPlugins.Tests.CameraMagstripe
         /// <summary>Waits until the status box shows the text and the dialog takes input again.</summary>
         private static void Status(Form form, string text)
         {
-            Ui.Wait(() => Ui.On(form, () => Ui.Control<TextBox>(form, "txtCardStatus").Text.Contains(text) && Ui.Control<Panel>(form, "contentPanel").Enabled));
+            WaitFor(() => Find<TextBox>(form, "txtCardStatus").Text.Contains(text) && Find<Panel>(form, "contentPanel").Enabled);
         }
 
         private static string[] Tracks(Form form)
         {
-            return Ui.On(form, () => new[] { "txtTrack1Data", "txtTrack2Data", "txtTrack3Data" }.Select(t => Ui.Control<TextBox>(form, t).Text).ToArray());
+            return new[] { "txtTrack1Data", "txtTrack2Data", "txtTrack3Data" }.Select(t => Text(form, t)).ToArray();
         }
 
         [Fact]
@@ -63,28 +64,28 @@ namespace PortalPlugins.Tests.CameraMagstripe
             Form form = Open();
             try
             {
-                Ui.Click(form, "btnReadCardData");
+                Click(form, "btnReadCardData");
                 Status(form, "Read OK");
                 Assert.Equal(new[] { "B4000001234567899^DOE/JANE^2512", "4000001234567899", "0123456789" }, Tracks(form));
 
-                Ui.On(form, () => Ui.Control<TextBox>(form, "txtTrack1Data").Text = "new holder 42");
-                Ui.On(form, () => Ui.Control<TextBox>(form, "txtTrack2Data").Text = "5555");
-                Ui.On(form, () => Ui.Control<TextBox>(form, "txtTrack3Data").Text = "777");
-                Ui.Click(form, "btnWriteCardData");
+                Do(() => Find<TextBox>(form, "txtTrack1Data").Text = "new holder 42");
+                Do(() => Find<TextBox>(form, "txtTrack2Data").Text = "5555");
+                Do(() => Find<TextBox>(form, "txtTrack3Data").Text = "777");
+                Click(form, "btnWriteCardData");
                 Status(form, "Write OK");
                 Assert.Equal("NEW HOLDER 42\n5555\n777\n", File.ReadAllText(card));
-                Ui.On(form, () => Ui.Control<TextBox>(form, "txtTrack1Data").Text = "");
-                Ui.Click(form, "btnReadCardData");
+                Do(() => Find<TextBox>(form, "txtTrack1Data").Text = "");
+                Click(form, "btnReadCardData");
                 Status(form, "Read OK");
                 Assert.Equal(new[] { "NEW HOLDER 42", "5555", "777" }, Tracks(form));
 
-                Ui.Click(form, "btnTracksErase");
+                Click(form, "btnTracksErase");
                 Status(form, "Erase OK");
                 Assert.Equal("\n\n\n", File.ReadAllText(card));
 
-                Ui.On(form, () => Ui.Control<RadioButton>(form, "rbLowCoercivity").Checked = true);
+                Do(() => Find<RadioButton>(form, "rbLowCoercivity").Checked = true);
                 Status(form, "Low coercivity");
-                Ui.On(form, () => Ui.Control<RadioButton>(form, "rbHighCoercivity").Checked = true);
+                Do(() => Find<RadioButton>(form, "rbHighCoercivity").Checked = true);
                 Status(form, "High coercivity");
             }
             finally
@@ -96,14 +97,14 @@ namespace PortalPlugins.Tests.CameraMagstripe
         [Fact]
         public void StatusWindowLightsTheEncoderAndItsButtonOpensTheDialog()
         {
-            Ui.Install("magstripe");
-            Form status = Ui.StatusWindow();
+            CameraTests.Install("magstripe");
+            Form status = CameraTests.StatusWindow();
             try
             {
                 string port = File.ReadAllLines(announcement)[0];
-                Ui.Wait(() => Ui.On(status, () => Ui.Control<Label>(status, "lblMagstripeStatus").Text == "Magstripe (" + port + ")"));
-                Ui.Click(status, "btnTestMagstripe");
-                Form form = Ui.OpenForm(f => f is frmMagstripe);
+                WaitFor(() => Text(status, "lblMagstripeStatus") == "Magstripe (" + port + ")");
+                Click(status, "btnTestMagstripe");
+                Form form = OpenForm(f => f is frmMagstripe);
                 Status(form, "Ready");
                 form.Invoke((MethodInvoker)form.Close);
             }
@@ -119,10 +120,10 @@ namespace PortalPlugins.Tests.CameraMagstripe
             Form form = Open();
             try
             {
-                form.BeginInvoke((MethodInvoker)(() => Ui.Control<TextBox>(form, "txtTrack2Data").Text = "12A4"));
-                Form message = Ui.OpenForm(f => f.GetType().Assembly == typeof(MessageBox).Assembly);
+                form.BeginInvoke((MethodInvoker)(() => Find<TextBox>(form, "txtTrack2Data").Text = "12A4"));
+                Form message = OpenForm(f => f.GetType().Assembly == typeof(MessageBox).Assembly);
                 message.Invoke((MethodInvoker)message.Close);
-                Ui.Wait(() => Ui.On(form, () => Ui.Control<TextBox>(form, "txtTrack2Data").Text == ""));
+                WaitFor(() => Text(form, "txtTrack2Data") == "");
             }
             finally
             {

@@ -12,24 +12,16 @@ using PortalPluginsManager.HID;
 using PortalPluginsManager.Utils;
 using PortalPluginsManager.winscard;
 using Xunit;
+using static PortalPlugins.Tests.Support.UiThread;
 
 namespace PortalPlugins.Tests.Cards
 {
-    /// <summary>
-    /// Tests that run the program's classes and status window in this process share its
-    /// environment (PORTAL_DEVICES, settings, plugin folders), so they run one at a time.
-    /// </summary>
-    [CollectionDefinition("Program in process", DisableParallelization = true)]
-    public class InProcessCollection
-    {
-    }
-
     /// <summary>
     /// The status window's Omnikey and encoder buttons and the card parsers, in process: the
     /// omnikey plugin installed beside the program, the reader stand-in reading this test's
     /// devices folder, the LAN reader endpoint stand-in on a free port.
     /// </summary>
-    [Collection("Program in process")]
+    [Collection("In-process program")]
     public class OmnikeyTests : IDisposable
     {
         public const string Reader = "OMNIKEY Card Reader 0";
@@ -62,19 +54,14 @@ namespace PortalPlugins.Tests.Cards
             Set("ReverseMifareCsn", "false");
             Set("PrinterName", "");
             Set("OMNIKEY_MIFARE_TLV_LEGACY_MODE", "true");
-
-            // Mono posts every WinForms asynchronous completion to the thread that first made a
-            // control in this process, which here may be any test's thread; without that context
-            // the window's own Invoke brings each answer to this thread.
-            WindowsFormsSynchronizationContext.AutoInstall = false;
-            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
-            form = new PortalPluginForm();
-            Assert.NotEqual(IntPtr.Zero, form.Handle);
+            form = Do(() => new PortalPluginForm());
+            Assert.NotEqual(IntPtr.Zero, Do(() => form.Handle));
         }
 
         public void Dispose()
         {
-            form.Dispose();
+            Do(form.Dispose);
+            Environment.SetEnvironmentVariable("PORTAL_DEVICES", null);
             lanReader.Kill();
             Directory.Delete(devices, true);
         }
@@ -138,31 +125,30 @@ namespace PortalPlugins.Tests.Cards
         public void ReaderLightIsGreenWithTheReaderAndBlueWithout()
         {
             PictureBox light = Field<PictureBox>("pbOmnikeyStatus");
-            Call("DevicesCheckOMNIKEY");
-            Assert.Equal(Centre(PortalPluginsManager.Properties.Resources.Status_LED_GREEN_A_16), Centre(light.Image));
-            Assert.True(Field<Button>("btnTestOmnikey").Enabled);
+            Member(form, "DevicesCheckOMNIKEY");
+            Assert.Equal(Centre(PortalPluginsManager.Properties.Resources.Status_LED_GREEN_A_16), Do(() => Centre(light.Image)));
+            Assert.True(Do(() => Field<Button>("btnTestOmnikey").Enabled));
 
             Directory.Delete(Path.Combine(devices, "omnikey"), true);
-            Call("DevicesCheckOMNIKEY");
-            Assert.Equal(Centre(PortalPluginsManager.Properties.Resources.Status_LED_BLUE_A_16), Centre(light.Image));
+            Member(form, "DevicesCheckOMNIKEY");
+            Assert.Equal(Centre(PortalPluginsManager.Properties.Resources.Status_LED_BLUE_A_16), Do(() => Centre(light.Image)));
         }
 
         [Fact]
         public void AtrTestAndResetAskTheLanReader()
         {
             Card("ATR=" + SeosAtr);
-            Call("btnTestATR_Click", null, EventArgs.Empty);
-            Assert.Equal("Omnikey Successfully Reset.", WaitForText("txtOmnikeyMessages"));
+            Assert.Equal("Omnikey Successfully Reset.", Later("txtOmnikeyMessages", Click("btnTestATR_Click", "txtOmnikeyMessages")));
 
             File.Delete(Path.Combine(devices, "omnikey", "card"));
-            Call("btnTestATR_Click", null, EventArgs.Empty);
-            Assert.Equal("Omnikey Reset Failed.", WaitForText("txtOmnikeyMessages"));
+            Assert.Equal("Omnikey Reset Failed.", Later("txtOmnikeyMessages", Click("btnTestATR_Click", "txtOmnikeyMessages")));
 
             // The reset: the LAN reader's reset, then a warm-up, connect and release on the reader.
             Card("ATR=" + SeosAtr);
             typeof(PortalPluginForm).GetField("OmnikeyName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, Reader);
-            Assert.Equal("disconnected card", Click("btnOmnikeyReset_Click", "txtOmnikeyMessages"));
-            Assert.Equal("Omnikey Successfully Reset.", WaitForText("txtOmnikeyMessages"));
+            string shown = Click("btnOmnikeyReset_Click", "txtOmnikeyMessages");
+            Assert.Equal("disconnected card", shown);
+            Assert.Equal("Omnikey Successfully Reset.", Later("txtOmnikeyMessages", shown));
         }
 
         [Fact]
@@ -243,12 +229,7 @@ namespace PortalPlugins.Tests.Cards
 
         private T Field<T>(string name)
         {
-            return (T)typeof(PortalPluginForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        private void Call(string method, params object[] args)
-        {
-            typeof(PortalPluginForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+            return (T)Member(form, name);
         }
 
         /// <summary>
@@ -257,35 +238,30 @@ namespace PortalPlugins.Tests.Cards
         /// </summary>
         private string Click(string handler, string textBox, bool closeCaptureWindow = false)
         {
-            Field<TextBox>(textBox).Text = "";
-            using (var closer = new Timer { Interval = 100 })
+            return Do(() =>
             {
-                closer.Tick += delegate
+                Field<TextBox>(textBox).Text = "";
+                using (var closer = new Timer { Interval = 100 })
                 {
-                    foreach (Form capture in Application.OpenForms.OfType<frmFargoHIDCapture>().ToList())
-                        if (capture.Controls["btnCancel"].Text == "Close")
-                            capture.Close();
-                };
-                closer.Enabled = closeCaptureWindow;
-                Call(handler, null, EventArgs.Empty);
-            }
-            return Field<TextBox>(textBox).Text;
+                    closer.Tick += delegate
+                    {
+                        foreach (Form capture in Application.OpenForms.OfType<frmFargoHIDCapture>().ToList())
+                            if (capture.Controls["btnCancel"].Text == "Close")
+                                capture.Close();
+                    };
+                    closer.Enabled = closeCaptureWindow;
+                    Member(form, handler, null, EventArgs.Empty);
+                }
+                return Field<TextBox>(textBox).Text;
+            });
         }
 
         /// <summary>
-        /// The text box's text once an answer that arrives later has been shown.
+        /// The text box's text once an answer that arrives later has replaced what it showed.
         /// </summary>
-        private string WaitForText(string textBox)
+        private string Later(string textBox, string shown)
         {
-            TextBox box = Field<TextBox>(textBox);
-            box.Text = "";
-            DateTime end = DateTime.Now.AddSeconds(10);
-            while (box.Text == "" && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return box.Text;
+            return WaitFor(() => Field<TextBox>(textBox).Text is string text && text != shown ? text : null, 10);
         }
     }
 }

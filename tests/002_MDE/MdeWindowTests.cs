@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using PortalPlugins.Tests.Support;
 using PortalPluginsManager;
@@ -9,6 +8,7 @@ using PortalPluginsManager.Messages;
 using PortalPluginsManager.Models;
 using PortalPluginsManager.Utils;
 using Xunit;
+using static PortalPlugins.Tests.Support.UiThread;
 
 namespace PortalPlugins.Tests.Mde
 {
@@ -66,44 +66,42 @@ namespace PortalPlugins.Tests.Mde
 
         private static void Call(object target, string handler)
         {
-            target.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { null, EventArgs.Empty });
-        }
-
-        private static string Text(Form form, string control)
-        {
-            return form.Controls.Find(control, true)[0].Text;
+            Member(target, handler, null, EventArgs.Empty);
         }
 
         [Fact]
         public void StatusWindowShowsTheReaderAndItsTags()
         {
-            using (var form = new PortalPluginForm())
+            Do(() =>
             {
-                IntPtr handle = form.Handle;
-                foreach (string tag in new[] { "10 2ABCDEF", "9 1A2B3C4D" })
+                using (var form = new PortalPluginForm())
                 {
-                    string port = reader.Plug(tag);
-                    string[] parts = tag.Split(' ');
-                    string number = MdeTests.Number(parts[1]);
+                    IntPtr handle = form.Handle;
+                    foreach (string tag in new[] { "10 2ABCDEF", "9 1A2B3C4D" })
+                    {
+                        string port = reader.Plug(tag);
+                        string[] parts = tag.Split(' ');
+                        string number = MdeTests.Number(parts[1]);
 
-                    form.GetType().GetMethod("DevicesCheckMDE", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-                    Assert.Equal("MDE (" + port + ")", Text(form, "MDELabel"));
-                    Assert.True(form.Controls.Find("btnMDETestImprox", true)[0].Enabled);
+                        Member(form, "DevicesCheckMDE");
+                        Assert.Equal("MDE (" + port + ")", Text(form, "MDELabel"));
+                        Assert.True(form.Controls.Find("btnMDETestImprox", true)[0].Enabled);
 
+                        Call(form, "TestMDEButton_Click");
+                        Assert.Equal("Tag Test Device Successful - Return Value: '" + parts[0] + ":" + number + ";0:0'", Text(form, "DevicesTextBox"));
+
+                        Call(form, "btnMDETestImprox_Click");
+                        string typeName = ((PortalCardTypes)int.Parse(parts[0])).ToString();
+                        Assert.Contains("Tag Type - " + int.Parse(parts[0]).ToString("X") + ", " + typeName, Text(form, "DevicesTextBox"));
+                        Assert.Contains("Tag Number - " + (parts[1].Length % 2 == 1 ? "0" : "") + parts[1] + ", " + number, Text(form, "DevicesTextBox"));
+                    }
+                    Assert.EndsWith("long beep, green LED\n", File.ReadAllText(Path.Combine(reader.Devices, "mde", "signals")));
+
+                    File.Delete(Path.Combine(reader.Devices, "mde", "tag"));
                     Call(form, "TestMDEButton_Click");
-                    Assert.Equal("Tag Test Device Successful - Return Value: '" + parts[0] + ":" + number + ";0:0'", Text(form, "DevicesTextBox"));
-
-                    Call(form, "btnMDETestImprox_Click");
-                    string typeName = ((PortalCardTypes)int.Parse(parts[0])).ToString();
-                    Assert.Contains("Tag Type - " + int.Parse(parts[0]).ToString("X") + ", " + typeName, Text(form, "DevicesTextBox"));
-                    Assert.Contains("Tag Number - " + (parts[1].Length % 2 == 1 ? "0" : "") + parts[1] + ", " + number, Text(form, "DevicesTextBox"));
+                    Assert.Equal("No Tag available to read!", Text(form, "DevicesTextBox"));
                 }
-                Assert.EndsWith("long beep, green LED\n", File.ReadAllText(Path.Combine(reader.Devices, "mde", "signals")));
-
-                File.Delete(Path.Combine(reader.Devices, "mde", "tag"));
-                Call(form, "TestMDEButton_Click");
-                Assert.Equal("No Tag available to read!", Text(form, "DevicesTextBox"));
-            }
+            });
         }
 
         [Fact]
@@ -112,7 +110,7 @@ namespace PortalPlugins.Tests.Mde
             reader.Plug("10 2ABCDEF");
             string configured = Path.Combine(reader.Devices, "mde", "configured");
             File.Delete(configured);
-            Call(new ContextMenus(), "configMDE_Click");
+            Do(() => Call(new ContextMenus(), "configMDE_Click"));
             Assert.Contains("LFtype:LFnumber;HFtype:HFnumber", File.ReadAllText(configured));
         }
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using PortalPlugins.Tests.Support;
@@ -12,6 +11,7 @@ using PortalPluginsManager.HID;
 using PortalPluginsManager.Printing;
 using PortalPluginsManager.Utils;
 using Xunit;
+using static PortalPlugins.Tests.Support.UiThread;
 
 namespace PortalPlugins.Tests.Printing
 {
@@ -49,34 +49,24 @@ namespace PortalPlugins.Tests.Printing
         }
     }
 
+    [Collection("In-process program")]
     public class PrinterDiagnosticTests : IClassFixture<InstalledPrinter>
     {
         private readonly InstalledPrinter printer;
 
         public PrinterDiagnosticTests(InstalledPrinter printer) { this.printer = printer; }
 
-        private static T Field<T>(Form form, string name)
-        {
-            return (T)typeof(PortalPluginForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        private static void Click(Form form, string handler)
-        {
-            typeof(PortalPluginForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
-        }
-
         [Fact]
         public void WindowListsThePrintersAndLightsTheConfiguredOne()
         {
-            using (var form = new PortalPluginForm())
+            Show(() => new PortalPluginForm(), form =>
             {
-                form.Show();
-                ComboBox printers = Field<ComboBox>(form, "cboPrinters");
+                var printers = (ComboBox)Member(form, "cboPrinters");
                 Assert.Contains(printer.Queue, printers.Items.Cast<string>());
                 Assert.Equal(printer.Queue, printers.Text);
-                Assert.True(Field<Button>(form, "btnPrinterDebugOnly").Enabled);
-                Assert.True(Field<Button>(form, "btnEjectCard").Enabled);
-            }
+                Assert.True(((Button)Member(form, "btnPrinterDebugOnly")).Enabled);
+                Assert.True(((Button)Member(form, "btnEjectCard")).Enabled);
+            });
         }
 
         [Fact]
@@ -84,18 +74,21 @@ namespace PortalPlugins.Tests.Printing
         {
             File.WriteAllText(Path.Combine(printer.Printer("hopper"), "a"), "card A");
             File.WriteAllText(Path.Combine(printer.Printer("MIFARE"), "card"), "card B");
-            using (var form = new PortalPluginForm())
+            Do(() =>
             {
-                Assert.NotEqual(IntPtr.Zero, form.Handle);
-                Click(form, "btnEjectCard_Click");
-                Assert.Contains("card B", printer.Ejected());
+                using (var form = new PortalPluginForm())
+                {
+                    Assert.NotEqual(IntPtr.Zero, form.Handle);
+                    Member(form, "btnEjectCard_Click", null, EventArgs.Empty);
+                    Assert.Contains("card B", printer.Ejected());
 
-                Click(form, "btnPrinterDebugOnly_Click");
-                string result = Field<TextBox>(form, "txtCardScanResult").Text;
-                Assert.Contains("'enrollType':'printDebug'", result);
-                Assert.Contains("'status':'success'", result);
-                Assert.Contains("card A", printer.Ejected());
-            }
+                    Member(form, "btnPrinterDebugOnly_Click", null, EventArgs.Empty);
+                    string result = ((TextBox)Member(form, "txtCardScanResult")).Text;
+                    Assert.Contains("'enrollType':'printDebug'", result);
+                    Assert.Contains("'status':'success'", result);
+                    Assert.Contains("card A", printer.Ejected());
+                }
+            });
         }
 
         [Fact]

@@ -2,13 +2,11 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
-using PortalPlugins.Tests.Support;
 using PortalPluginsManager;
 using PortalPluginsManager.Utils;
 using Xunit;
+using static PortalPlugins.Tests.Support.UiThread;
 
 namespace PortalPlugins.Tests.Window
 {
@@ -20,28 +18,9 @@ namespace PortalPlugins.Tests.Window
     {
         private static readonly string Base = AppDomain.CurrentDomain.BaseDirectory;
 
-        private static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
-        }
-
-        private static T Control<T>(Form form, string name) where T : Control
-        {
-            return (T)form.Controls.Find(name, true)[0];
-        }
-
         private static Color Light(Form form, string pictureBox)
         {
-            Color color = Color.Empty;
-            form.Invoke((MethodInvoker)delegate { color = ((Bitmap)Control<PictureBox>(form, pictureBox).Image).GetPixel(8, 8); });
-            return color;
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++)
-                Thread.Sleep(100);
-            Assert.True(condition());
+            return Do(() => ((Bitmap)Find<PictureBox>(form, pictureBox).Image).GetPixel(8, 8));
         }
 
         /// <summary>
@@ -50,12 +29,12 @@ namespace PortalPlugins.Tests.Window
         /// </summary>
         private static void FromTray(string formName, Action<Form> whileOpen)
         {
-            Form[] before = Application.OpenForms.Cast<Form>().ToArray();
-            Func<int> closed = UiThread.Run(() => { Call(new ContextMenus(), "Status_Click", null, EventArgs.Empty); return 0; });
+            Form[] before = Do(() => Application.OpenForms.Cast<Form>().ToArray());
+            Func<object> closed = Run(() => Member(new ContextMenus(), "Status_Click", null, EventArgs.Empty));
             Form form = null;
             try
             {
-                WaitFor(() => (form = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(f => f.Name == formName && !before.Contains(f))) != null && form.Visible);
+                form = OpenForm(f => f.Name == formName && !before.Contains(f) && f.Visible);
                 whileOpen(form);
             }
             finally
@@ -106,7 +85,7 @@ namespace PortalPlugins.Tests.Window
                 foreach (string[] b in new[] { StringConstants.BRAND_HID, StringConstants.BRAND_RENVETEC })
                 {
                     PluginHelpers.brand = b[0];
-                    FromTray("frmOKPluginApp", form => Assert.Contains("App Version: 1.0.0.0", Control<Label>(form, "lblRunning").Text));
+                    FromTray("frmOKPluginApp", form => Assert.Contains("App Version: 1.0.0.0", Text(form, "lblRunning")));
                 }
             }
             finally
@@ -118,24 +97,22 @@ namespace PortalPlugins.Tests.Window
         [Fact]
         public void SettingsSavedInTheWindowStayAfterTheNextTickAndARestart()
         {
-            using (var form = new PortalPluginForm())
+            Show(() => new PortalPluginForm(), form =>
             {
-                form.Show();
-                Control<TextBox>(form, "StatusTimerCheckTextBox").Text = "4321";
-                Control<TextBox>(form, "txtPrintJobRetry").Text = "7000";
-                Control<CheckBox>(form, "reversemifarebox").Checked = true;
-                Call(form, "saveSettings", "BtnSaveSettings");
+                Find<TextBox>(form, "StatusTimerCheckTextBox").Text = "4321";
+                Find<TextBox>(form, "txtPrintJobRetry").Text = "7000";
+                Find<CheckBox>(form, "reversemifarebox").Checked = true;
+                Member(form, "saveSettings", "BtnSaveSettings");
 
-                Call(form, "DevicesTryCatchChecks");
-                Assert.Equal("4321", Control<TextBox>(form, "StatusTimerCheckTextBox").Text);
-            }
-            using (var restarted = new PortalPluginForm())
+                Member(form, "DevicesTryCatchChecks");
+                Assert.Equal("4321", Find<TextBox>(form, "StatusTimerCheckTextBox").Text);
+            });
+            Show(() => new PortalPluginForm(), restarted =>
             {
-                restarted.Show();
-                Assert.Equal("4321", Control<TextBox>(restarted, "StatusTimerCheckTextBox").Text);
-                Assert.Equal("7000", Control<TextBox>(restarted, "txtPrintJobRetry").Text);
+                Assert.Equal("4321", Find<TextBox>(restarted, "StatusTimerCheckTextBox").Text);
+                Assert.Equal("7000", Find<TextBox>(restarted, "txtPrintJobRetry").Text);
                 Assert.Equal("true", PluginHelpers.setOrGetSettingElseCreateWithDefaults("ReverseMifareCsn"));
-            }
+            });
             PluginHelpers.setOrGetSettingElseCreateWithDefaults("PluginManagerStatusCheck", true, "30000");
             PluginHelpers.setOrGetSettingElseCreateWithDefaults("PrintJobRetryInMilliseconds", true, "5000");
             PluginHelpers.setOrGetSettingElseCreateWithDefaults("ReverseMifareCsn", true, "false");
@@ -149,30 +126,28 @@ namespace PortalPlugins.Tests.Window
             File.Copy(Path.Combine(Base, "PortalPluginsExtensionExample.dll"), Path.Combine(extension, "PortalPluginsExtensionExample.dll"), true);
             try
             {
-                using (var form = new PortalPluginForm())
+                Show(() => new PortalPluginForm(), form =>
                 {
-                    form.Show();
-                    Control<CheckBox>(form, "chkEnableExtension").Checked = true;
-                    Assert.True(Control<ComboBox>(form, "cbSelectExtension").Enabled);
-                    Control<TextBox>(form, "txtExtensionName").Text = "Example";
-                    Control<ComboBox>(form, "cbSelectExtension").SelectedItem = "PortalPluginsExtensionExample";
-                    Control<ComboBox>(form, "cbExtensionClassNames").SelectedItem = "Extension";
-                    Control<ComboBox>(form, "cbMethodName").SelectedItem = "pluginMessage";
-                    Call(form, "saveSettings", "BtnSaveSettings");
+                    Find<CheckBox>(form, "chkEnableExtension").Checked = true;
+                    Assert.True(Find<ComboBox>(form, "cbSelectExtension").Enabled);
+                    Find<TextBox>(form, "txtExtensionName").Text = "Example";
+                    Find<ComboBox>(form, "cbSelectExtension").SelectedItem = "PortalPluginsExtensionExample";
+                    Find<ComboBox>(form, "cbExtensionClassNames").SelectedItem = "Extension";
+                    Find<ComboBox>(form, "cbMethodName").SelectedItem = "pluginMessage";
+                    Member(form, "saveSettings", "BtnSaveSettings");
 
-                    Call(form, "BtnExtensionValidate_Click", null, EventArgs.Empty);
-                    Assert.Contains("\"validatePlugin\":\"valid\"", Control<TextBox>(form, "txtExtensionResults").Text);
-                    Call(form, "BtnExtensionEnroll_Click", null, EventArgs.Empty);
-                    Assert.Contains("\"pin\":\"1234\"", Control<TextBox>(form, "txtExtensionResults").Text);
-                }
+                    Member(form, "BtnExtensionValidate_Click", null, EventArgs.Empty);
+                    Assert.Contains("\"validatePlugin\":\"valid\"", Find<TextBox>(form, "txtExtensionResults").Text);
+                    Member(form, "BtnExtensionEnroll_Click", null, EventArgs.Empty);
+                    Assert.Contains("\"pin\":\"1234\"", Find<TextBox>(form, "txtExtensionResults").Text);
+                });
                 Assert.Equal("true", PluginHelpers.setOrGetSettingElseCreateWithDefaults("Plugin_Extension_Enabled"));
                 Assert.Equal("pluginMessage", PluginHelpers.setOrGetSettingElseCreateWithDefaults("Plugin_Extension_Assembly_Class_MethodName"));
-                using (var again = new PortalPluginForm())
+                Show(() => new PortalPluginForm(), again =>
                 {
-                    again.Show();
-                    Assert.True(Control<CheckBox>(again, "chkEnableExtension").Checked);
-                    Assert.Equal("Extension", Control<ComboBox>(again, "cbExtensionClassNames").Text);
-                }
+                    Assert.True(Find<CheckBox>(again, "chkEnableExtension").Checked);
+                    Assert.Equal("Extension", Find<ComboBox>(again, "cbExtensionClassNames").Text);
+                });
             }
             finally
             {

@@ -1,8 +1,8 @@
 using System.ComponentModel;
-using System.Reflection;
 using System.Windows.Forms;
 using BelriBex;
 using Xunit;
+using static PortalPlugins.Tests.Support.UiThread;
 
 namespace PortalPlugins.Tests.BelriBexTests
 {
@@ -10,42 +10,48 @@ namespace PortalPlugins.Tests.BelriBexTests
     {
         private static TextBox Field(IPv4InputBox box, int n)
         {
-            return (TextBox)typeof(IPv4InputBox).GetField("IpField" + n, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+            return (TextBox)Member(box, "IpField" + n);
         }
 
         [Fact]
         public void AddressTextShowsInTheFourFieldsAndComesBack_UnparsableIsIgnored()
         {
-            using (var box = new IPv4InputBox())
+            Do(() =>
             {
-                box.AddressText = "192.168.10.7";
-                Assert.Equal(new[] { "192", "168", "10", "7" }, new[] { Field(box, 1).Text, Field(box, 2).Text, Field(box, 3).Text, Field(box, 4).Text });
-                Assert.Equal("192.168.10.7", box.AddressText);
+                using (var box = new IPv4InputBox())
+                {
+                    box.AddressText = "192.168.10.7";
+                    Assert.Equal(new[] { "192", "168", "10", "7" }, new[] { Field(box, 1).Text, Field(box, 2).Text, Field(box, 3).Text, Field(box, 4).Text });
+                    Assert.Equal("192.168.10.7", box.AddressText);
 
-                box.AddressText = "not an address";
-                Assert.Equal("192.168.10.7", box.AddressText);
-                Assert.Equal("7", Field(box, 4).Text);
-            }
+                    box.AddressText = "not an address";
+                    Assert.Equal("192.168.10.7", box.AddressText);
+                    Assert.Equal("7", Field(box, 4).Text);
+                }
+            });
         }
 
         [Fact]
         public void AFieldTypedOver255IsRefusedAndLeavesTheAddress()
         {
-            using (var box = new IPv4InputBox())
+            Do(() =>
             {
-                box.AddressText = "10.0.0.1";
-                Field(box, 3).Text = "300";
-                var e = new CancelEventArgs();
-                typeof(IPv4InputBox).GetMethod("IpField_Validating", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Field(box, 3), e });
-                Assert.True(e.Cancel);
-                Assert.Equal("10.0.0.1", box.AddressText);
+                using (var box = new IPv4InputBox())
+                {
+                    box.AddressText = "10.0.0.1";
+                    Field(box, 3).Text = "300";
+                    var e = new CancelEventArgs();
+                    Member(box, "IpField_Validating", Field(box, 3), e);
+                    Assert.True(e.Cancel);
+                    Assert.Equal("10.0.0.1", box.AddressText);
 
-                Field(box, 3).Text = "25";
-                e = new CancelEventArgs();
-                typeof(IPv4InputBox).GetMethod("IpField_Validating", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { Field(box, 3), e });
-                Assert.False(e.Cancel);
-                Assert.Equal("10.0.25.1", box.AddressText);
-            }
+                    Field(box, 3).Text = "25";
+                    e = new CancelEventArgs();
+                    Member(box, "IpField_Validating", Field(box, 3), e);
+                    Assert.False(e.Cancel);
+                    Assert.Equal("10.0.25.1", box.AddressText);
+                }
+            });
         }
     }
 }
