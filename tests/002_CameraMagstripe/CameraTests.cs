@@ -22,7 +22,7 @@ namespace PortalPlugins.Tests.CameraMagstripe
     public class CameraTests
     {
         /// <summary>The stand-in devices folder the program's stand-ins use in this process.</summary>
-        public static readonly string Devices = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices");
+        public static readonly string Devices = Environment.GetEnvironmentVariable("PORTAL_DEVICES") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices");
 
         /// <summary>Installs a plugin beside the program (the plugin folder gate).</summary>
         public static void Install(string plugin)

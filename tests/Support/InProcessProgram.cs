@@ -6,8 +6,9 @@ namespace PortalPlugins.Tests.Support
 {
     /// <summary>
     /// The tests that run the program's own code in this process share its settings file (this
-    /// process's config), its plugin folders beside its assembly and PORTAL_DEVICES. They start
-    /// from settings that hold nothing, as on a fresh install.
+    /// process's config), its plugin folders beside its assembly and PORTAL_DEVICES (unset again
+    /// by each test that sets it), and make its windows on the one UiThread. They start from
+    /// settings that hold nothing, as on a fresh install.
     /// </summary>
     [CollectionDefinition("In-process program")]
     public class InProcessProgram : ICollectionFixture<InProcessProgram.FreshSettings>
