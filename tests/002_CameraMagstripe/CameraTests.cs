@@ -25,13 +25,13 @@ namespace PortalPlugins.Tests.CameraMagstripe
         public static readonly string Devices = Environment.GetEnvironmentVariable("PORTAL_DEVICES") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices");
 
         /// <summary>Installs a plugin beside the program (the plugin folder gate).</summary>
-        public static void Install(string plugin)
+        internal static void Install(string plugin)
         {
             Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(typeof(PluginHelpers).Assembly.Location), plugin));
         }
 
         /// <summary>Opens the status window on its Diagnostics tab.</summary>
-        public static Form StatusWindow()
+        internal static Form StatusWindow()
         {
             return Do(() =>
             {

@@ -124,8 +124,10 @@ namespace PortalPlugins.Tests.Core
             string dir = Path.Combine(Path.GetTempPath(), "portal-run-" + Guid.NewGuid().ToString("N"));
             using (Process second = ProgramRun.Start(dir, "--set PluginManagerWSPort=" + run.WsPort + " --set PluginManagerWSSPort=" + run.WssPort))
             {
-                // The user answers the program's message box.
-                Process answer = Process.Start(new ProcessStartInfo("bash", "-c \"W=$(xdotool search --sync --name 'Port Error!'); eval $(xdotool getwindowgeometry --shell $W); xdotool mousemove $((X+WIDTH/2)) $((Y+HEIGHT-22)) click 1\"") { UseShellExecute = false });
+                // The user answers the program's message box: its OK button, clicked until the box
+                // is gone (the box is placed only just after it appears).
+                Process answer = Process.Start(new ProcessStartInfo("bash", "-c \"W=$(xdotool search --sync --name 'Port Error!'); for i in $(seq 20); do xdotool search --name 'Port Error!' >/dev/null || break; " +
+                    "eval $(xdotool getwindowgeometry --shell $W); xdotool mousemove $((X+WIDTH/2)) $((Y+HEIGHT-22)) click 1; sleep 0.5; done\"") { UseShellExecute = false });
                 Assert.True(answer.WaitForExit(60000));
                 Assert.True(second.WaitForExit(30000));
                 string log = string.Join("\n", Directory.GetFiles(Path.Combine(dir, "eventlog"), "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
