@@ -39,6 +39,9 @@ namespace PortalPlugins.Tests.Printing
 
         public string Printer(string folder) { return Directory.CreateDirectory(Path.Combine(Folder, "devices", "printer", folder)).FullName; }
 
+        /// <summary>The card file at the encoder station: the reader stand-in's card.</summary>
+        public string Encoder() { return Path.Combine(Directory.CreateDirectory(Path.Combine(Folder, "devices", "omnikey")).FullName, "card"); }
+
         public string[] Ejected() { return Directory.GetFiles(Printer("out")).Select(File.ReadAllText).ToArray(); }
 
         public void Dispose()
@@ -46,6 +49,7 @@ namespace PortalPlugins.Tests.Printing
             Cups.Run("lpadmin", "-x " + Queue);
             Directory.Delete(Path.Combine(Folder, "print"), true);
             Directory.Delete(Printer(""), true);
+            File.Delete(Encoder());
         }
     }
 
@@ -73,7 +77,7 @@ namespace PortalPlugins.Tests.Printing
         public void PrintTestPrintsATestCardAndEjectEjectsTheDockedCard()
         {
             File.WriteAllText(Path.Combine(printer.Printer("hopper"), "a"), "card A");
-            File.WriteAllText(Path.Combine(printer.Printer("MIFARE"), "card"), "card B");
+            File.WriteAllText(printer.Encoder(), "card B");
             Do(() =>
             {
                 using (var form = new PortalPluginForm())
@@ -96,7 +100,7 @@ namespace PortalPlugins.Tests.Printing
         {
             File.WriteAllText(Path.Combine(printer.Printer("hopper"), "c"), "card C");
             Assert.Equal(SmartCardHelpers.CardStatus.CardDockedOk, new OmnikeyFargoMovement().DockAndUpdateStatus(printer.Queue));
-            Assert.Equal("card C", File.ReadAllText(Path.Combine(printer.Printer("MIFARE"), "card")));
+            Assert.Equal("card C", File.ReadAllText(printer.Encoder()));
             Assert.Equal(SmartCardHelpers.CardStatus.NoCard, new OmnikeyFargoMovement().EjectAndUpdateStatus(printer.Queue));
         }
 
