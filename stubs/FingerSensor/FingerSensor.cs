@@ -1,5 +1,5 @@
-// The sensor shared by the fingerprint scanner stand-ins (stubs/Suprema, stubs/NITGEN, stubs/ControliD),
-// compiled into each of them. A scanner is plugged in when its folder $PORTAL_DEVICES/<device>/ exists
+// The sensor shared by the fingerprint scanner stand-ins (stubs/Suprema, stubs/NITGEN, stubs/ControliD,
+// stubs/Morpho, stubs/Sagem), compiled into each of them. A scanner is plugged in when its folder $PORTAL_DEVICES/<device>/ exists
 // (<program folder>/devices/<device>/ when PORTAL_DEVICES is unset); each image file in it is a finger
 // on the sensor. What a scanner reports is computed from the image: its grey pixels, a quality (the
 // contrast of the ridges) and a template (per cell of a 12 x 12 grid: mean grey and ridge direction).

@@ -1,17 +1,13 @@
 // Stand-in shared by the fingerprint acquisition SDK (Morpho.MorphoAcquisition) and its template
-// kit (Sagem.MorphoKit): the scanner's input folder, the finger image it sees there, and the
-// template computed from that image. Linked into both stand-in assemblies, hence internal.
+// kit (Sagem.MorphoKit): the template computed from the finger image the sensor
+// (stubs/FingerSensor, device "morpho") sees. Linked into both stand-in assemblies, hence internal.
 //
 // Template layout: format, coder, flags (1 consolidated, 2 juvenile, 4 compressed), quality
 // (0..100), count n, then n points, strongest first. A point is x, y, ridge angle (0..255 for
 // 0..180 degrees), strength, kind and coherence; a format keeps the first 3 to 6 of these bytes.
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 
 namespace FingerprintStandIn
 {
@@ -26,58 +22,6 @@ namespace FingerprintStandIn
 
         public int Format, Coder, Flags, Quality;
         public List<byte[]> Points = new List<byte[]>();
-
-        /// <summary>
-        /// The folder the scanner stand-in reads: $PORTAL_DEVICES/morpho (else devices/morpho beside
-        /// the program). The scanner is plugged in while it exists.
-        /// </summary>
-        public static string ScannerFolder
-        {
-            get
-            {
-                string devices = Environment.GetEnvironmentVariable("PORTAL_DEVICES") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices");
-                return Path.Combine(devices, "morpho");
-            }
-        }
-
-        /// <summary>
-        /// The image on the scanner for this finger: the file named after it (RIGHT_INDEX.png),
-        /// else the first image in name order; null when none is there.
-        /// </summary>
-        public static string FindImage(string finger)
-        {
-            if (!Directory.Exists(ScannerFolder))
-                return null;
-            string[] images = Directory.GetFiles(ScannerFolder)
-                .Where(f => new[] { ".png", ".bmp", ".jpg", ".jpeg", ".gif", ".tif", ".tiff" }.Contains(Path.GetExtension(f).ToLowerInvariant()))
-                .OrderBy(f => Path.GetFileName(f), StringComparer.Ordinal).ToArray();
-            return images.FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), finger, StringComparison.OrdinalIgnoreCase))
-                ?? images.FirstOrDefault();
-        }
-
-        /// <summary>
-        /// The image as 8-bit grey, row by row.
-        /// </summary>
-        public static byte[] ReadImage(string file, out int width, out int height)
-        {
-            using (var bitmap = new Bitmap(file))
-            {
-                width = bitmap.Width;
-                height = bitmap.Height;
-                BitmapData data = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-                byte[] argb = new byte[data.Stride * height];
-                Marshal.Copy(data.Scan0, argb, 0, argb.Length);
-                bitmap.UnlockBits(data);
-                byte[] grey = new byte[width * height];
-                for (int y = 0; y < height; y++)
-                    for (int x = 0; x < width; x++)
-                    {
-                        int i = y * data.Stride + x * 4;
-                        grey[y * width + x] = (byte)((argb[i + 2] * 299 + argb[i + 1] * 587 + argb[i] * 114) / 1000);
-                    }
-                return grey;
-            }
-        }
 
         /// <summary>
         /// Ridge flow of the image in cells (12 px, 8 px for a juvenile finger): each cell's

@@ -1,11 +1,13 @@
 // Stand-in for the fingerprint acquisition SDK (Morpho.MorphoAcquisition): only the members
 // 002_PortalPluginsManager calls. The scanner sees the finger images put in its input folder
-// (FingerTemplate.ScannerFolder) and computes the template and quality from the image.
+// (stubs/FingerSensor, device "morpho") and computes the template and quality from the image.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using FingerprintStandIn;
+using FingerSensor;
 
 namespace Morpho.MorphoAcquisition
 {
@@ -69,7 +71,7 @@ namespace Morpho.MorphoAcquisition
         /// </summary>
         public static IList<string> GetDevices()
         {
-            return Directory.Exists(FingerTemplate.ScannerFolder) ? new[] { Path.GetFileName(FingerTemplate.ScannerFolder) } : new string[0];
+            return Sensor.Plugged("morpho") ? new[] { "morpho" } : new string[0];
         }
 
         public FingerScanner(string device)
@@ -88,37 +90,29 @@ namespace Morpho.MorphoAcquisition
             quality = 0;
             cancelled = false;
             DateTime end = DateTime.Now.AddMilliseconds(Timeout);
-            byte[] grey = null;
-            int width = 0, height = 0;
-            while (grey == null)
+            Finger image = null;
+            while (image == null)
             {
                 if (cancelled)
                     return EnrollStatus.Cancelled;
                 if (DateTime.Now > end)
                     return EnrollStatus.Timeout;
-                string file = FingerTemplate.FindImage(finger);
-                try
-                {
-                    if (file != null)
-                    {
-                        grey = FingerTemplate.ReadImage(file, out width, out height);
-                        File.Delete(file);
-                    }
-                }
-                catch (Exception)
-                {
-                    // Still being written: read it again on the next pass.
-                    grey = null;
-                }
-                if (grey == null)
+                // The image named after the finger (RIGHT_INDEX.png), else the first; one still
+                // being written is read again on the next pass.
+                string[] files = Sensor.Files("morpho");
+                string file = files.FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), finger, StringComparison.OrdinalIgnoreCase)) ?? files.FirstOrDefault();
+                image = file == null ? null : Sensor.Read(file);
+                if (image != null)
+                    File.Delete(file);
+                else
                     Thread.Sleep(100);
             }
 
-            LiveImageEvent?.Invoke(grey, width, height, 500);
+            LiveImageEvent?.Invoke(image.Grey, image.Width, image.Height, 500);
             for (int i = 1; i <= (Consolidation ? 3 : 1); i++)
                 EnrolmentEvent?.Invoke(i);
 
-            FingerTemplate features = FingerTemplate.Extract(grey, width, height, (int)CoderAlgorithm, JuvenileMode, Consolidation);
+            FingerTemplate features = FingerTemplate.Extract(image.Grey, image.Width, image.Height, (int)CoderAlgorithm, JuvenileMode, Consolidation);
             quality = features.Quality;
             if (quality < QualityThreshold && !AcceptBadQuality)
                 return EnrollStatus.BadQuality;

@@ -2,8 +2,8 @@
 // 002_PortalPluginsManager calls. It counts the scanners of the acquisition stand-in and
 // converts and compresses the templates that stand-in makes (layout in FingerTemplate.cs).
 using System;
-using System.IO;
 using FingerprintStandIn;
+using FingerSensor;
 
 namespace Sagem.MorphoKit
 {
@@ -20,7 +20,7 @@ namespace Sagem.MorphoKit
         /// </summary>
         public int GetNumberOfDevices()
         {
-            return Directory.Exists(FingerTemplate.ScannerFolder) ? 1 : 0;
+            return Sensor.Plugged("morpho") ? 1 : 0;
         }
     }
 
