@@ -166,7 +166,6 @@ namespace PortalPluginsManager
             {
                 stoptimer.Stop();
             }
-            CloseDevice();
             CloseForm();
         }
 
@@ -321,19 +320,18 @@ namespace PortalPluginsManager
         private void worker_DoEnroll()
         {
             EnrollStatus status = EnrollStatus.Cancelled;
-            Exception error = null;
             try
             {
                 status = _device.Enroll(FingerSelected.ToString(), out enrolled_template, out enrolled_quality);
             }
             catch (Exception ex)
             {
-                error = ex;
+                PluginHelpers.LogException("Error", ex.Message, EventLogEntryType.Information);
             }
 
             try
             {
-                this.BeginInvoke(new MethodInvoker(() => worker_CompleteEnroll(status, error)));
+                this.BeginInvoke(new MethodInvoker(() => worker_CompleteEnroll(status)));
             }
             catch (Exception)
             {
@@ -345,7 +343,7 @@ namespace PortalPluginsManager
         /// Runs on the UI thread. A template is compressed to CompressedSize when asked, and the
         /// form closes a second later; any other outcome closes it at once with no template.
         /// </summary>
-        private void worker_CompleteEnroll(EnrollStatus status, Exception error)
+        private void worker_CompleteEnroll(EnrollStatus status)
         {
             if (this.IsDisposed)
             {
@@ -354,11 +352,6 @@ namespace PortalPluginsManager
 
             try
             {
-                if (error != null)
-                {
-                    throw error;
-                }
-
                 SetCaptureEventsText(status.ToString());
                 if (status == EnrollStatus.OK)
                 {
@@ -394,15 +387,8 @@ namespace PortalPluginsManager
 
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            if (_device != null)
-            {
-                // The worker ends as cancelled and closes the form.
-                _device.CancelAcquisition();
-            }
-            else
-            {
-                this.CloseForm();
-            }
+            // The worker ends as cancelled and closes the form.
+            CloseDevice();
         }
         #endregion
 

@@ -93,7 +93,6 @@ def main():
     tty.setraw(slave)  # the slave stays open here, so the master never sees a hang-up
     path = os.ttyname(slave)
     parent = os.getppid()
-    coercivity = b"H"
     received = b""
     waiting = None  # a card command (letter, argument) waiting for a card
     log("encoder on " + path)
@@ -134,11 +133,8 @@ def main():
                     elif command == "r":
                         waiting = ("r", b"")
                     elif command in "xy":
-                        coercivity = b"H" if command == "x" else b"L"
-                        log("coercivity " + coercivity.decode())
+                        log("coercivity " + ("H" if command == "x" else "L"))
                         reply += bytes([ESC]) + b"0"
-                    elif command == "d":
-                        reply += bytes([ESC]) + coercivity
                     else:
                         reply += bytes([ESC]) + b"4"
             if waiting and plugged and os.path.isfile(card):

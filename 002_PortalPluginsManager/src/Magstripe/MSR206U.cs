@@ -27,7 +27,6 @@ namespace PortalPluginsManager.Magstripe
         private const string CMD_ERASE = ESC + "c";
         private const string CMD_SET_HIGH_COERCIVITY = ESC + "x";
         private const string CMD_SET_LOW_COERCIVITY = ESC + "y";
-        private const string CMD_GET_COERCIVITY = ESC + "d";
         private const string RS_OK = ESC + "0";
         private const int COMMAND_TIMEOUT = 1000;
 
@@ -58,14 +57,14 @@ namespace PortalPluginsManager.Magstripe
             COMPortInfo encoder = COMPortInfo.GetCOMPortsInfo().FirstOrDefault(p => p.Description.Contains("MSR206"));
             if (encoder == null)
             {
-                MagAPIState = MagStripeStatus.magStripeStatus.NoDevice;
+                MagAPIState = MagStripeStatus.magStripeStatus.InitError;
                 return false;
             }
             port = new COMPortManager { PortName = encoder.Name, BaudRate = "9600" };
             if (!port.OpenPort())
             {
                 ClosePort();
-                MagAPIState = MagStripeStatus.magStripeStatus.PortError;
+                MagAPIState = MagStripeStatus.magStripeStatus.InitError;
                 return false;
             }
             port.WriteData(CMD_RESET);
@@ -133,14 +132,12 @@ namespace PortalPluginsManager.Magstripe
         }
 
         /// <summary>
-        /// Sets high (true) or low coercivity and reads the setting back; true when the encoder
-        /// reports the one asked for.
+        /// Sets high (true) or low coercivity; true when the encoder confirms it.
         /// </summary>
         public bool Set_HiLoCo(bool high)
         {
             MagAPIState = MagStripeStatus.magStripeStatus.SettingCoercivity;
-            bool set = Exchange(high ? CMD_SET_HIGH_COERCIVITY : CMD_SET_LOW_COERCIVITY, r => r.Length >= 2, COMMAND_TIMEOUT) == RS_OK
-                && Exchange(CMD_GET_COERCIVITY, r => r.Length >= 2, COMMAND_TIMEOUT) == ESC + (high ? "H" : "L");
+            bool set = Exchange(high ? CMD_SET_HIGH_COERCIVITY : CMD_SET_LOW_COERCIVITY, r => r.Length >= 2, COMMAND_TIMEOUT) == RS_OK;
             MagAPIState = !set ? MagStripeStatus.magStripeStatus.CoercivityError
                 : high ? MagStripeStatus.magStripeStatus.HighCoercivity : MagStripeStatus.magStripeStatus.LowCoercivity;
             return set;

@@ -11,8 +11,6 @@ namespace PortalPluginsManager.Magstripe
             // Errors (20 or less). Zero is the state before the first initialisation.
             NotInitialized = 0,
             InitError = 1,
-            NoDevice = 2,
-            PortError = 3,
             NoCard = 4,
             ReadError = 5,
             WriteError = 6,
@@ -41,8 +39,6 @@ namespace PortalPluginsManager.Magstripe
             {
                 case magStripeStatus.NotInitialized: return "Not initialized";
                 case magStripeStatus.InitError: return "Initialization error";
-                case magStripeStatus.NoDevice: return "No MSR206 encoder found";
-                case magStripeStatus.PortError: return "COM port error";
                 case magStripeStatus.NoCard: return "No card swiped";
                 case magStripeStatus.ReadError: return "Read error";
                 case magStripeStatus.WriteError: return "Write error";

@@ -41,7 +41,7 @@ namespace PortalPluginsManager.Messages
             }
             else if (StringConstants.COMMAND_MORPHO == commandEnrollType || StringConstants.COMMAND_IDEMIA == commandEnrollType)
             {
-                if (PluginHelpers.GetPluginValidation(StringConstants.COMMAND_MORPHO) == StringConstants.VALID)
+                if (PluginHelpers.GetPluginValidation(StringConstants.COMMAND_MORPHO) == StringConstants.VALID || PluginHelpers.GetPluginValidation(StringConstants.COMMAND_IDEMIA) == StringConstants.VALID)
                 {
                     return_value = Parse_Plugin_MORPHO_Validation(commandEnrollType, parsed_msg);
                 }
