@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Numerics;
-using System.Threading;
 using PortalPlugins.Tests.Support;
 using Xunit;
 
@@ -25,8 +24,7 @@ namespace PortalPlugins.Tests.Mde
         {
             Directory.CreateDirectory(Path.Combine(devices, "mde"));
             string announcement = Path.Combine(devices, "ports", "mde");
-            for (int i = 0; i < 50 && !File.Exists(announcement); i++)
-                Thread.Sleep(100);
+            UiThread.WaitFor(() => File.Exists(announcement));
             return File.ReadAllLines(announcement)[0];
         }
 

@@ -50,10 +50,6 @@ namespace PortalPlugins.Tests.Mde
         }
     }
 
-    /// <summary>
-    /// In the collection of the tests that run the program's code in this process, which share
-    /// its settings file, plugin folders and PORTAL_DEVICES, so they do not run side by side.
-    /// </summary>
     [Collection("In-process program")]
     public class MdeWindowTests : IClassFixture<InProcessReader>
     {
@@ -85,7 +81,7 @@ namespace PortalPlugins.Tests.Mde
 
                         Member(form, "DevicesCheckMDE");
                         Assert.Equal("MDE (" + port + ")", Text(form, "MDELabel"));
-                        Assert.True(form.Controls.Find("btnMDETestImprox", true)[0].Enabled);
+                        Assert.True(Find<Button>(form, "btnMDETestImprox").Enabled);
 
                         Call(form, "TestMDEButton_Click");
                         Assert.Equal("Tag Test Device Successful - Return Value: '" + parts[0] + ":" + number + ";0:0'", Text(form, "DevicesTextBox"));
@@ -159,8 +155,7 @@ namespace PortalPlugins.Tests.Mde
             try
             {
                 Directory.Delete(Path.Combine(reader.Devices, "mde"), true);
-                while (File.Exists(Path.Combine(reader.Devices, "ports", "mde")))
-                    System.Threading.Thread.Sleep(100);
+                WaitFor(() => !File.Exists(Path.Combine(reader.Devices, "ports", "mde")));
                 PluginHelpers.setOrGetSettingElseCreateWithDefaults("CardCaptureTimeoutInMilliseconds", true, "1000");
 
                 var watch = Stopwatch.StartNew();

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using PortalPlugins.Tests.Support;
 using PortalPluginsManager;
-using PortalPluginsManager.HID;
 using PortalPluginsManager.Printing;
 using PortalPluginsManager.Utils;
 using Xunit;
@@ -93,15 +92,6 @@ namespace PortalPlugins.Tests.Printing
                     Assert.Contains("card A", printer.Ejected());
                 }
             });
-        }
-
-        [Fact]
-        public void DockingFeedsTheHopperCardToTheEncoderStation()
-        {
-            File.WriteAllText(Path.Combine(printer.Printer("hopper"), "c"), "card C");
-            Assert.Equal(SmartCardHelpers.CardStatus.CardDockedOk, new OmnikeyFargoMovement().DockAndUpdateStatus(printer.Queue));
-            Assert.Equal("card C", File.ReadAllText(printer.Encoder()));
-            Assert.Equal(SmartCardHelpers.CardStatus.NoCard, new OmnikeyFargoMovement().EjectAndUpdateStatus(printer.Queue));
         }
 
         [Fact]

@@ -42,7 +42,6 @@ namespace PortalPlugins.Tests.Support
         /// </summary>
         public static Func<T> Run<T>(Func<T> work)
         {
-            ready.WaitOne();
             T result = default(T);
             ExceptionDispatchInfo error = null;
             var done = new ManualResetEvent(false);
