@@ -72,10 +72,6 @@ namespace AForge.Video.DirectShow
 
         public void Start()
         {
-            if (source == null)
-                throw new ArgumentException("Video source is not specified.");
-            if (IsRunning)
-                return;
             stopping = false;
             worker = new Thread(Run) { IsBackground = true, Name = "camera " + Path.GetFileName(source) };
             worker.Start();
@@ -84,7 +80,7 @@ namespace AForge.Video.DirectShow
         public void Stop()
         {
             stopping = true;
-            if (worker != null && worker != Thread.CurrentThread)
+            if (worker != null)
                 worker.Join();
         }
 

@@ -17,7 +17,6 @@ namespace FingerSensor
 {
     internal sealed class Finger
     {
-        public string Name;
         public int Width;
         public int Height;
         public byte[] Grey;
@@ -110,7 +109,7 @@ namespace FingerSensor
             try
             {
                 using (var image = new Bitmap(file))
-                    return Scan(Path.GetFileName(file), image);
+                    return Scan(image);
             }
             catch (Exception e) when (e is IOException || e is ArgumentException || e is ExternalException)
             {
@@ -118,10 +117,10 @@ namespace FingerSensor
             }
         }
 
-        private static Finger Scan(string name, Bitmap image)
+        private static Finger Scan(Bitmap image)
         {
             int w = image.Width, h = image.Height;
-            var finger = new Finger { Name = name, Width = w, Height = h, Grey = new byte[w * h] };
+            var finger = new Finger { Width = w, Height = h, Grey = new byte[w * h] };
             using (var argb = new Bitmap(w, h, PixelFormat.Format32bppArgb))
             {
                 using (Graphics g = Graphics.FromImage(argb))

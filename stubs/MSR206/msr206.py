@@ -6,18 +6,17 @@
 # and 3 without sentinels (an empty line is a blank track). Reads answer from the file, writes and
 # erases change it; with no card file a card command waits for one until the next reset (ESC a).
 #
-#   python3 stubs/MSR206/msr206.py [DEVICES]      (default $PORTAL_DEVICES, else ./devices)
+#   python3 stubs/MSR206/msr206.py DEVICES
 #
 # It ends when the process that started it ends (stubs/run starts it before the program).
 import os
 import pty
 import select
-import signal
 import sys
 import tty
 
 ESC, FS = 0x1B, 0x1C
-devices = sys.argv[1] if len(sys.argv) > 1 else os.environ.get("PORTAL_DEVICES", "devices")
+devices = sys.argv[1]
 folder = os.path.join(devices, "magstripe")
 card = os.path.join(folder, "card")
 announcement = os.path.join(devices, "ports", "magstripe")
@@ -96,7 +95,6 @@ def main():
     received = b""
     waiting = None  # a card command (letter, argument) waiting for a card
     log("encoder on " + path)
-    signal.signal(signal.SIGTERM, lambda *_: sys.exit(0))
     try:
         while os.getppid() == parent:
             plugged = os.path.isdir(folder)

@@ -64,8 +64,8 @@ namespace System.Management
         }
 
         /// <summary>
-        /// The jobs the queues hold (not yet completed, held ones included): Name "printer, id",
-        /// JobId, Document (the job's title) and Owner.
+        /// The jobs the queues hold (not yet completed, held ones included): Name "printer, id" and
+        /// Document (the job's title).
         /// </summary>
         private static IEnumerable<IDictionary<string, object>> Win32_PrintJob()
         {
@@ -78,9 +78,7 @@ namespace System.Management
                 list.Add(new Dictionary<string, object>
                 {
                     { "Name", Marshal.PtrToStringAnsi(job.dest) + ", " + job.id },
-                    { "JobId", (uint)job.id },
-                    { "Document", Marshal.PtrToStringAnsi(job.title) },
-                    { "Owner", Marshal.PtrToStringAnsi(job.user) }
+                    { "Document", Marshal.PtrToStringAnsi(job.title) }
                 });
             }
             cupsFreeJobs(count, jobs);

@@ -169,14 +169,14 @@ namespace NITGEN.SDK.NBioBSP
         }
 
         /// <summary>
-        /// Enrolls the fingers presented; timeout in ms, 0 or less for the default.
+        /// Enrolls the fingers presented; timeout in ms.
         /// </summary>
         public uint Enroll(ref Type.HFIR storedTemplate, out Type.HFIR newTemplate, Type.FIR_PAYLOAD payload, int timeout, Type.HFIR auditData, Type.WINDOW_OPTION windowOption)
         {
             newTemplate = null;
             if (openDevice == Type.DEVICE_ID.NONE)
                 return Error.DEVICE_NOT_OPENED;
-            DateTime end = DateTime.Now.AddMilliseconds(timeout > 0 ? timeout : (int)initInfo.DefaultTimeout);
+            DateTime end = DateTime.Now.AddMilliseconds(timeout);
             while (true)
             {
                 var fir = new Type.HFIR();
@@ -187,7 +187,7 @@ namespace NITGEN.SDK.NBioBSP
                 {
                     byte id = named[file] != 0 ? named[file] : free.Count > 0 ? free.Dequeue() : (byte)0;
                     Finger finger = Sensor.Read(file);
-                    if (id != 0 && finger != null && finger.Quality >= initInfo.EnrollImageQuality && fir.Fingers.Count < initInfo.MaxFingersForEnroll)
+                    if (id != 0 && finger != null && finger.Quality >= initInfo.EnrollImageQuality)
                         fir.Fingers[id] = finger.Template;
                 }
                 if (fir.Fingers.Count > 0)

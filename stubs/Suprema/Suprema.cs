@@ -2,7 +2,7 @@
 // One scanner, plugged in while the folder $PORTAL_DEVICES/suprema/ exists; the finger on it is an
 // image file there (several take turns, the next one after each accepted capture). Capturing runs on
 // a worker thread that raises CaptureEvent with a frame every 200 ms until the callback returns 0
-// (accepted), AbortCapturing is called or Timeout ms (0: no limit) have passed.
+// (accepted), AbortCapturing is called or Timeout ms have passed.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -16,8 +16,6 @@ namespace Suprema
     {
         UFS_OK = 0,
         UFS_ERROR = -1,
-        UFS_ERR_NOT_INITIALIZED = -102,
-        UFS_ERR_CAPTURE_RUNNING = -103,
         UFS_ERR_NO_SCANNER = -211,
         UFS_ERR_NO_FINGER = -301,
         UFS_ERR_TEMPLATE_TOO_SMALL = -302
@@ -41,7 +39,6 @@ namespace Suprema
     public class UFScannerManager
     {
         internal const string Device = "suprema";
-        private bool initialized;
 
         public UFScannerManager(ISynchronizeInvoke owner) { }
 
@@ -57,18 +54,14 @@ namespace Suprema
             Scanners.Clear();
             if (Sensor.Plugged(Device))
                 Scanners.Add(new UFScanner { Serial = Sensor.Serial(Device) });
-            initialized = true;
             return UFS_STATUS.UFS_OK;
         }
 
         public UFS_STATUS Uninit()
         {
-            if (!initialized)
-                return UFS_STATUS.UFS_ERR_NOT_INITIALIZED;
             foreach (UFScanner scanner in Scanners)
                 scanner.AbortCapturing();
             Scanners.Clear();
-            initialized = false;
             return UFS_STATUS.UFS_OK;
         }
     }
@@ -98,8 +91,6 @@ namespace Suprema
         {
             lock (sync)
             {
-                if (IsCapturing)
-                    return UFS_STATUS.UFS_ERR_CAPTURE_RUNNING;
                 if (!Sensor.Plugged(UFScannerManager.Device))
                     return UFS_STATUS.UFS_ERR_NO_SCANNER;
                 IsCapturing = true;
@@ -111,7 +102,7 @@ namespace Suprema
 
         private void Capture()
         {
-            DateTime end = Timeout > 0 ? DateTime.Now.AddMilliseconds(Timeout) : DateTime.MaxValue;
+            DateTime end = DateTime.Now.AddMilliseconds(Timeout);
             while (!abort && DateTime.Now < end)
             {
                 Finger finger = Sensor.Present(UFScannerManager.Device);

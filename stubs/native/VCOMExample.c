@@ -373,17 +373,12 @@ int V100_Get_Config(TRANSPORT *dev, CONFIG *c)
     }
     memset(c, 0, sizeof *c);
     c->Device_Serial_Number = (uint16_t)serial;
-    c->Device_Serial_Number_Ex = (uint16_t)(serial >> 16);
     c->ID_Rev = 1;
-    c->Number_Image_Planes = 1;
     c->Native_Image_Size_X = NX;
     c->Native_Image_Size_Y = NY;
     c->Composite_Image_Size_X = CX;
     c->Composite_Image_Size_Y = CY;
-    c->Native_DPI = c->Composite_DPI = 500;
-    c->PreProc_Available = c->Feature_Extract_Available = c->Template_Match_Available = 1;
-    c->Template_ID_Available = c->Presence_Detect_Available = 1;
-    c->Struct_Size = sizeof *c;
+    c->PreProc_Available = 1;
     return GEN_OK;
 }
 
