@@ -689,26 +689,12 @@ namespace CONTACTLESSCARDLib
     public enum STATUS_WORD
     {
         WR_OK = 0,
-        WR_ERR_LOAD_PLUGIN = unchecked((int)0x80040001),
         WR_ERR_UNKNOWN_WRITER = unchecked((int)0x80040002),
-        WR_ERR_BAD_PLUGIN_INTERFACE = unchecked((int)0x80040003),
         WR_ERR_CONNECT = unchecked((int)0x80040004),
-        WR_ERR_WRITE = unchecked((int)0x80040005),
         WR_ERR_NO_WRITER_SELECTED = unchecked((int)0x80040006),
         WR_ERR_BAD_VARIANT_TYPE = unchecked((int)0x80040007),
-        WR_ERR_NO_MORE_ELEMENTS = unchecked((int)0x80040008),
         WR_ERR_BAD_BUFFER_TYPE = unchecked((int)0x80040009),
-        WR_ERR_AUTHENTICATE = unchecked((int)0x8004000A),
-        WR_ERR_NO_CARD = unchecked((int)0x8004000B),
-        WR_ERR_BUFFER_TOO_LARGE = unchecked((int)0x8004000C),
-        WR_ERR_CHANGE_KEY = unchecked((int)0x8004000D),
-        WR_ERR_CONFIGURE = unchecked((int)0x8004000E),
-        WR_ERR_LOAD_KEYS = unchecked((int)0x8004000F),
-        WR_ERR_READ_KEY_FILE = unchecked((int)0x80040010),
-        WR_ERR_READ = unchecked((int)0x80040011),
-        WR_ERR_BUSY_READING = unchecked((int)0x80040012),
-        WR_ERR_INVALID_PARAMETER = unchecked((int)0x80040013),
-        WR_ERR_NOT_SUPPORTED = unchecked((int)0x80040014)
+        WR_ERR_NO_CARD = unchecked((int)0x8004000B)
     }
 }
 	

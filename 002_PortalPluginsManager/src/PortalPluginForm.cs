@@ -266,7 +266,6 @@ namespace PortalPluginsManager
             // This rebuilds the lists from the Extension folder, and when disabled it leaves them
             // empty.
             populateExtensionValues();
-            ExtensionControlsEnable(PluginExtensionEnabled);
         }
         private void PortalPluginForm_FormClosing(object sender, FormClosingEventArgs e)
         {

@@ -20,7 +20,6 @@ namespace CONTACTLESSCARDLib
         WR_ERR_CONNECT = unchecked((int)0x80040004),
         WR_ERR_NO_WRITER_SELECTED = unchecked((int)0x80040006),
         WR_ERR_BAD_VARIANT_TYPE = unchecked((int)0x80040007),
-        WR_ERR_NO_MORE_ELEMENTS = unchecked((int)0x80040008),
         WR_ERR_BAD_BUFFER_TYPE = unchecked((int)0x80040009),
         WR_ERR_NO_CARD = unchecked((int)0x8004000B)
     }

@@ -15,7 +15,6 @@ namespace ControliD
     {
         RET_OK = 0,
         RET_ALREADY_INIT = 1,
-        ERROR_UNKNOWN = -1,
         ERROR_NOT_INIT = -2,
         ERROR_NO_DEVICE = -3,
         ERROR_CAPTURE_TIMEOUT = -4

@@ -9,9 +9,9 @@ using System.Text.RegularExpressions;
 
 namespace System.Management
 {
-    public enum ImpersonationLevel { Default, Anonymous, Identify, Impersonate, Delegate }
+    public enum ImpersonationLevel { Impersonate }
 
-    public enum AuthenticationLevel { Default, None, Connect, Call, Packet, PacketIntegrity, PacketPrivacy, Unchanged }
+    public enum AuthenticationLevel { Default }
 
     public class ConnectionOptions
     {
@@ -141,20 +141,19 @@ namespace System.Management
     }
 
     /// <summary>
-    /// WQL conditions: comparisons "Prop = value", "Prop != value", "Prop LIKE 'pattern'" (% and _
-    /// wildcards) joined by AND or OR; string literals in single quotes with backslash escapes.
+    /// WQL conditions: comparisons "Prop = value", "Prop LIKE 'pattern'" (% and _ wildcards) joined
+    /// by AND; string literals in single quotes with backslash escapes.
     /// </summary>
     internal static class Condition
     {
         public static bool Holds(string where, IDictionary<string, object> o)
         {
-            return Regex.Split(where, @"\s+OR\s+(?=(?:[^']*'[^']*')*[^']*$)", RegexOptions.IgnoreCase)
-                .Any(any => Regex.Split(any, @"\s+AND\s+(?=(?:[^']*'[^']*')*[^']*$)", RegexOptions.IgnoreCase).All(c => Compare(c, o)));
+            return Regex.Split(where, @"\s+AND\s+(?=(?:[^']*'[^']*')*[^']*$)", RegexOptions.IgnoreCase).All(c => Compare(c, o));
         }
 
         private static bool Compare(string comparison, IDictionary<string, object> o)
         {
-            Match m = Regex.Match(comparison.Trim(), @"^(\w+)\s*(=|!=|<>|LIKE)\s*(?:'((?:[^'\\]|\\.)*)'|(\S+))$", RegexOptions.IgnoreCase);
+            Match m = Regex.Match(comparison.Trim(), @"^(\w+)\s*(=|LIKE)\s*(?:'((?:[^'\\]|\\.)*)'|(\S+))$", RegexOptions.IgnoreCase);
             if (!m.Success)
                 throw new ManagementException("Invalid query");
             object value;
@@ -162,11 +161,9 @@ namespace System.Management
             string wanted = m.Groups[3].Success ? Regex.Unescape(m.Groups[3].Value) : m.Groups[4].Value;
             if (actual == null)
                 return false;
-            string op = m.Groups[2].Value.ToUpperInvariant();
-            if (op == "LIKE")
+            if (m.Groups[2].Value.ToUpperInvariant() == "LIKE")
                 return Regex.IsMatch(actual, "^" + Regex.Escape(wanted).Replace("%", ".*").Replace("_", ".") + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            bool equal = string.Equals(actual, wanted, StringComparison.OrdinalIgnoreCase);
-            return op == "=" ? equal : !equal;
+            return string.Equals(actual, wanted, StringComparison.OrdinalIgnoreCase);
         }
     }
 }

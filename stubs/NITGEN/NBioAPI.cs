@@ -62,10 +62,6 @@ namespace NITGEN.SDK.NBioBSP
 
             public enum MINCONV_DATA_TYPE
             {
-                MINCONV_TYPE_FDP = 0,
-                MINCONV_TYPE_FDU = 1,
-                MINCONV_TYPE_FDA = 2,
-                MINCONV_TYPE_OLD_FDA = 3,
                 MINCONV_TYPE_FDAC = 4
             }
         }

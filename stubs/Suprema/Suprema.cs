@@ -15,7 +15,6 @@ namespace Suprema
     public enum UFS_STATUS
     {
         UFS_OK = 0,
-        UFS_ERROR = -1,
         UFS_ERR_NO_SCANNER = -211,
         UFS_ERR_NO_FINGER = -301,
         UFS_ERR_TEMPLATE_TOO_SMALL = -302

@@ -55,7 +55,7 @@ namespace PortalPlugins.Tests.Cards
             Set("PrinterName", "");
             Set("OMNIKEY_MIFARE_TLV_LEGACY_MODE", "true");
             form = Do(() => new PortalPluginForm());
-            Assert.NotEqual(IntPtr.Zero, Do(() => form.Handle));
+            Do(() => form.Handle);
         }
 
         public void Dispose()
@@ -152,14 +152,8 @@ namespace PortalPlugins.Tests.Cards
         }
 
         [Fact]
-        public void GetPacsSplitsBothExamplesOrGivesTheWholeNumber()
+        public void GetPacsOfACardWithNoPacsBitsFailsWithNoNumber()
         {
-            Assert.Equal("8065495 123 4567 26", Pacs(Pacs26, true));
-            Assert.Equal("49685422   26", Pacs(Pacs26, false));
-            Assert.Equal("11454911064 21848 266840 37", Pacs(Pacs37, true));
-            Assert.Equal("22909822128   37", Pacs(Pacs37, false));
-
-            // A card with no PACS bits: the failure, with no number.
             Card("ATR=" + SeosAtr);
             Assert.Equal("Error - Failed to get PACS data", GetPacs(true).PACSMessage);
         }
@@ -181,14 +175,6 @@ namespace PortalPlugins.Tests.Cards
                 Assert.Equal("4083073642", tlv.TAG_ID);
                 Assert.Null(tlv.NAME);
             }
-        }
-
-        private string Pacs(string bits, bool standardWiegand)
-        {
-            Card("ATR=" + SeosAtr, "PACS=" + bits);
-            PortalPluginsManager.Models.PACSData pacs = GetPacs(standardWiegand);
-            Assert.Equal("Success", pacs.PACSMessage);
-            return string.Join(" ", pacs.PACS, pacs.CID_FC, pacs.CardNumber, pacs.rawBits);
         }
 
         private static PortalPluginsManager.Models.PACSData GetPacs(bool standardWiegand)

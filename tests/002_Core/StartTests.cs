@@ -45,17 +45,15 @@ namespace PortalPlugins.Tests.Core
         }
 
         [Fact]
-        public void StartWritesTheDefaultSettingsAndServesWsAndWss()
+        public void StartWritesTheDefaultSettings()
         {
             string settings = File.ReadAllText(Path.Combine(run.Dir, "PortalPluginsManager.exe.config"));
             Assert.Contains("<add key=\"IconReloadTime\" value=\"10\" />", settings);
             Assert.Contains("<add key=\"devMode\" value=\"false\" />", settings);
-            Assert.Contains("\"version\":\"1.0.0.0\"", run.Ask("{'enrollType':'getFeatures'}"));
-            Assert.Contains("\"version\":\"1.0.0.0\"", run.Ask("{'enrollType':'getFeatures'}", secure: true));
         }
 
         [Fact]
-        public void FeaturesAndSchemaAnswerWithTheVersion()
+        public void FeaturesOverWsAndSchemaOverWssAnswerWithTheVersion()
         {
             var features = Json(run.Ask("{'enrollType':'getFeatures'}"));
             Assert.Equal("1.0.0.0", features["version"]);
@@ -130,7 +128,7 @@ namespace PortalPlugins.Tests.Core
                     "eval $(xdotool getwindowgeometry --shell $W); xdotool mousemove $((X+WIDTH/2)) $((Y+HEIGHT-22)) click 1; sleep 0.5; done\"") { UseShellExecute = false });
                 Assert.True(answer.WaitForExit(60000));
                 Assert.True(second.WaitForExit(30000));
-                string log = string.Join("\n", Directory.GetFiles(Path.Combine(dir, "eventlog"), "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+                string log = ProgramRun.EventLog(dir);
                 Assert.Contains("Port " + run.WsPort + " is already in use by 'mono", log);
                 Assert.Contains("Port " + run.WssPort + " is already in use by 'mono", log);
             }

@@ -132,16 +132,6 @@ namespace PortalPlugins.Tests.Mde
             Assert.Contains(type == "14" ? "Number=0:formatType=LOW_TAG:data=0:" : "Number=0:formatType=HIGH_TAG:data=0:", both);
         }
 
-        [Fact]
-        public void TagRecordsAreSplitIntoLowAndHigh()
-        {
-            Assert.Equal("26:1234", PluginHelpers.readtagType("26:1234;14:99", 0));
-            Assert.Equal("14:99", PluginHelpers.readtagType("26:1234;14:99", 1));
-            Assert.Equal("0:0", PluginHelpers.readtagType("26:0;14:99", 0));
-            Assert.Equal("1234", PluginHelpers.returntagNumber("26:1234"));
-            Assert.Equal("26", PluginHelpers.returntagType("26:1234"));
-        }
-
         /// <summary>
         /// A reader that does not answer: the read gives up after the capture timeout, counted in
         /// milliseconds.

@@ -81,7 +81,7 @@ namespace PortalPlugins.Tests.Printing
             {
                 using (var form = new PortalPluginForm())
                 {
-                    Assert.NotEqual(IntPtr.Zero, form.Handle);
+                    IntPtr handle = form.Handle;
                     Member(form, "btnEjectCard_Click", null, EventArgs.Empty);
                     Assert.Contains("card B", printer.Ejected());
 

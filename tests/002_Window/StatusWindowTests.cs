@@ -129,6 +129,7 @@ namespace PortalPlugins.Tests.Window
                 Show(() => new PortalPluginForm(), form =>
                 {
                     Find<CheckBox>(form, "chkEnableExtension").Checked = true;
+                    Member(form, "DevicesTryCatchChecks");
                     Assert.True(Find<ComboBox>(form, "cbSelectExtension").Enabled);
                     Find<TextBox>(form, "txtExtensionName").Text = "Example";
                     Find<ComboBox>(form, "cbSelectExtension").SelectedItem = "PortalPluginsExtensionExample";

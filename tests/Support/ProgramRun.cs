@@ -143,11 +143,11 @@ namespace PortalPlugins.Tests.Support
         }
 
         /// <summary>
-        /// Everything the program wrote to its event log so far.
+        /// Everything the program run in dir wrote to its event log so far.
         /// </summary>
-        public string EventLog()
+        public static string EventLog(string dir)
         {
-            string log = Path.Combine(Dir, "eventlog");
+            string log = Path.Combine(dir, "eventlog");
             return string.Join("\n", Directory.GetFiles(log, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
         }
 

@@ -375,9 +375,7 @@ namespace PortalPluginsManager.winscard
     /// </summary>
     public enum SCardShareModes
     {
-        Exclusive = WinSCard.SCARD_SHARE_EXCLUSIVE,
-        Shared = WinSCard.SCARD_SHARE_SHARED,
-        Direct = WinSCard.SCARD_SHARE_DIRECT
+        Shared = WinSCard.SCARD_SHARE_SHARED
     }
 
     /// <summary>
