@@ -11,7 +11,7 @@ namespace PortalPlugins.Tests.Printing
     public class ScanTests : IClassFixture<PrintRun>
     {
         // A Seos card with a 26-bit credential, facility code 123, card number 4567.
-        private const string Card = "ATR=3B80800101\nUID=04A1B2C3D4E5F6\nPACS=10111101100010001110101110\n";
+        private const string Card = "ATR=" + Cards.OmnikeyTests.SeosAtr + "\nUID=04A1B2C3D4E5F6\nPACS=" + Cards.OmnikeyTests.Pacs26 + "\n";
 
         private readonly PrintRun print;
         private readonly string encoderCard;
