@@ -689,12 +689,12 @@ namespace CONTACTLESSCARDLib
     public enum STATUS_WORD
     {
         WR_OK = 0,
-        WR_ERR_UNKNOWN_WRITER = unchecked((int)0x80040002),
-        WR_ERR_CONNECT = unchecked((int)0x80040004),
-        WR_ERR_NO_WRITER_SELECTED = unchecked((int)0x80040006),
-        WR_ERR_BAD_VARIANT_TYPE = unchecked((int)0x80040007),
-        WR_ERR_BAD_BUFFER_TYPE = unchecked((int)0x80040009),
-        WR_ERR_NO_CARD = unchecked((int)0x8004000B)
+        WR_ERR_UNKNOWN_WRITER = unchecked((int)0x80040202),
+        WR_ERR_CONNECT = unchecked((int)0x80040204),
+        WR_ERR_NO_WRITER_SELECTED = unchecked((int)0x80040206),
+        WR_ERR_BAD_VARIANT_TYPE = unchecked((int)0x80040207),
+        WR_ERR_BAD_BUFFER_TYPE = unchecked((int)0x80040209),
+        WR_ERR_NO_CARD = unchecked((int)0x8004020B)
     }
 }
 	

@@ -389,9 +389,7 @@ namespace PortalPluginsManager
             using (WebClient wc = new WebClient())
             {
                 wc.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
-                wc.UploadStringCompleted += wc_UploadStringCompleted;
-                // This shares the reset completion handler, so the ATR reply is reported with the
-                // reset success or failure wording.
+                wc.UploadStringCompleted += wc_ATRUploadStringCompleted;
                 wc.UploadStringAsync(uri, "POST", "FF680D0000");
             }
         }
@@ -420,6 +418,22 @@ namespace PortalPluginsManager
             catch (Exception)
             {
                 txtOmnikeyMessagesChange("Omnikey Reset Failed. Omnikey did not respond after the reset command.");
+            }
+        }
+
+        /// <summary>
+        /// Shows the reader's reply to the ATR command as it came: the card's ATR with the status
+        /// word, or the status word alone.
+        /// </summary>
+        void wc_ATRUploadStringCompleted(object sender, UploadStringCompletedEventArgs e)
+        {
+            try
+            {
+                txtOmnikeyMessagesChange("Omnikey ATR: " + e.Result);
+            }
+            catch (Exception)
+            {
+                txtOmnikeyMessagesChange("Omnikey ATR Failed. Omnikey did not respond to the ATR command.");
             }
         }
 

@@ -43,7 +43,6 @@ namespace PortalPluginsManager
         static NotifyIcon ni;
         // A WinForms timer, so the tray icon is reloaded on the UI thread that owns it.
         System.Windows.Forms.Timer icontimer;
-        static string response = "";
         bool disposed;
 
         #region Settings
@@ -175,16 +174,16 @@ namespace PortalPluginsManager
             message = message.TrimEnd();
 
             //split json into a string array containing curly braces
-            var strList = message.Split(container, StringSplitOptions.RemoveEmptyEntries);
+            var strList = SplitOutsideQuotes(message, container, StringSplitOptions.RemoveEmptyEntries);
 
             //iterate string array and split based on comma delimiter
             for (int i = 0; i < strList.Count(); i++)
             {
-                var strListInner = strList[i].Split(commaDelim);
+                var strListInner = SplitOutsideQuotes(strList[i], commaDelim);
                 //iterate string array and split based on colon delimiter
                 for (int j = 0; j < strListInner.Count(); j++)
                 {
-                    var strListInnerInner = strListInner[j].Split(colonDelim);
+                    var strListInnerInner = SplitOutsideQuotes(strListInner[j], colonDelim);
 
                     for (int k = 0; k < strListInnerInner.Count(); k++)
                     {
@@ -232,6 +231,38 @@ namespace PortalPluginsManager
             formmsg.Append(@"}");
             Console.WriteLine(@"Fixed Message - " + formmsg.ToString());
             return formmsg.ToString();
+        }
+
+        /// <summary>
+        /// Splits as string.Split does, but not at a delimiter inside a quoted ('...' or "...")
+        /// key or value, so a value may hold colons, commas and braces.
+        /// </summary>
+        private static string[] SplitOutsideQuotes(string text, char[] delimiters, StringSplitOptions options = StringSplitOptions.None)
+        {
+            List<string> parts = new List<string>();
+            char quote = '\0';
+            int start = 0;
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (quote != '\0')
+                {
+                    if (text[i] == '\\')
+                        i++;
+                    else if (text[i] == quote)
+                        quote = '\0';
+                }
+                else if (text[i] == '"' || text[i] == '\'')
+                {
+                    quote = text[i];
+                }
+                else if (delimiters.Contains(text[i]))
+                {
+                    parts.Add(text.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+            parts.Add(text.Substring(start));
+            return parts.Where(part => options != StringSplitOptions.RemoveEmptyEntries || part.Length > 0).ToArray();
         }
 
         private int getTimeout(string msg)
@@ -356,13 +387,20 @@ namespace PortalPluginsManager
                 {
                     socket.OnOpen = () =>
                     {
-                        allSockets.Add(socket);
+                        // Each connection opens and closes on its own server thread.
+                        lock (allSockets)
+                        {
+                            allSockets.Add(socket);
+                        }
                     };
                     socket.OnClose = () =>
                     {
                         try
                         {
-                            allSockets.Remove(socket);
+                            lock (allSockets)
+                            {
+                                allSockets.Remove(socket);
+                            }
                         }
                         catch (Exception ex)
                         {
@@ -372,12 +410,16 @@ namespace PortalPluginsManager
                     };
                     socket.OnMessage = message =>
                     {
-                        PluginHelpers.LogException(Translations.PluginManager, "Start: " + message, EventLogEntryType.Information, 394);
                         var messageJson = reformMessage(message);
                         var msg = ParseSingleJSON<command>(messageJson).enrollType.ToString();
+                        // Only the command type is logged: the message can carry a tag PIN or
+                        // template data.
+                        PluginHelpers.LogException(Translations.PluginManager, "Start: " + msg, EventLogEntryType.Information, 394);
                         if (!isValidMessageType(msg)) return;
 
-                        response = "";
+                        // Each message has its own response, so replies to other connections
+                        // running at the same time do not overwrite it.
+                        string response = "";
                         timeout = getTimeout(msg);
                         CancellationTokenSource tokenSource = new CancellationTokenSource(TimeSpan.FromMilliseconds(timeout));
                         CancellationToken token = tokenSource.Token;
@@ -394,7 +436,7 @@ namespace PortalPluginsManager
                                 }
                                 else
                                 {
-                                    PluginHelpers.LogException(Translations.PluginManager, "Task was cancelled normally, returning response to the client: " + response, EventLogEntryType.Information, 424);
+                                    PluginHelpers.LogException(Translations.PluginManager, "Task was cancelled normally, returning response to the client: " + msg, EventLogEntryType.Information, 424);
                                     socket.Send(response);
                                 }
                             }
@@ -413,20 +455,27 @@ namespace PortalPluginsManager
                         task.Wait();
 
                         Console.WriteLine(msg + @", task complete: " + task.IsCompleted + @", task status: " + task.Status + @", response: " + response);
-                        PluginHelpers.LogException(Translations.PluginManager, Translations.Done + @": " + response, EventLogEntryType.Information, 449);
+                        PluginHelpers.LogException(Translations.PluginManager, Translations.Done + @": " + msg, EventLogEntryType.Information, 449);
                     };
                 });
                 server_secure.Start(socket =>
                 {
                     socket.OnOpen = () =>
                     {
-                        allSockets.Add(socket);
+                        // Each connection opens and closes on its own server thread.
+                        lock (allSockets)
+                        {
+                            allSockets.Add(socket);
+                        }
                     };
                     socket.OnClose = () =>
                     {
                         try
                         {
-                            allSockets.Remove(socket);
+                            lock (allSockets)
+                            {
+                                allSockets.Remove(socket);
+                            }
                         }
                         catch (Exception ex)
                         {
@@ -436,12 +485,16 @@ namespace PortalPluginsManager
                     };
                     socket.OnMessage = message =>
                     {
-                        PluginHelpers.LogException(Translations.PluginManager, "Start: " + message, EventLogEntryType.Information, 473);
                         var messageJson = reformMessage(message);
                         var msg = ParseSingleJSON<command>(messageJson).enrollType.ToString();
+                        // Only the command type is logged: the message can carry a tag PIN or
+                        // template data.
+                        PluginHelpers.LogException(Translations.PluginManager, "Start: " + msg, EventLogEntryType.Information, 473);
                         if (!isValidMessageType(msg)) return;
 
-                        response = "";
+                        // Each message has its own response, so replies to other connections
+                        // running at the same time do not overwrite it.
+                        string response = "";
                         timeout = getTimeout(msg);
                         CancellationTokenSource tokenSource = new CancellationTokenSource(TimeSpan.FromMilliseconds(timeout));
                         CancellationToken token = tokenSource.Token;
@@ -458,7 +511,7 @@ namespace PortalPluginsManager
                                 }
                                 else
                                 {
-                                    PluginHelpers.LogException(Translations.PluginManager, "Task was cancelled normally, returning response to the client: " + response, EventLogEntryType.Information, 503);
+                                    PluginHelpers.LogException(Translations.PluginManager, "Task was cancelled normally, returning response to the client: " + msg, EventLogEntryType.Information, 503);
                                     socket.Send(response);
                                 }
                             }
@@ -477,7 +530,7 @@ namespace PortalPluginsManager
                         task.Wait();
 
                         Console.WriteLine(msg + @", task complete: " + task.IsCompleted + @", task status: " + task.Status + @", response: " + response);
-                        PluginHelpers.LogException(Translations.PluginManager, Translations.Error + @": " + response, EventLogEntryType.Information, 528);
+                        PluginHelpers.LogException(Translations.PluginManager, Translations.Error + @": " + msg, EventLogEntryType.Information, 528);
                     };
                 });
             }
@@ -650,9 +703,10 @@ namespace PortalPluginsManager
                 PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 763);
             }
 
-            PluginHelpers.LogException(Translations.PluginManager, "Parse Message: " + parsed_msg, EventLogEntryType.Information, 766);
             var ret = "";
             string commandEnrollType = ParseSingleJSON<command>(parsed_msg).enrollType.ToString();
+            // Only the command type is logged: the message can carry a tag PIN or template data.
+            PluginHelpers.LogException(Translations.PluginManager, "Parse Message: " + commandEnrollType, EventLogEntryType.Information, 766);
             bool validatePlugin = (ParseSingleJSON<command>(parsed_msg).validatePlugin == null) ? false : Convert.ToBoolean(ParseSingleJSON<command>(parsed_msg).validatePlugin);
             if (PluginHelpers.isStatusLoaded)
             {

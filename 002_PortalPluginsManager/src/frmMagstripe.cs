@@ -412,15 +412,15 @@ namespace PortalPluginsManager
         {
             contentPanelChangeEnable(false);
             txtCardStatusChange("", "Writing Track Data");
-            // Reading the Text of txtTrack1Data from this worker touches the control off the UI
-            // thread. Only the assignments go through Invoke.
-            txtTrack1DataInvoke(txtTrack1Data.Text.ToUpper());
-            txtTrack2DataInvoke(txtTrack2Data.Text.ToUpper());
-            txtTrack3DataInvoke(txtTrack3Data.Text.ToUpper());
+            // The boxes are read on the UI thread, as they are written, and shown in upper case.
+            string[] tracks = (string[])this.Invoke((Func<string[]>)(() => new[] { txtTrack1Data.Text.ToUpper(), txtTrack2Data.Text.ToUpper(), txtTrack3Data.Text.ToUpper() }));
+            txtTrack1DataInvoke(tracks[0]);
+            txtTrack2DataInvoke(tracks[1]);
+            txtTrack3DataInvoke(tracks[2]);
             // Tracks are converted to hex text before Write_Data, which takes the hex form.
-            string ascii_Track1String = HexEncoding.AsciiStringToHexString(txtTrack1Data.Text);
-            string ascii_Track2String = HexEncoding.AsciiStringToHexString(txtTrack2Data.Text);
-            string ascii_Track3String = HexEncoding.AsciiStringToHexString(txtTrack3Data.Text);
+            string ascii_Track1String = HexEncoding.AsciiStringToHexString(tracks[0]);
+            string ascii_Track2String = HexEncoding.AsciiStringToHexString(tracks[1]);
+            string ascii_Track3String = HexEncoding.AsciiStringToHexString(tracks[2]);
             msr206u.Write_Data(ascii_Track1String, ascii_Track2String, ascii_Track3String);
             txtCardStatusChange("", "Writing Track Data Done");
             contentPanelChangeEnable(true);

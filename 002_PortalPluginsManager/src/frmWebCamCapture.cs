@@ -216,13 +216,20 @@ namespace PortalPluginsManager
 
         /// <summary>
         /// Runs on the capture device's worker thread. The frame bitmap belongs to the device and
-        /// is reused after the handler returns, hence the clone.
+        /// is reused after the handler returns, hence the clone. The clone is shown on the UI
+        /// thread, and the frame it replaces is released.
         /// </summary>
         private void FinalFrame_NewFrame(object sender, NewFrameEventArgs eventArgs)
         {
             if (!pictureTaken)
             {
-                pbImage.Image = (Bitmap)eventArgs.Frame.Clone();
+                Bitmap frame = (Bitmap)eventArgs.Frame.Clone();
+                BeginInvoke((MethodInvoker)(() =>
+                {
+                    Image previous = pbImage.Image;
+                    pbImage.Image = frame;
+                    previous?.Dispose();
+                }));
             }
         }
 

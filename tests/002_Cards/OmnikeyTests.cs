@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using PortalPlugins.Tests.Support;
 using PortalPluginsManager;
 using PortalPluginsManager.HID;
+using PortalPluginsManager.Messages;
 using PortalPluginsManager.Utils;
 using PortalPluginsManager.winscard;
 using Xunit;
@@ -75,15 +76,17 @@ namespace PortalPlugins.Tests.Cards
                 Directory.CreateDirectory(Path.Combine(run.Devices, "omnikey"));
                 File.WriteAllLines(Path.Combine(run.Devices, "omnikey", "card"), new[] { "ATR=" + SeosAtr, "PACS=" + Pacs26 });
 
-                string reply = run.Ask("{\"enrollType\":\"omnikey\",\"writeCardData\":\"true\",\"tagCode\":\"4083073642\",\"tagholderName\":\"Ann Example\"," +
+                // A holder name with a comma and a space, as a person writes it.
+                string reply = run.Ask("{\"enrollType\":\"omnikey\",\"writeCardData\":\"true\",\"tagCode\":\"4083073642\",\"tagholderName\":\"Example, Ann\"," +
                     "\"tagPin\":\"4321\",\"template1\":\"0102030405060708090A0B0C0D0E0F10\",\"template2\":\"1112131415161718191A1B1C1D1E1F20\"," +
                     "\"expiryDate\":\"07EE0006000F000000000000\",\"tagCardMode\":\"TAG_CARD_MODE_PIN_THEN_PK\"}");
                 Assert.Contains("data=8065495:formatType=14:statusMsg=Success - Seos data written OK:facilityCode=123:cardNumber=4567", reply);
 
                 // The record is longer than one data object: it runs on from C0 into C1.
                 string data = Click("btnReadCardData_Click", "txtOmnikeyMessages").Replace(Environment.NewLine + "Data Object (C1) (Hex): ", "");
-                Assert.StartsWith("Read Data Message: " + Environment.NewLine + "Data Object (C0) (Hex): 320A00" + Hex("4083073642") + "200B00" + Hex("Ann Example") + "330400" + Hex("4321") +
-                    "08130002100001020304" + "05060708090A0B0C0D0E0F10" + "08130002100011121314151617" + "18191A1B1C1D1E1F20" + "0A1800" + Hex("07EE0006000F000000000000") + "35010012", data);
+                // The expiry date is its 12 bytes, as the empty date's 12 zero bytes are.
+                Assert.StartsWith("Read Data Message: " + Environment.NewLine + "Data Object (C0) (Hex): 320A00" + Hex("4083073642") + "200C00" + Hex("Example, Ann") + "330400" + Hex("4321") +
+                    "08130002100001020304" + "05060708090A0B0C0D0E0F10" + "08130002100011121314151617" + "18191A1B1C1D1E1F20" + "0A0C00" + "07EE0006000F000000000000" + "35010012", data);
             }
         }
 
@@ -106,6 +109,13 @@ namespace PortalPlugins.Tests.Cards
             // The card taken away: each button reports its failure.
             File.Delete(Path.Combine(devices, "omnikey", "card"));
             Assert.Equal("Error Writing Card Data!", Click("btnWriteToCard_Click", "txtOmnikeyMessages"));
+        }
+
+        [Fact]
+        public void BothWriterMessageTablesReadTheWritersResultCodesAlike()
+        {
+            for (int code = -2147220991; code <= -2147220973; code++)
+                Assert.Equal(ContactlessCardAPICodeMessages.getErrorMessage(code) + ".", ContactlessCardAPICodeMessages.CodeToMessage(code));
         }
 
         [Fact]
@@ -138,10 +148,10 @@ namespace PortalPlugins.Tests.Cards
         public void AtrTestAndResetAskTheLanReader()
         {
             Card("ATR=" + SeosAtr);
-            Assert.Equal("Omnikey Successfully Reset.", Later("txtOmnikeyMessages", Click("btnTestATR_Click", "txtOmnikeyMessages")));
+            Assert.Equal("Omnikey ATR: " + SeosAtr + "9000", Later("txtOmnikeyMessages", Click("btnTestATR_Click", "txtOmnikeyMessages")));
 
             File.Delete(Path.Combine(devices, "omnikey", "card"));
-            Assert.Equal("Omnikey Reset Failed.", Later("txtOmnikeyMessages", Click("btnTestATR_Click", "txtOmnikeyMessages")));
+            Assert.Equal("Omnikey ATR: 6A82", Later("txtOmnikeyMessages", Click("btnTestATR_Click", "txtOmnikeyMessages")));
 
             // The reset: the LAN reader's reset, then a warm-up, connect and release on the reader.
             Card("ATR=" + SeosAtr);

@@ -85,6 +85,12 @@ namespace PortalPlugins.Tests.Core
             Assert.Equal("type=finger:data=KJHDVJDSFSJDFOFSOF90847959084343843249:finger=RIGHT_THUMB:templateQuality=45:card=0:pin=0;"
                 + "type=card:data=0:finger=UNKNOWN_FINGER:templateQuality=0:card=643764837644:pin=0;"
                 + "type=pin:data=0:finger=UNKNOWN_FINGER:templateQuality=0:card=0:pin=1234;", enroll["enrollData"]);
+
+            // Neither a command's tag PIN nor a reply's template reaches the event log.
+            run.Ask("{\"enrollType\":\"omnikey\",\"tagPin\":\"86429753\"}");
+            string log = ProgramRun.EventLog(run.Dir);
+            Assert.DoesNotContain("86429753", log);
+            Assert.DoesNotContain("KJHDVJDSFSJDFOFSOF90847959084343843249", log);
         }
 
         [Fact]

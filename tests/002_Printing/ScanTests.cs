@@ -56,6 +56,17 @@ namespace PortalPlugins.Tests.Printing
             int ejected = print.Ejected().Length;
             Assert.Equal("success", Scan("SCAN_THEN_PRINT"));
             Assert.Equal(ejected + 1, print.Ejected().Length);
+
+            // A print that fails is what the reply tells, not the read's success.
+            Cups.Run("cupsreject", print.Queue);
+            try
+            {
+                Assert.StartsWith("error - ", Scan("SCAN_THEN_PRINT"));
+            }
+            finally
+            {
+                Cups.Run("cupsaccept", print.Queue);
+            }
         }
     }
 }

@@ -53,6 +53,11 @@ namespace PortalPluginsManager.HID {
             if (hsc.debugDisplayEncryptedData) {
                 HidUtils.DebugPrintBuffer(receiveBuffer, receiveBufferLen, "[ERES]   ");
             }
+            // A reply under two bytes, or one whose status word is not 90 00, is an error: it is
+            // handed back undeciphered, so the caller sees the status word.
+            if (receiveBufferLen < 2 || receiveBuffer[receiveBufferLen - 2] != 0x90 || receiveBuffer[receiveBufferLen - 1] != 0x00) {
+                return false;
+            }
             System.Array.Copy((Array)receiveBuffer, (Array)sendReceiveBuffer, receiveBufferLen);
             // The last two bytes are the status word, so an 18-byte reply yields 16 bytes for
             // DecodeSecure.
@@ -64,9 +69,15 @@ namespace PortalPluginsManager.HID {
             // Decrypt response from card
             if (hsc.DecodeSecure(sendReceiveBuffer, sendReceiveBufferLen, receiveBuffer, ref receiveBufferLen)) {
                 HidUtils.DebugPrintBuffer(receiveBuffer, receiveBufferLen, "[PRES]   ");
+            } else {
+                // A reply that fails decryption or its integrity check gives no data, as a failed
+                // send does.
+                receiveBufferLen = 0;
+                return false;
             }
 
-            // Returns false only when the handshake or a reader send fails.
+            // Returns false when the handshake, a reader send, the reply's status or its
+            // decryption fails.
             return true;
         }
 

@@ -223,7 +223,8 @@ namespace PortalPluginsManager.HID
 
                     if (receiveBuffer[receiveBufferLen - 2] != 0x90 || receiveBuffer[receiveBufferLen - 1] != 0x00)
                     {
-                        PluginHelpers.LogException(DateTime.Now.ToString(), "ERROR: Write SEOS data fail" + Environment.NewLine + "key: " + key + Environment.NewLine + value + Environment.NewLine + "length: " + value.Length.ToString(), System.Diagnostics.EventLogEntryType.Information, 340, "WriteCustomADF");
+                        // The chunk's data (template data) is not logged, only its object and length.
+                        PluginHelpers.LogException(DateTime.Now.ToString(), "ERROR: Write SEOS data fail" + Environment.NewLine + "key: " + key + Environment.NewLine + "length: " + value.Length.ToString(), System.Diagnostics.EventLogEntryType.Information, 340, "WriteCustomADF");
 
                         Console.WriteLine("ERROR: Write SEOS data fail");
                         return false;

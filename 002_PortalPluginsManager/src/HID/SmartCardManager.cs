@@ -20,7 +20,8 @@ namespace PortalPluginsManager.HID
         // Buffer size
         private const int BUFFER_SIZE = 600;
 
-        private static SecureChannel hsc;
+        // Each manager has its own secure channel, so disposing one ends no other's session.
+        private SecureChannel hsc;
         private static CONTACTLESSCARDLib.CardWriter _cardWriter;
         private static CONTACTLESSCARDLib.CardBuffer _cardBuffer;
 
@@ -97,8 +98,7 @@ namespace PortalPluginsManager.HID
             {
                 m_fDisposed = true;
 
-                // Clears the shared static channel, which ends the secure session for every
-                // instance, not just this one.
+                // Clears this instance's channel and so ends its secure session.
                 hsc = null;
 
 
@@ -680,8 +680,8 @@ namespace PortalPluginsManager.HID
             }
 
             Boolean rv;
-            // The secure session lives in the static channel and is shared by all instances, so it
-            // is set up only when not already active.
+            // The secure session lives in this instance's channel, so it is set up only when not
+            // already active.
             if (!hsc.secureSessionActive)
             {
                 if (!General.InitSecureChannel(hsc, scWrapper))

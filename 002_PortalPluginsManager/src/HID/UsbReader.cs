@@ -104,7 +104,7 @@ namespace PortalPluginsManager.HID
             int ATRLen = ATR.Length;
 
             // The SCardState result is not checked. ATR logging uses whatever length it returns.
-            retval = (uint)WinSCard.SCardState(hCard, ref pReaderNames, ref protocol, ref ATR, ref ATRLen);
+            retval = (uint)WinSCard.SCardState(hCard, ref pReaderNames, ref protocol, ATR, ref ATRLen);
 
             Console.WriteLine("ConnectShare(): reader connected OK");
             HidUtils.DebugPrintBuffer(ATR, ATRLen, "ATR:");

@@ -24,9 +24,9 @@ namespace PortalPluginsManager.Messages
         /// </summary>
         public static string Command(string commandEnrollType, string parsed_msg)
         {
-            // The full command body is written to the event log here, including any tag PIN or
-            // template data it carries.
-            PluginHelpers.LogException(Translations.PluginManager, "Command Type: " + commandEnrollType + ", Command Message: " + parsed_msg, EventLogEntryType.Information,17,"Command");
+            // Only the command type is written to the event log: the body can carry a tag PIN or
+            // template data.
+            PluginHelpers.LogException(Translations.PluginManager, "Command Type: " + commandEnrollType, EventLogEntryType.Information,17,"Command");
             
             string msg = "";
 
@@ -513,8 +513,8 @@ namespace PortalPluginsManager.Messages
                 // An empty enrollResp leaves returnMessage as an empty string, not a JSON reply.
                 if (!string.IsNullOrEmpty(enrollResp))
                 {
-                    // The enrollment result, including template data, is written to the event log.
-                    PluginHelpers.LogException(Translations.PluginManager, enrollResp, EventLogEntryType.Information, 484, "Parse_Plugin_NITGEN_Message");
+                    // The enrollment is noted in the event log without its template data.
+                    PluginHelpers.LogException(Translations.PluginManager, "Nitgen enrollment done", EventLogEntryType.Information, 484, "Parse_Plugin_NITGEN_Message");
                     response resp = MessageHelpers.GetEnrollData(commandEnrollType, enrollResp);
                     returnMessage = new JavaScriptSerializer().Serialize(resp);
                 }
@@ -810,13 +810,15 @@ namespace PortalPluginsManager.Messages
 						string printData = PluginHelpers.printCard(PRINT_MASTERID, PRINT_TAGID, PRINT_CARDID, pacsData.PACS, ((int)pacsData.Portal_Card_Type).ToString());
 
 						// Only a print result containing "success" returns here. Otherwise the
-						// common reply below reports the read message, not the print result.
+						// common reply below reports the print result's status, not the read
+						// message.
 						if(printData.ToLowerInvariant().Contains("success"))
 						{
 							printResponse res = MessageHelpers.GetPrintData(commandEnrollType, "success", PRINT_MASTERID, pacsData.PACS, ((int)pacsData.Portal_Card_Type).ToString(), ParseHelpers.ParseSingleJSON<command>(msg).printType, pacsData);
 							string response = new JavaScriptSerializer().Serialize(res);
 							return response;
 						}
+						responseMessage = ParseHelpers.ParseSingleJSON<printResponse>(printData).status;
 					}
 				}
 			}

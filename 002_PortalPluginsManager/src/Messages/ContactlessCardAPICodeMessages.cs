@@ -5,7 +5,7 @@ namespace PortalPluginsManager.Messages
 {
     /// <summary>
     /// Maps card writer result codes to readable messages. Both methods cover the same
-    /// 0x80040001-0x80040013 range; only getErrorMessage also knows 0 and 0x80040014.
+    /// 0x80040201-0x80040213 range; only getErrorMessage also knows 0 and 0x80040214.
     /// </summary>
     public class ContactlessCardAPICodeMessages
     {
@@ -18,64 +18,64 @@ namespace PortalPluginsManager.Messages
             string szMessage = "Unknown Error.";
 
             // Casting to uint lets the negative HRESULT-style int match the hex case labels; for
-            // example, -2147220991 becomes 0x80040001.
+            // example, -2147220991 becomes 0x80040201.
             switch ((uint)i_i_ErrCode)
             {
-                case 0x80040001:
+                case 0x80040201:
                     szMessage = "Cannot load dll plugin for answered card.";
                     break;
-                case 0x80040002:
+                case 0x80040202:
                     szMessage = "Unknown card writer.";
                     break;
-                case 0x80040003:
+                case 0x80040203:
                     szMessage = "Plugin dll has a bad interface.";
                     break;
-                case 0x80040004:
+                case 0x80040204:
                     szMessage = "Cannot connect to card writer.";
                     break;
-                case 0x80040005:
+                case 0x80040205:
                     szMessage = "Cannot write data into contactless card.";
                     break;
-                case 0x80040006:
+                case 0x80040206:
                     szMessage = "No card writer has been selected.";
                     break;
-                case 0x80040007:
+                case 0x80040207:
                     szMessage = "Bad variant type for a buffer.";
                     break;
-                case 0x80040008:
+                case 0x80040208:
                     szMessage = "No more elements in card buffer.";
                     break;
-                case 0x80040009:
+                case 0x80040209:
                     szMessage = "Bad buffer type.";
                     break;
-                case 0x8004000A:
+                case 0x8004020A:
                     szMessage = "Failed to authenticate.";
                     break;
-                case 0x8004000B:
+                case 0x8004020B:
                     szMessage = "No card on contactless card writer.";
                     break;
-                case 0x8004000C:
+                case 0x8004020C:
                     szMessage = "Buffer too large.";
                     break;
-                case 0x8004000D:
+                case 0x8004020D:
                     szMessage = "Cannot change card key.";
                     break;
-                case 0x8004000E:
+                case 0x8004020E:
                     szMessage = "Cannot configure writer.";
                     break;
-                case 0x8004000F:
+                case 0x8004020F:
                     szMessage = "Cannot load keys into writer.";
                     break;
-                case 0x80040010:
+                case 0x80040210:
                     szMessage = "Cannot read key file.";
                     break;
-                case 0x80040011:
+                case 0x80040211:
                     szMessage = "Cannot read buffer from contactless card.";
                     break;
-                case 0x80040012:
+                case 0x80040212:
                     szMessage = "Cannot perform another operation while trying to read a card.";
                     break;
-                case 0x80040013:
+                case 0x80040213:
                     szMessage = "Invalid parameter.";
                     break;
             }
@@ -84,7 +84,7 @@ namespace PortalPluginsManager.Messages
         }
 
         /// <summary>
-        /// The same table written as signed decimals: -2147220991 is 0x80040001, and each step of
+        /// The same table written as signed decimals: -2147220991 is 0x80040201, and each step of
         /// +1 is the next code. Messages here have no trailing period.
         /// </summary>
         public static string getErrorMessage(int code)

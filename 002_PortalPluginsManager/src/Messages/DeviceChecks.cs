@@ -321,9 +321,9 @@ namespace PortalPluginsManager.Messages
                         else
                         {
                             NBioAPI nBioAPI = new NBioAPI();
-                            // The device is closed by index 0 but opened with 255. Closing first
-                            // clears an open left behind by an earlier call, so OpenDevice does
-                            // not fail on a device that is already open.
+                            // Closing first clears an open left behind by an earlier call, so
+                            // OpenDevice does not fail on a device that is already open. The
+                            // device opened with 255 (auto) is closed with the same ID.
                             short ntDeviceIdx = (short)0;
                             short ntDeviceInfo = (short)255;
                             nBioAPI.CloseDevice(ntDeviceIdx);
@@ -340,7 +340,7 @@ namespace PortalPluginsManager.Messages
                                 nitgenCheck = StringConstants.UNPLUGGED;
                             }
 
-                            nBioAPI.CloseDevice(ntDeviceIdx);
+                            nBioAPI.CloseDevice(ntDeviceInfo);
                         }
                     }
                 }

@@ -59,9 +59,9 @@ namespace PortalPluginsManager.Messages
             string masterId = Between(message, "masterId:", ",tagCode:");
             string tagCode = Between(message, "tagCode:", ",tagType:");
             string tagType = Between(message, "tagType:", ",status:");
-            // Because Between uses the last '}', status and enrollData each run to the end of the
-            // message. For "…status:ok,enrollData:x}", status becomes "ok,enrollData:x".
-            string status = Between(message, "status:", "}");
+            // status ends where enrollData begins, when enrollData follows it; enrollData runs to
+            // the last '}'. For "…status:ok,enrollData:x}", status is "ok" and enrollData "x".
+            string status = Between(message, "status:", message.Contains(",enrollData:") ? ",enrollData:" : "}");
             string enrollData = Between(message, "enrollData:", "}");
 
             printResponse printresponse = new printResponse()

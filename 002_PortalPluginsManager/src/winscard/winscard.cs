@@ -133,7 +133,7 @@ namespace PortalPluginsManager.winscard
         /// <param name="ATRLen">Length of the ATR</param>
         /// <returns></returns>
         [DllImport("winscard.dll")]
-        public static extern int SCardState(IntPtr hCard, ref IntPtr state, ref IntPtr protocol, ref Byte[] ATR, ref int ATRLen);
+        public static extern int SCardState(IntPtr hCard, ref IntPtr state, ref IntPtr protocol, Byte[] ATR, ref int ATRLen);
 
         /// <summary>
         /// Sends a service request to the smart card and expects to receive data back from the card.

@@ -118,7 +118,10 @@ namespace PortalPluginsManager.Forms.allavan
                                 m_form.CaptureForEnrollNVerifyDone(bCaptureOK, "Place your finger for Verification", pSecondVerifyImage, 3);
 
                                 // This compares the second capture with the third, not with the
-                                // first, so every capture is linked to the one before it.
+                                // first, so every capture is linked to the one before it. The
+                                // score starts again from 0, so a match that fails cannot keep the
+                                // passing score of the one before.
+                                pDwScore = 0;
                                 m_form.m_vcomBiometrics.Match(m_form.m_nSelectedSensorID, pVerifyImage, pVerifyImageSize, pSecondVerifyImage, pSecondVerifyImageSize, ref pDwScore);
 
                                 if (m_form.m_bStayInEnrollandVerify == false || bCaptureOK == false)

@@ -6,7 +6,7 @@ namespace PortalPluginsManager.biometrics.morpho
     public class TAG_EXPIRY_DATE
     {
         private static String TAG_EXPIRY_DATE_TLV = "0A";
-        private static int maxLength = 24;
+        private static int maxLength = 12;
 
         /// <summary>
         /// Expects at least 24 hex digits as six 4-digit fields: year, month, day, hours, minutes
@@ -22,7 +22,9 @@ namespace PortalPluginsManager.biometrics.morpho
             {
                 if (ParseDate(EXPIRY_DATE))
                 {
-                    byte[] toBeSentTAGID = Utils.HexEncoding.stringToBytes(Utils.HexEncoding.AsciiStringToHexString(EXPIRY_DATE));
+                    // The first 24 hex digits are the 12 bytes of the date, as in the empty form
+                    // below.
+                    byte[] toBeSentTAGID = Utils.HexEncoding.stringToBytes(EXPIRY_DATE.Substring(0, 24));
                     if (toBeSentTAGID.Length > maxLength)
                     {
                         toBeSentTAGID = toBeSentTAGID.Take(maxLength).ToArray();
