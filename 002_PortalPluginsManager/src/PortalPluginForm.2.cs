@@ -127,9 +127,8 @@ namespace PortalPluginsManager
         // sets it to 0 on failure. IsInteger is what rejects bad text.
         int number = 50;
         Int32.TryParse(txtNitgenIdentifyQuality.Text, out number);
-        // Accepted range is any Int32 up to 100; negatives pass. For example, "101" and "abc"
-        // reset the box to "50", while "-5" is kept.
-        if ((IsInteger(txtNitgenIdentifyQuality.Text)) && (number < 101))
+        // Accepted range is 0 to 100. For example, "101", "-5" and "abc" reset the box to "50".
+        if ((IsInteger(txtNitgenIdentifyQuality.Text)) && (number >= 0) && (number < 101))
         {
         }
             else
@@ -144,10 +143,10 @@ namespace PortalPluginsManager
        }
        private void txtNitgenVerifyQuality_TextChanged(object sender, EventArgs e)
        {
-        // Same rule as the identify box: at most 100, with "30" as the default.
+        // Same rule as the identify box: 0 to 100, with "30" as the default.
         int number = 30;
         Int32.TryParse(txtNitgenVerifyQuality.Text, out number);
-        if ((IsInteger(txtNitgenVerifyQuality.Text)) && (number < 101))
+        if ((IsInteger(txtNitgenVerifyQuality.Text)) && (number >= 0) && (number < 101))
         {
         }
             else
@@ -159,10 +158,10 @@ namespace PortalPluginsManager
        }
        private void txtNitgenEnrollQuality_TextChanged(object sender, EventArgs e)
        {
-        // Same rule as the identify box: at most 100, with "50" as the default.
+        // Same rule as the identify box: 0 to 100, with "50" as the default.
         int number = 50;
         Int32.TryParse(txtNitgenEnrollQuality.Text, out number);
-        if ((IsInteger(txtNitgenEnrollQuality.Text)) && (number < 101))
+        if ((IsInteger(txtNitgenEnrollQuality.Text)) && (number >= 0) && (number < 101))
         {
         }
             else
@@ -689,9 +688,9 @@ private void ExtensionControlsEnable(bool value)
         MethodInvoker method;
         method = delegate
        {
-           // cbExtensionClassNames is not in this list, so its Enabled state is left as it was.
-           // chkEnableExtension is not either: it is how the extension is switched on.
+           // chkEnableExtension is not in this list: it is how the extension is switched on.
            cbSelectExtension.Enabled = value;
+           cbExtensionClassNames.Enabled = value;
            txtExtensionName.Enabled = value;
            cbMethodName.Enabled = value;
            txtExtensionData.Enabled = value;

@@ -526,8 +526,8 @@ namespace PortalPluginsManager
                         Thread.Sleep(500);
                     } while (!success && ReadCardTimeout > 0);
 
-                    // The port is closed after the loop, whether the read succeeded or not. The
-                    // catch path does not close it.
+                    // The port is closed after the loop, whether the read succeeded or not, and by
+                    // the catch path.
                     comm.ClosePort();
 
                     if (!success)
@@ -539,8 +539,10 @@ namespace PortalPluginsManager
             catch (Exception ex)
             {
                 LogException(DateTime.Now.ToString(), ex.Message, EventLogEntryType.Information, 2635, "btnMDETestImprox_Click");
-                //FOR FARGO CARDS - LONG BEEP
-                comm.WriteData("@" + ImproxCommandsAndResponses.MDE_RS_LONG_BEEP_RED_LED_FAIL + "\r\n");
+                //FOR FARGO CARDS - LONG BEEP, while the port is open; then it is closed
+                if (comm.IsOpen)
+                    comm.WriteData("@" + ImproxCommandsAndResponses.MDE_RS_LONG_BEEP_RED_LED_FAIL + "\r\n");
+                comm.ClosePort();
             }
             timer?.Start();
         }

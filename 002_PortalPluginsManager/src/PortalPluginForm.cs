@@ -680,9 +680,9 @@ namespace PortalPluginsManager
                     for (int fileIndex = 0; fileIndex < fileNames.Length; fileIndex++)
                     {
                         string fileName = fileNames[fileIndex];
-                        // Replace removes only a lowercase ".dll", so a file named "X.DLL" is
-                        // listed as "X.DLL". Building the path below then gives "X.DLL.dll".
-                        cbPluginExtensionLibraryAdd(Path.GetFileName(fileName).Replace(".dll", ""));
+                        // The name is listed without its extension, in whatever case it is
+                        // written.
+                        cbPluginExtensionLibraryAdd(Path.GetFileNameWithoutExtension(fileName));
                     }
                 }
             }
@@ -719,9 +719,10 @@ namespace PortalPluginsManager
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // eat it
+                // The class list stays empty; the event log tells why.
+                PluginHelpers.LogException(DateTime.Now.ToString(), "Extension library '" + this.cbSelectExtension.Text + "' could not be read: " + ex.Message, EventLogEntryType.Error, 727, "GetExtensionLibraryClasses");
             }
         }
 

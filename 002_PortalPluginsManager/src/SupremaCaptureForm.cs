@@ -92,11 +92,18 @@ namespace PortalPluginsManager
         }
 
         /// <summary>
-        /// Capture is aborted and the manager released before the handler is detached; the loop
-        /// then waits until the SDK's capture thread has finished.
+        /// The timers are released, so none fires against the closed form. Capture is aborted
+        /// and the manager released before the handler is detached; the loop then waits until the
+        /// SDK's capture thread has finished, running the calls that thread waits for on this one.
         /// </summary>
         private void SupremaCaptureForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            timer?.Dispose();
+            timer = null;
+            supremaTimer?.Dispose();
+            supremaTimer = null;
+            stoptimer?.Dispose();
+            stoptimer = null;
             // m_Scanner is null when no scanner was found at load: there is only the manager to
             // release.
             if (this.m_Scanner == null)
@@ -109,6 +116,7 @@ namespace PortalPluginsManager
             this.m_Scanner.CaptureEvent -= this.EnrollEvent;
             while (this.m_Scanner.IsCapturing)
             {
+                Application.DoEvents();
                 Thread.Sleep(10);
             }
         }

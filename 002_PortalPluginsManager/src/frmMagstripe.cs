@@ -58,8 +58,9 @@ namespace PortalPluginsManager
         private void TxtTrack2Data_TextChanged(object sender, EventArgs e)
         {           
             // KeyPress does not see pasted text, so this check catches anything other than digits
-            // that arrives by paste and clears the box.
-            if (System.Text.RegularExpressions.Regex.IsMatch(txtTrack2Data.Text, "[^0-9]"))
+            // that arrives by paste and clears the box. The separators a card's track holds
+            // (: < = >) pass, so a track read from a card stays.
+            if (System.Text.RegularExpressions.Regex.IsMatch(txtTrack2Data.Text, "[^0-9:<=>]"))
             {
                 MessageBox.Show("Please enter only numbers.");
                 txtTrack2DataInvoke(string.Empty);
@@ -76,7 +77,7 @@ namespace PortalPluginsManager
 
         private void TxtTrack3Data_TextChanged(object sender, EventArgs e)
         {           
-            if (System.Text.RegularExpressions.Regex.IsMatch(txtTrack3Data.Text, "[^0-9]"))
+            if (System.Text.RegularExpressions.Regex.IsMatch(txtTrack3Data.Text, "[^0-9:<=>]"))
             {
                 MessageBox.Show("Please enter only numbers.");
                 txtTrack3DataInvoke(string.Empty);
@@ -374,7 +375,7 @@ namespace PortalPluginsManager
             }
             catch (Exception ex)
             {
-                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, System.Diagnostics.EventLogEntryType.Information, 358, "InitializeMagStripe");
+                PluginHelpers.LogException(DateTime.Now.ToString(), ex.Message, System.Diagnostics.EventLogEntryType.Error, 358, "InitializeMagStripe");
                 txtCardStatusChange("", "Initializing Failure");
                 initButtonToggle(true);
             }

@@ -70,7 +70,8 @@ namespace PortalPluginsManager
         }
 
         /// <summary>
-        /// Toggles on each 1000 ms tick, so the icon spends one second in each state.
+        /// Toggles on each 1000 ms tick, so the icon spends one second in each state. The timer's
+        /// SynchronizingObject raises it on the UI thread.
         /// </summary>
         private void recordingTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
@@ -116,9 +117,11 @@ namespace PortalPluginsManager
             // Build Image Capture window again in foreground
             RunWindowToFrontTimer();
 
-            // Timer to display and make the REC icon flash
+            // Timer to display and make the REC icon flash: it starts with the capture, and ticks
+            // on this form's UI thread.
             recordingTimer = new System.Timers.Timer();
-            recordingTimer.Enabled = true;
+            recordingTimer.Enabled = false;
+            recordingTimer.SynchronizingObject = this;
             recordingTimer.Interval = 1000;
             recordingTimer.AutoReset = true;
             recordingTimer.Elapsed += recordingTimer_Elapsed;

@@ -905,10 +905,10 @@ namespace VCOMWrapper
 		public static extern V100_GENERAL_ERROR_CODES V100_Save_Last_Capture(ref V100_DEVICE_TRANSPORT_INFO pDev, MX00_SAVE_CAPTURE Record);
 
 		[DllImport(LUMI_VCOM_DLL, CallingConvention = CallingConvention.Cdecl)]
-		public static extern V100_GENERAL_ERROR_CODES V100_Update_Firmware(ref V100_DEVICE_TRANSPORT_INFO pDev, ref byte[] pFirmwareStream, uint nFWStreamSize);
+		public static extern V100_GENERAL_ERROR_CODES V100_Update_Firmware(ref V100_DEVICE_TRANSPORT_INFO pDev, byte[] pFirmwareStream, uint nFWStreamSize);
 
 		[DllImport(LUMI_VCOM_DLL, CallingConvention = CallingConvention.Cdecl)]
-		public static extern V100_GENERAL_ERROR_CODES V100_Get_GPIO(ref V100_DEVICE_TRANSPORT_INFO pDev, ref byte[] mask);
+		public static extern V100_GENERAL_ERROR_CODES V100_Get_GPIO(ref V100_DEVICE_TRANSPORT_INFO pDev, [Out] byte[] mask);
 
 		[DllImport(LUMI_VCOM_DLL, CallingConvention = CallingConvention.Cdecl)]
 		public static extern V100_GENERAL_ERROR_CODES V100_Set_GPIO(ref V100_DEVICE_TRANSPORT_INFO pDev, byte[] mask);

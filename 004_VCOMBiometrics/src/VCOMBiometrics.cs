@@ -40,8 +40,8 @@ namespace VCOMBiometrics
 		}
 
 		/// <summary>
-		/// This rebuilds the sensor list from scratch. It returns false when the count fails, when
-		/// no devices are attached, or when an ID-incapable sensor is met.
+		/// This rebuilds the sensor list from scratch. It returns false when the count fails or
+		/// when no devices are attached.
 		/// </summary>
 		private Boolean LoadSensors()
 		{
@@ -73,10 +73,9 @@ namespace VCOMBiometrics
                     if ((eSensorType == _V100_SENSOR_TYPE.CLIQ && V100InterfaceConfigType.ID_Rev == 0) ||
                         (eSensorType == _V100_SENSOR_TYPE.DACTYL && V100InterfaceConfigType.ID_Rev == 0))
                     {
-                        // A CLIQ or DACTYL sensor whose ID revision is zero ends the whole scan
-                        // with false, even if other sensors were already added. The constructor
-                        // then treats it as "no sensors found".
-                        return false;
+                        // A CLIQ or DACTYL sensor whose ID revision is zero does not support ID;
+                        // it is still added, and the other sensors with it.
+                        bSupportsID = false;
                     }
 
                     // Only sensors that report preprocessing are added, so a sensor's list index
@@ -317,9 +316,8 @@ namespace VCOMBiometrics
                 return false;
 
             Sensor ls = (Sensor)m_LumiSensorList[(int)nSensorID];
-            // This checks only CLIQ. The scan in LoadSensors also rejects DACTYL with ID revision
-            // zero.
-            if (ls.m_sensorType == _V100_SENSOR_TYPE.CLIQ && ls.m_V100InterfaceConfigType.ID_Rev == 0)
+            // The flag LoadSensors set: false for a CLIQ or DACTYL sensor with ID revision zero.
+            if (!ls.m_bSensorSupportsID)
             {
                 return false;
             }
@@ -376,8 +374,9 @@ namespace VCOMBiometrics
             V100_GENERAL_ERROR_CODES hr = V100_GENERAL_ERROR_CODES.GEN_OK;
 
             MX00_DB_METRICS dbMetricIn = new MX00_DB_METRICS();
-            // Passing true reads the metrics of the working database, not of nGrpID.
-            hr = V100_ID_Get_DB_Metrics(ref ls.m_V100DevTransInfo, ref dbMetricIn, true);
+            // Passing false reads the metrics of the group nGrpID, not of the working database.
+            dbMetricIn.nGroupID = nGrpID;
+            hr = V100_ID_Get_DB_Metrics(ref ls.m_V100DevTransInfo, ref dbMetricIn, false);
 
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, ls.m_V100InterfaceConfigType, null);
 
@@ -407,7 +406,7 @@ namespace VCOMBiometrics
             Sensor ls = (Sensor)m_LumiSensorList[(int)nSensorID];
 
             // check if sensor supports ID
-            if (ls.m_sensorType == _V100_SENSOR_TYPE.CLIQ && ls.m_V100InterfaceConfigType.ID_Rev == 0)
+            if (!ls.m_bSensorSupportsID)
             {
                 return VCOM_BIO_ERROR_CODES.BIO_ERR_SENSOR_DOES_NOT_SUPPORT_ID;
             }
@@ -476,11 +475,10 @@ namespace VCOMBiometrics
         /* Delete a user */
         public Boolean DeleteUser(uint nSensorID, uint nSelectedGroupID, UserRecord userRecord)
         {
-            // Get the Users enrolled in the DB
-            GetUsers(nSensorID, nSelectedGroupID);
-            // The users are read fresh from the device, because m_CurrentUserRecords is replaced
-            // on every call to GetUsers.
-            if (m_CurrentUserRecords.Count==0)
+            // Get the Users enrolled in the DB. The users are read fresh from the device, because
+            // m_CurrentUserRecords is replaced on every successful call to GetUsers; a failed
+            // read deletes nothing.
+            if (!GetUsers(nSensorID, nSelectedGroupID) || m_CurrentUserRecords.Count==0)
                 return false;
 
             m_SelectedSensorID = nSensorID;
@@ -996,7 +994,7 @@ namespace VCOMBiometrics
             // The first capture becomes the reference template. Later captures are matched against
             // it.
             ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageEnroll, ref nComSizeX, ref nComSizeY, TemplateEnroll, ref pTemplateSizeEnroll_1, ref pnLiveTemplateOrderingIndex, (int)1, (int)1);
-            if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
+            if (ret != V100_GENERAL_ERROR_CODES.GEN_OK)
                 return VCOM_BIO_ENROLL_VERIFY_CODES.BIO_ENV_ERR;
 
             V100_OP_ERROR eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, V100InterfaceConfigType, null);

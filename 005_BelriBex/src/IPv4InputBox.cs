@@ -68,15 +68,16 @@ namespace BelriBex
         }
 
         /// <summary>
-        /// Creates an IP address string from the values in the text fields.
+        /// Creates an IP address string from the values in the text fields. Leading zeros are
+        /// dropped, so that a field such as "010" reads as decimal 10 and not as octal.
         /// </summary>
         /// <returns>The IP string address.</returns>
         private String BuildIPString()
         {
-            string s1 = (IpField1.Text.Length > 0) ? IpField1.Text : "0";
-            string s2 = (IpField2.Text.Length > 0) ? IpField2.Text : "0";
-            string s3 = (IpField3.Text.Length > 0) ? IpField3.Text : "0";
-            string s4 = (IpField4.Text.Length > 0) ? IpField4.Text : "0";
+            string s1 = (IpField1.Text.TrimStart('0').Length > 0) ? IpField1.Text.TrimStart('0') : "0";
+            string s2 = (IpField2.Text.TrimStart('0').Length > 0) ? IpField2.Text.TrimStart('0') : "0";
+            string s3 = (IpField3.Text.TrimStart('0').Length > 0) ? IpField3.Text.TrimStart('0') : "0";
+            string s4 = (IpField4.Text.TrimStart('0').Length > 0) ? IpField4.Text.TrimStart('0') : "0";
             return s1 + "." + s2 + "." + s3 + "." + s4;
        }
 

@@ -16,8 +16,8 @@ namespace PrintJobs
             // to listing, with args[0] taken as a printer filter.
             if ((args.Length == 3) && (args[0].ToUpper().Equals("-C")))
             {
-                // The cancel result is discarded and the exit code stays 0 either way.
-                CancelPrint(args[1], args[2]);
+                // A cancel that finds no job or fails exits with 1.
+                retCode = CancelPrint(args[1], args[2]) ? 0 : 1;
             }
             else if ((args.Length == 2) && (args[0].ToUpper().Equals("-D")))
             {
@@ -175,11 +175,15 @@ namespace PrintJobs
 
         public static bool CancelPrint(string printerName, string jobName)
         {
-            // Jobs are filtered by printer name case-insensitively, but the dictionary key keeps
-            // the casing WMI reports, so ContainsKey only succeeds when the argument's casing
-            // matches exactly.
+            // Jobs are filtered by printer name case-insensitively, and the dictionary key keeps
+            // the casing WMI reports, so the name is taken in that casing.
             Dictionary<string, List<string>> activeQueuesCollection =
             GetPrintJobsCollection(printerName);
+            foreach (string key in activeQueuesCollection.Keys)
+            {
+                if (key.Equals(printerName, StringComparison.OrdinalIgnoreCase))
+                    printerName = key;
+            }
 
             if (activeQueuesCollection.ContainsKey(printerName))
             {
@@ -196,29 +200,30 @@ namespace PrintJobs
                     {
                         try
                         {
-                            PrintServer printServer = new PrintServer(@"\\" + Environment.MachineName);
-
-                            PrintQueue printQueue = new PrintQueue(printServer, printerName);
-
-                            int job_id;
-                            int strStart = q.LastIndexOf('[') + 1;
-                            // Length from the last '[' to the last ']', so an entry "report[42]"
-                            // gives start 7, length 2 and the text "42"; brackets inside the
-                            // document name do not shift it.
-                            int strEnd = q.LastIndexOf(']') - strStart;
+                            // The server, the queue and the job are released on every path.
+                            using (PrintServer printServer = new PrintServer(@"\\" + Environment.MachineName))
+                            using (PrintQueue printQueue = new PrintQueue(printServer, printerName))
+                            {
+                                int job_id;
+                                int strStart = q.LastIndexOf('[') + 1;
+                                // Length from the last '[' to the last ']', so an entry "report[42]"
+                                // gives start 7, length 2 and the text "42"; brackets inside the
+                                // document name do not shift it.
+                                int strEnd = q.LastIndexOf(']') - strStart;
                           
-                            // A failed parse is not checked and leaves job_id at 0, which is then
-                            // passed to GetJob.
-                            Int32.TryParse(q.Substring(strStart, strEnd).Trim(), out job_id);
+                                // A failed parse is not checked and leaves job_id at 0, which is then
+                                // passed to GetJob.
+                                Int32.TryParse(q.Substring(strStart, strEnd).Trim(), out job_id);
 
                             
-                            // Cancel the printer job.
-                            PrintSystemJobInfo il = printQueue.GetJob(job_id);
-                            il.Cancel();
+                                // Cancel the printer job.
+                                using (PrintSystemJobInfo il = printQueue.GetJob(job_id))
+                                {
+                                    il.Cancel();
+                                }
 
-                            printServer.Dispose();
-
-                            return true;
+                                return true;
+                            }
                         }
                         catch (Exception ex)
                         {

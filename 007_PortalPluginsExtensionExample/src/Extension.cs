@@ -21,10 +21,10 @@ namespace PortalPluginsExtensionExample
             // answer set to notvalid.
             extension_response extensionData = new extension_response() { type = validationRequest, validatePlugin = notvalid}; //prepare the response for a command
      
-            // The command must carry both "type" and "data". If either is missing, ToString throws
-            // a NullReferenceException, even for a validation request that never reads data.
+            // The command must carry "type"; if it is missing, ToString throws a
+            // NullReferenceException. "data" may be left out, as a validation request does.
             String commandType = ParseSingleJSON<extension_command>(json).type.ToString();
-            String commandData = ParseSingleJSON<extension_command>(json).data.ToString();
+            String commandData = ParseSingleJSON<extension_command>(json).data?.ToString();
 
             if (commandType == validationRequest)
             {

@@ -112,7 +112,11 @@ namespace PortalPlugins.Tests.Allavan
                 using (var form = new frmAllavanCapture(BiometricFingerPosition.RIGHT_INDEX, BioEnrollDevice.SINGLE))
                 {
                     form.m_bStayInCapture = true;
+                    // The window exists, as while it captures; the frame is shown by the message
+                    // the callback posts to it.
+                    _ = form.Handle;
                     Assert.Equal(0, form.PDEnrollandVerifyCallback(new byte[400 * 200], 400, 200, 1, 0, VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, V100_ACQ_STATUS_TYPE.ACQ_DONE));
+                    Application.DoEvents();
                     var box = (PictureBox)Member(form, "pbEnrollFingerDisplay");
                     Assert.Equal(new Size(box.Width, box.Width / 2), box.Image.Size);
                 }

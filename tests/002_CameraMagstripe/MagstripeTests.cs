@@ -60,13 +60,14 @@ namespace PortalPlugins.Tests.CameraMagstripe
         [Fact]
         public void DialogReadsWritesReadsBackErasesAndSwitchesCoercivity()
         {
-            File.WriteAllText(card, "B4000001234567899^DOE/JANE^2512\n4000001234567899\n0123456789\n");
+            // Track 2 with its field separator, as cards carry it.
+            File.WriteAllText(card, "B4000001234567899^DOE/JANE^2512\n4000001234567899=2512\n0123456789\n");
             Form form = Open();
             try
             {
                 Click(form, "btnReadCardData");
                 Status(form, "Read OK");
-                Assert.Equal(new[] { "B4000001234567899^DOE/JANE^2512", "4000001234567899", "0123456789" }, Tracks(form));
+                Assert.Equal(new[] { "B4000001234567899^DOE/JANE^2512", "4000001234567899=2512", "0123456789" }, Tracks(form));
 
                 Do(() => Find<TextBox>(form, "txtTrack1Data").Text = "new holder 42");
                 Do(() => Find<TextBox>(form, "txtTrack2Data").Text = "5555");

@@ -70,7 +70,7 @@ namespace PortalPlugins.Tests.Cards
         [Fact]
         public void WriteCardDataOverWebSocketThenReadCardDataGivesItBack()
         {
-            using (var run = new ProgramRun("omnikey", "CardCaptureTimeoutInMilliseconds=3000"))
+            using (var run = new ProgramRun("omnikey", "CardCaptureTimeoutInMilliseconds=3000", "OMNIKEY_WRITE_BUFFER=74"))
             {
                 Environment.SetEnvironmentVariable("PORTAL_DEVICES", run.Devices);
                 Directory.CreateDirectory(Path.Combine(run.Devices, "omnikey"));
@@ -81,6 +81,8 @@ namespace PortalPlugins.Tests.Cards
                     "\"tagPin\":\"4321\",\"template1\":\"0102030405060708090A0B0C0D0E0F10\",\"template2\":\"1112131415161718191A1B1C1D1E1F20\"," +
                     "\"expiryDate\":\"07EE0006000F000000000000\",\"tagCardMode\":\"TAG_CARD_MODE_PIN_THEN_PK\"}");
                 Assert.Contains("data=8065495:formatType=14:statusMsg=Success - Seos data written OK:facilityCode=123:cardNumber=4567", reply);
+                // Each data object takes the 74 bytes the setting asks for.
+                Assert.Equal("C0=".Length + 2 * 74, File.ReadAllLines(Path.Combine(run.Devices, "omnikey", "card")).Single(l => l.StartsWith("C0=")).Length);
 
                 // The record is longer than one data object: it runs on from C0 into C1.
                 string data = Click("btnReadCardData_Click", "txtOmnikeyMessages").Replace(Environment.NewLine + "Data Object (C1) (Hex): ", "");

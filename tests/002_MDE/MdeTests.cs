@@ -73,6 +73,8 @@ namespace PortalPlugins.Tests.Mde
                 // No reader: the check runs the driver installer of the plugin folder once.
                 Assert.Contains("\"validatePlugin\":\"unplugged\"", run.Ask("{\"enrollType\":\"mde\",\"validatePlugin\":\"true\"}"));
                 Assert.Contains("/q /sw /se /lm", File.ReadAllText(Path.Combine(run.Dir, "mde", "DPINST.LOG")));
+                // Once the installer has run, the missing reader is still told as unplugged.
+                Assert.Contains("\"validatePlugin\":\"unplugged\"", run.Ask("{\"enrollType\":\"mde\",\"validatePlugin\":\"true\"}"));
 
                 Plug(run.Devices);
                 Assert.Contains("\"validatePlugin\":\"valid\"", run.Ask("{\"enrollType\":\"mde\",\"validatePlugin\":\"true\"}"));

@@ -45,7 +45,8 @@ namespace PortalPlugins.Tests.BelriBexTests
                     Assert.True(e.Cancel);
                     Assert.Equal("10.0.0.1", box.AddressText);
 
-                    Field(box, 3).Text = "25";
+                    // A leading zero leaves the field decimal.
+                    Field(box, 3).Text = "025";
                     e = new CancelEventArgs();
                     Member(box, "IpField_Validating", Field(box, 3), e);
                     Assert.False(e.Cancel);

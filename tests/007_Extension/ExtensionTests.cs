@@ -12,6 +12,12 @@ namespace PortalPlugins.Tests.ExtensionTests
         }
 
         [Fact]
+        public void AValidationWithoutDataAnswersValid()
+        {
+            Assert.Equal("valid", Ask("{'type':'validatePlugin','validatePlugin':'true'}").validatePlugin);
+        }
+
+        [Fact]
         public void AnotherTypeAnswersNotValid()
         {
             var r = Ask("{'type':'something','data':''}");

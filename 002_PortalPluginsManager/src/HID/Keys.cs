@@ -47,12 +47,11 @@ namespace PortalPluginsManager.HID
             bool success = General.SecureTransceive(hsc, rdr, command, receiveBuffer, ref receiveBufferLen, false);
 
             // The last two reply bytes hold the outer status word, for example 0x90,0x00 gives
-            // 0x9000. The reply must be at least 2 bytes long, or the index goes negative and
-            // throws.
-            int sw1 = receiveBuffer[receiveBufferLen - 2] * 256 + receiveBuffer[receiveBufferLen - 1];
+            // 0x9000. A reply under 2 bytes has none and reads as 0.
+            int sw1 = receiveBufferLen >= 2 ? receiveBuffer[receiveBufferLen - 2] * 256 + receiveBuffer[receiveBufferLen - 1] : 0;
             // The two bytes before that hold an inner status word, so this needs at least 4 reply
-            // bytes.
-            int sw2 = receiveBuffer[receiveBufferLen - 4] * 256 + receiveBuffer[receiveBufferLen - 3];
+            // bytes, else it reads as 0.
+            int sw2 = receiveBufferLen >= 4 ? receiveBuffer[receiveBufferLen - 4] * 256 + receiveBuffer[receiveBufferLen - 3] : 0;
             
             if (sw1 == 0x9000 && (sw2 == 0x9000) && success)
             {
@@ -87,7 +86,7 @@ namespace PortalPluginsManager.HID
             String previousKeyPosition = "8203" + previousKeyPos;
             String command = mutualAuthenticate + currentKeyPosition + previousKeyPosition;
             bool success = General.SecureTransceive(hsc, rdr, command, receiveBuffer, ref receiveBufferLen, false);
-            int sw = receiveBuffer[receiveBufferLen - 2] * 256 + receiveBuffer[receiveBufferLen - 1];
+            int sw = receiveBufferLen >= 2 ? receiveBuffer[receiveBufferLen - 2] * 256 + receiveBuffer[receiveBufferLen - 1] : 0;
             if (sw == 0x9000 && success)
             {
                 Console.WriteLine("Roll keys successful. Current key active.");
@@ -133,7 +132,7 @@ namespace PortalPluginsManager.HID
             String command = changeKey + oldKeyPosition + newKeyPosition;
 
             bool success = General.SecureTransceive(hsc, rdr, command, receiveBuffer, ref receiveBufferLen, false);
-            int sw = receiveBuffer[receiveBufferLen - 2] * 256 + receiveBuffer[receiveBufferLen - 1];
+            int sw = receiveBufferLen >= 2 ? receiveBuffer[receiveBufferLen - 2] * 256 + receiveBuffer[receiveBufferLen - 1] : 0;
             if (sw == 0x9000 && success)
             {
                 Console.WriteLine("Update card key successful");
@@ -171,7 +170,7 @@ namespace PortalPluginsManager.HID
             String command = authenticate + authKeyPosition;
 
             bool success = General.SecureTransceive(hsc, rdr, command, receiveBuffer, ref receiveBufferLen, false);
-            int sw = receiveBuffer[receiveBufferLen - 2] * 256 + receiveBuffer[receiveBufferLen - 1];
+            int sw = receiveBufferLen >= 2 ? receiveBuffer[receiveBufferLen - 2] * 256 + receiveBuffer[receiveBufferLen - 1] : 0;
             if (sw == 0x9000 && success)
             {
                 return true;

@@ -80,9 +80,9 @@ namespace PortalPluginsManager.HID
                     --iRetry;
                 } while((curActivity != CurrentActivity.Idle) && (currentStatus != StationStatus.Empty) && iRetry > 0);
 
-                // A nonzero count means the loop stopped before running out of retries, which
-                // counts as a successful dock.
-                if (iRetry != 0)
+                // The loop stopped on an idle printer or an empty station, on any poll up to the
+                // last one, which counts as a successful dock.
+                if (curActivity == CurrentActivity.Idle || currentStatus == StationStatus.Empty)
                 {
                     bRet = true;
                 }
@@ -126,9 +126,8 @@ namespace PortalPluginsManager.HID
                 readerPollAttempts--;
             } while (((scInfo.nEventState & SCStates.Empty) == SCStates.Empty) && readerPollAttempts >= 0);
 
-            // The result is false only when every attempt ran and the last one still saw the
-            // reader as empty.
-            return ((readerPollAttempts >= 0) ? true : false);
+            // The result is false only when the last attempt still saw the reader as empty.
+            return (scInfo.nEventState & SCStates.Empty) != SCStates.Empty;
         }
 
         public bool PollForEncoderConnect(string strReader, SCardWrapper scWrapper)
@@ -164,7 +163,7 @@ namespace PortalPluginsManager.HID
                 readerPollAttempts--;
             } while (((scInfo.nEventState & SCStates.InUse) != SCStates.InUse) && readerPollAttempts >= 0);
 
-            return ((readerPollAttempts >= 0) ? true : false);
+            return (scInfo.nEventState & SCStates.InUse) == SCStates.InUse;
         }
 
         public bool ConnectReader(string strReader, SCardWrapper scWrapper)
@@ -335,9 +334,8 @@ namespace PortalPluginsManager.HID
                 --iRetry;
             } while ((curActivity != CurrentActivity.Print) && iRetry > 0);
 
-            // If the wanted activity shows up on the final poll, the count is still 0, so that
-            // case is also reported as a failure.
-            if (iRetry == 0)
+            // Only a last poll that still does not see the wanted activity is a failure.
+            if (curActivity != CurrentActivity.Print)
             {
                 bRet = false;
             }
@@ -365,7 +363,8 @@ namespace PortalPluginsManager.HID
                 --iRetry;
             } while (curActivity != CurrentActivity.Ready && iRetry > 0);
 
-            if (iRetry == 0)
+            // Only a last poll that still does not see the printer ready is a failure.
+            if (curActivity != CurrentActivity.Ready)
             {
                 bRet = false;
             }

@@ -145,9 +145,9 @@ namespace PortalPluginsManager.HID
         {
             //Write a buffer size of the data read specified in the configuration file
             int buffer = Convert.ToInt32(PluginHelpers.setOrGetSettingElseCreateWithDefaults("OMNIKEY_WRITE_BUFFER", false));
-            // The setting is clamped to 74 or 100. Values from 75 to 99 become 74, and 100 or
-            // more, or 74 or less, become 100. For example 80 gives 74 and 50 gives 100. A setting
-            // that is not a number makes Convert.ToInt32 throw.
+            // The setting is clamped to at most 100. Values from 75 to 99 become 74, more than 100
+            // becomes 100, 74 or less stays as set, and 0 or less becomes 100. For example 80
+            // gives 74 and 50 gives 50. A setting that is not a number makes Convert.ToInt32 throw.
             if (buffer > 100)
             {
                 buffer = 100;
@@ -156,7 +156,7 @@ namespace PortalPluginsManager.HID
             {
                 buffer = 74;
             }
-            else
+            else if (buffer < 1)
             {
                 buffer = 100;
             }

@@ -291,8 +291,9 @@ namespace PortalPluginsManager.HID
             {
                 // Walks the tag/length records without decoding them: a non-zero first byte is a
                 // tag, the next two bytes are its length, and the record takes 3 + length bytes.
-                // Example: tag 0x10 with length bytes 05 00 advances pos from 0 to 8.
-                if (Convert.ToInt32(objectBuffer.GetValue(pos)) != 0)
+                // Example: tag 0x10 with length bytes 05 00 advances pos from 0 to 8. Records that
+                // fill the buffer exactly end it as a zero tag does.
+                if (pos < objectBuffer.Length && Convert.ToInt32(objectBuffer.GetValue(pos)) != 0)
                 {
                     // The length is read as a signed 16-bit little-endian value, so a length byte
                     // pair of 00 80 or above comes back negative and stops the walk. If fewer than
@@ -526,8 +527,8 @@ namespace PortalPluginsManager.HID
 
                     // Templates
                     object bioData;
-                    if (tlvData.CARD_MODE_HEX == TLV_TAG_CARD_MODE_HEX.TAG_CARD_MODE_ID_ONLY)
-                    { // No templates
+                    if (tlvData.CARD_MODE_HEX == TLV_TAG_CARD_MODE_HEX.TAG_CARD_MODE_ID_ONLY || tlvData.CARD_MODE_HEX == TLV_TAG_CARD_MODE_HEX.TAG_CARD_MODE_PIN)
+                    { // No templates: ID only, or ID and PIN
 
                         // Legacy mode is chosen by the exact setting text "false". Any other
                         // value, including a missing or differently cased setting, writes the
@@ -618,8 +619,8 @@ namespace PortalPluginsManager.HID
             {
                 instantiateContactlessCardSDK();
 
-                // The error codes collected in cw_ret are never checked, so this method reports
-                // success unless an exception is thrown.
+                // The writer's code after the write decides: any code but WR_OK is reported as
+                // the error it names.
                 int cw_ret = _cardWriter.GetErrorCode();
                 setCardCardPluginIdAndWriterKeysByCardType(CARD_TYPE);
                 // Select Device
@@ -637,6 +638,10 @@ namespace PortalPluginsManager.HID
                 cw_ret = _cardWriter.GetErrorCode();
                 _cardBuffer.Reset();
                 cw_ret = _cardWriter.GetErrorCode();
+                if (cw_ret != (int)CONTACTLESSCARDLib.STATUS_WORD.WR_OK)
+                {
+                    return "Error - " + ContactlessCardAPICodeMessages.CodeToMessage(cw_ret);
+                }
                 return "Success - Mifare data cleared OK";
 
             }

@@ -83,6 +83,10 @@ namespace PortalPluginsManager.HID
             // in this class.
             if (reconnect == false && readerConnected == true)
                 return true;
+
+            // A forced reconnect lets go of the card it holds first.
+            if (readerConnected == true)
+                DisconnectCard();
             
             retval = (uint)WinSCard.SCardConnect(hContext,
                                     readerName,
@@ -169,15 +173,16 @@ namespace PortalPluginsManager.HID
         {
             Console.WriteLine("Reset Sam ...");
             DisconnectCard();
-            if (!ConnectShare(false))
+            bool connected = ConnectShare(false);
+            if (!connected)
                 Console.WriteLine("ERROR: SAM not connected");
             else
                 Console.WriteLine("SAM reset OK");
 
-            // The 2 second wait happens after reconnect whether or not it succeeded. The method
-            // always returns true.
+            // The 2 second wait happens after reconnect whether or not it succeeded. The result
+            // is whether the reader connected again.
             Thread.Sleep(2000);
-            return true;
+            return connected;
         }
 
         public static int CTL_CODE(int code)

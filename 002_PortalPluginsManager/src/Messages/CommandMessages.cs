@@ -277,16 +277,17 @@ namespace PortalPluginsManager.Messages
                 {
                     // The portal path for MDE is set as the DLL search directory first, so
                     // LoadLibrary can resolve SerialCommDll.dll and its dependencies from there.
-                    // If this call fails, nothing is read and the reply stays empty.
+                    // If this call fails, nothing is read and the reply is the validation reply of
+                    // the catch below.
                     bool SetDllDirectoryResult = DLLImportHelper.SetDllDirectory(PluginHelpers.GetPortalPath(StringConstants.COMMAND_MDE));
                     if (SetDllDirectoryResult == true)
                     {
                         IntPtr ptrSerial = DLLImportHelper.LoadLibrary(@"SerialCommDll.dll");
-                        // A failed load is only logged, and the method then returns an empty
-                        // string rather than a JSON reply.
+                        // A failed load is logged, and the reply is that validation reply too.
                         if (ptrSerial == IntPtr.Zero)
                         {
                             PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed with Error - " + System.Runtime.InteropServices.Marshal.GetLastWin32Error().ToString(), EventLogEntryType.Information, 241, "Parse_Plugin_MDE_Message");
+                            returnMessage = new JavaScriptSerializer().Serialize(MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID));
                         }
                         else
                         {
@@ -351,6 +352,10 @@ namespace PortalPluginsManager.Messages
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        returnMessage = new JavaScriptSerializer().Serialize(MessageHelpers.GetJSONValidation(commandEnrollType, StringConstants.VALID));
                     }
                 }
                 else //Improx DLL

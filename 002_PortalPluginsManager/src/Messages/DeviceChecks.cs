@@ -141,8 +141,7 @@ namespace PortalPluginsManager.Messages
                         }
 
                         // The driver install is attempted at most once per process, gated by the
-                        // shared flag. After that, a missing device just stays NOT_VALID here
-                        // instead of becoming UNPLUGGED.
+                        // shared flag. After that, a missing device is UNPLUGGED straight away.
                         if (mdeCheck[0] != StringConstants.VALID && !PluginHelpers.hasMDEDriverInstallerBeenRunYet)
                         {
                             if (dpinstInstall(PluginHelpers.GetPortalPath(StringConstants.COMMAND_MDE)))
@@ -172,6 +171,10 @@ namespace PortalPluginsManager.Messages
                                 
                                 mdeCheck[0] = StringConstants.UNPLUGGED;
                             }
+                        }
+                        else if (mdeCheck[0] != StringConstants.VALID)
+                        {
+                            mdeCheck[0] = StringConstants.UNPLUGGED;
                         }
                     }
                     catch
@@ -401,8 +404,8 @@ namespace PortalPluginsManager.Messages
         }
 
         /// <summary>
-        /// The PC/SC wrapper is created before the plugin check, so it is disposed on every path
-        /// except the early VALID return.
+        /// The PC/SC wrapper is created before the plugin check, so it is disposed on every path,
+        /// the early VALID return included.
         /// </summary>
         public static string DevicesCheckOMNIKEY()
         {
@@ -425,6 +428,7 @@ namespace PortalPluginsManager.Messages
 
                         if (readers != null && readers.Count >= 1)
                         {
+                            pcsc.Dispose();
                             return StringConstants.VALID;
                         }
                         OMNIKEY = StringConstants.UNPLUGGED;
@@ -492,13 +496,14 @@ namespace PortalPluginsManager.Messages
                 using (var dialogCloser = new DialogCloser())
                 {
                     m_DelegateSetWorkingDBText = new DeviceChecks.SetWorkingDBText(SetDBGrpSelectedTxt);
-                    VCOMBiometrics.VCOMBiometrics voBioServices = new VCOMBiometrics.VCOMBiometrics(new VCOMBiometrics.IDSetWorkingDBText(SetDBGrpSelectedTxt));
+                    VCOMBiometrics.VCOMBiometrics voBioServices = null;
 
                     // The default is UNPLUGGED so that a library that fails to initialise reads as
-                    // a disconnected sensor.
+                    // a disconnected sensor. A library that cannot be loaded at all is NOT_VALID.
                     allavanCheck = StringConstants.UNPLUGGED;
                     try
                     {
+                        voBioServices = new VCOMBiometrics.VCOMBiometrics(new VCOMBiometrics.IDSetWorkingDBText(SetDBGrpSelectedTxt));
 
                         if (!voBioServices.IsInitialized())
                         {
@@ -568,8 +573,12 @@ namespace PortalPluginsManager.Messages
                     //FINISH CHECK IF DEVICE IS CONNECTED
 
                 }
-                // Terminate runs even when Init failed.
-                ret = CIDBio.Terminate();
+                // Terminate runs only when this check initialised the library, so a user that
+                // already holds it keeps it.
+                if (ret == RetCode.RET_OK)
+                {
+                    ret = CIDBio.Terminate();
+                }
             }
             else
             {

@@ -15,13 +15,15 @@ namespace PortalPluginsManager.Printing
             var scope = new ManagementScope(@"\root\cimv2");
             scope.Connect();
 
-            // Select Printers from WMI Object Collections
-            var searcher = new ManagementObjectSearcher(
-                "SELECT * FROM Win32_Printer");
-
             string printerName = "";
+            // Select Printers from WMI Object Collections; the searcher, the collection and each
+            // row are released after use.
+            using (var searcher = new ManagementObjectSearcher(
+                "SELECT * FROM Win32_Printer"))
+            using (ManagementObjectCollection printers = searcher.Get())
             // There is no break, so with duplicate names the last match decides the result.
-            foreach (ManagementObject printer in searcher.Get())
+            foreach (ManagementObject printer in printers)
+            using (printer)
             {
                 // Reads Name without a null check, so a WMI row with no Name would throw here.
                 printerName = printer["Name"].ToString().ToLower();
@@ -67,12 +69,14 @@ namespace PortalPluginsManager.Printing
 
             String str = string.Format("Select * FROM Win32_Printer Where Name = '{0}'", strPrinterName);
 
-            ManagementObjectSearcher mgmtSearcher = new ManagementObjectSearcher(str);
+            // The searcher, the collection and each row are released after use.
+            using (ManagementObjectSearcher mgmtSearcher = new ManagementObjectSearcher(str))
 
-            ManagementObjectCollection mgmtPrintersCollection = mgmtSearcher.Get();
+            using (ManagementObjectCollection mgmtPrintersCollection = mgmtSearcher.Get())
 
             foreach (ManagementObject mo in mgmtPrintersCollection)
 
+            using (mo)
             {
 
                 // Only the first match is used; an unknown printer leaves the result as an empty

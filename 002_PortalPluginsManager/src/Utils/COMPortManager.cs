@@ -29,6 +29,8 @@ namespace PortalPluginsManager.Utils
 
         public bool IsDisposed { get { return disposed; } }
 
+        public bool IsOpen { get { return port.IsOpen; } }
+
         public bool OpenPort()
         {
             try

@@ -693,9 +693,11 @@ namespace PortalPluginsManager.Utils
             catch (Exception eRead)
             {
                 LogException(DateTime.Now.ToString(), eRead.Message, EventLogEntryType.Information);
-                // On any exception during the read, the reader is sent the red-LED failure signal,
-                // and null is returned.
-                comm.WriteData("@" + ImproxCommandsAndResponses.MDE_RS_LONG_BEEP_RED_LED_FAIL + "\r\n");
+                // On any exception during the read, the reader is sent the red-LED failure signal
+                // while its port is open, the port is closed, and null is returned.
+                if (comm.IsOpen)
+                    comm.WriteData("@" + ImproxCommandsAndResponses.MDE_RS_LONG_BEEP_RED_LED_FAIL + "\r\n");
+                comm.ClosePort();
             }
 
             return cardStringAndTypeRead;

@@ -357,7 +357,7 @@ namespace PortalPluginsManager.winscard
         /// <summary>
         /// Raw active protocol. Used with memory type cards
         /// </summary>
-        Raw = 0x4,
+        Raw = 0x10000,
 
         /// <summary>
         /// T=15 protocol.

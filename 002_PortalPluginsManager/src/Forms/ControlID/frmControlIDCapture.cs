@@ -92,6 +92,8 @@ namespace PortalPluginsManager.Forms.ControlID
         private void RenderImage(byte[] imageBuf, uint width, uint height)
         {
             Bitmap bmp = ImageBufferToBitmap(imageBuf, width, height);
+            // The image of the capture before is released.
+            fingerImage.Image?.Dispose();
             fingerImage.Image = bmp;
             fingerImage.Width = bmp.Width;
             fingerImage.Height = bmp.Height;

@@ -484,7 +484,7 @@ namespace PortalPluginsManager.Forms.allavan
 			if ((!m_bStayInCapture) && (!m_bStayInID) && (!m_bStayInEnroll) && (!m_bStayInEnrollandVerify))
 			{
 				SetText("Capture cancelled by user.", Red);
-				pbEnrollFingerDisplay.Image = null;
+				SetPreviewImage(null);
 
 				// -2 is returned only when every Stay flag is cleared, which is how a close or
 				// cancel is passed back to the capture loop.
@@ -589,9 +589,30 @@ namespace PortalPluginsManager.Forms.allavan
 				newHeight = pbEnrollFingerDisplay.Height;
 			}
 			m__bmp.UnlockBits(bitmapData);
-			pbEnrollFingerDisplay.Image = ResizeBitmap(m__bmp, newWidth, newHeight);
+			SetPreviewImage(ResizeBitmap(m__bmp, newWidth, newHeight));
+			m__bmp.Dispose();
 
 			return 0;
+		}
+
+		/// <summary>
+		/// The preview callback runs on the capture thread: the picture box is changed on the UI
+		/// thread, and the image it showed before is released. As with SetText, nothing is shown
+		/// once closing has begun.
+		/// </summary>
+		private void SetPreviewImage(Image image)
+		{
+			if (m_bClosingApp)
+			{
+				image?.Dispose();
+				return;
+			}
+			BeginInvoke((MethodInvoker)(() =>
+			{
+				Image previous = pbEnrollFingerDisplay.Image;
+				pbEnrollFingerDisplay.Image = image;
+				previous?.Dispose();
+			}));
 		}
 
         /// <summary>

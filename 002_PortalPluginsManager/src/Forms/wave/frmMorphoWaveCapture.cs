@@ -606,10 +606,14 @@ namespace PortalPluginsManager.Forms.wave
             Bitmap _bitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
             System.Drawing.Imaging.BitmapData _data = _bitmap.LockBits(new Rectangle(0, 0, width, height),
               System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
-            // Copies exactly width * height bytes from the start of the buffer into the locked
-            // bits, so the buffer must hold at least that many bytes. For example, a 400 x 300
-            // frame needs 120000 bytes, and a shorter buffer makes Marshal.Copy throw.
-            System.Runtime.InteropServices.Marshal.Copy(buffer, 0, _data.Scan0, width * height);
+            // Copies width * height bytes from the start of the buffer into the locked bits, a
+            // row at a time, since each row of the bitmap takes Stride bytes (a multiple of 4). The
+            // buffer must hold at least that many bytes. For example, a 400 x 300 frame needs
+            // 120000 bytes, and a shorter buffer makes Marshal.Copy throw.
+            for (int y = 0; y < height; y++)
+            {
+                System.Runtime.InteropServices.Marshal.Copy(buffer, y * width, _data.Scan0 + y * _data.Stride, width);
+            }
             _bitmap.UnlockBits(_data);
 
             // Create and associate greyscale palette
