@@ -22,9 +22,9 @@ namespace PortalPluginsManager.biometrics.morpho
             {
                 if (ParseDate(EXPIRY_DATE))
                 {
-                    // The first 24 hex digits are the 12 bytes of the date, as in the empty form
-                    // below.
-                    byte[] toBeSentTAGID = Utils.HexEncoding.stringToBytes(EXPIRY_DATE.Substring(0, 24));
+                    // The hex digits are the bytes of the date, cut to its 12 below, as in the
+                    // empty form.
+                    byte[] toBeSentTAGID = Utils.HexEncoding.stringToBytes(EXPIRY_DATE);
                     if (toBeSentTAGID.Length > maxLength)
                     {
                         toBeSentTAGID = toBeSentTAGID.Take(maxLength).ToArray();
