@@ -44,31 +44,13 @@ namespace CONTACTLESSCARDLib
         private void Init()
         {
             System.Runtime.InteropServices.ComTypes.IConnectionPoint pConnectionPoint = null;
-            // These bytes must identify the same outgoing interface that the sink implements. If
+            // This Guid must identify the same outgoing interface that the sink implements. If
             // the container exposes no such connection point, FindConnectionPoint throws and
             // m_ConnectionPoint stays null.
-            var MyGuid = new Guid(new byte[]
-            {
-                240,
-                175,
-                211,
-                5,
-                240,
-                144,
-                215,
-                17,
-                133,
-                254,
-                0,
-                96,
-                151,
-                17,
-                232,
-                175
-            });
+            var eventsInterfaceId = typeof(_ICardWriterEvents).GUID;
             checked
             {
-                m_ConnectionPointContainer.FindConnectionPoint(ref MyGuid, out pConnectionPoint);
+                m_ConnectionPointContainer.FindConnectionPoint(ref eventsInterfaceId, out pConnectionPoint);
                 m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)pConnectionPoint;
                 m_aEventSinkHelpers = new System.Collections.ArrayList();
             }
