@@ -73,16 +73,16 @@ namespace CONTACTLESSCARDLib
                         Init();
                     }
 
-                    var _ICardWriterEvents_SinkHelper = new _ICardWriterEvents_SinkHelper();
+                    var sink = new _ICardWriterEvents_SinkHelper();
                     // Advise registers a new sink for every handler, so each handler has its own
                     // cookie. If Advise throws, nothing is added to the list. The delegate is set
                     // only after Advise returns, so an event that arrives in between reaches a
                     // sink with a null delegate and is dropped.
-                    m_ConnectionPoint.Advise(_ICardWriterEvents_SinkHelper, out cookie);
-                    _ICardWriterEvents_SinkHelper.m_dwCookie = cookie;
-                    _ICardWriterEvents_SinkHelper.m_BufferReadDelegate = (_ICardWriterEvents_BufferReadEventHandler)Delegate.Combine(_ICardWriterEvents_SinkHelper.m_BufferReadDelegate, handler);
+                    m_ConnectionPoint.Advise(sink, out cookie);
+                    sink.m_dwCookie = cookie;
+                    sink.m_BufferReadDelegate = (_ICardWriterEvents_BufferReadEventHandler)Delegate.Combine(sink.m_BufferReadDelegate, handler);
                     // The sink is kept so that remove_BufferRead can find its cookie for Unadvise.
-                    m_aEventSinkHelpers.Add(_ICardWriterEvents_SinkHelper);
+                    m_aEventSinkHelpers.Add(sink);
                 }
                 finally
                 {
@@ -103,23 +103,23 @@ namespace CONTACTLESSCARDLib
                     if (m_aEventSinkHelpers != null)
                     {
                         int count = m_aEventSinkHelpers.Count;
-                        int num = 0;
+                        int index = 0;
                         if (0 < count)
                         {
                             do
                             {
-                                var _ICardWriterEvents_SinkHelper = (_ICardWriterEvents_SinkHelper)m_aEventSinkHelpers[num];
+                                var sink = (_ICardWriterEvents_SinkHelper)m_aEventSinkHelpers[index];
                                 // Only the first sink whose delegate equals the handler is
                                 // removed. Adding the same handler twice creates two sinks, so it
                                 // must be removed twice. A handler that was never added is
                                 // ignored.
-                                if (_ICardWriterEvents_SinkHelper.m_BufferReadDelegate != null && _ICardWriterEvents_SinkHelper.m_BufferReadDelegate.Equals(handler))
+                                if (sink.m_BufferReadDelegate != null && sink.m_BufferReadDelegate.Equals(handler))
                                 {
                                     // The sink leaves the list before Unadvise runs. If Unadvise
                                     // throws, the handler is no longer tracked but may still be
                                     // advised on the COM side.
-                                    m_aEventSinkHelpers.RemoveAt(num);
-                                    m_ConnectionPoint.Unadvise(_ICardWriterEvents_SinkHelper.m_dwCookie);
+                                    m_aEventSinkHelpers.RemoveAt(index);
+                                    m_ConnectionPoint.Unadvise(sink.m_dwCookie);
                                     // count was read before RemoveAt, so count <= 1 means the list
                                     // is now empty. For example, with one handler added, count is
                                     // 1 and the list holds nothing after removal. The connection
@@ -135,9 +135,9 @@ namespace CONTACTLESSCARDLib
                                     break;
                                 }
 
-                                num++;
+                                index++;
                             }
-                            while (num < count);
+                            while (index < count);
                         }
                     }
                 }
