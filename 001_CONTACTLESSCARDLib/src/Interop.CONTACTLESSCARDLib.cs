@@ -48,12 +48,9 @@ namespace CONTACTLESSCARDLib
             // the container exposes no such connection point, FindConnectionPoint throws and
             // m_ConnectionPoint stays null.
             var eventsInterfaceId = typeof(_ICardWriterEvents).GUID;
-            checked
-            {
-                m_ConnectionPointContainer.FindConnectionPoint(ref eventsInterfaceId, out pConnectionPoint);
-                m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)pConnectionPoint;
-                m_aEventSinkHelpers = new System.Collections.ArrayList();
-            }
+            m_ConnectionPointContainer.FindConnectionPoint(ref eventsInterfaceId, out pConnectionPoint);
+            m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)pConnectionPoint;
+            m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
 
         public void add_BufferRead(_ICardWriterEvents_BufferReadEventHandler handler)
@@ -62,89 +59,83 @@ namespace CONTACTLESSCARDLib
             // point and the cookies change together.
             System.Threading.Monitor.Enter(this);
             int cookie;
-            checked
+            try
             {
-                try
+                // The connection point is looked up lazily on the first subscription, and
+                // again after the last handler has been removed.
+                if (m_ConnectionPoint == null)
                 {
-                    // The connection point is looked up lazily on the first subscription, and
-                    // again after the last handler has been removed.
-                    if (m_ConnectionPoint == null)
-                    {
-                        Init();
-                    }
+                    Init();
+                }
 
-                    var sink = new _ICardWriterEvents_SinkHelper();
-                    // Advise registers a new sink for every handler, so each handler has its own
-                    // cookie. If Advise throws, nothing is added to the list. The delegate is set
-                    // only after Advise returns, so an event that arrives in between reaches a
-                    // sink with a null delegate and is dropped.
-                    m_ConnectionPoint.Advise(sink, out cookie);
-                    sink.m_dwCookie = cookie;
-                    sink.m_BufferReadDelegate = (_ICardWriterEvents_BufferReadEventHandler)Delegate.Combine(sink.m_BufferReadDelegate, handler);
-                    // The sink is kept so that remove_BufferRead can find its cookie for Unadvise.
-                    m_aEventSinkHelpers.Add(sink);
-                }
-                finally
-                {
-                    System.Threading.Monitor.Exit(this);
-                }
+                var sink = new _ICardWriterEvents_SinkHelper();
+                // Advise registers a new sink for every handler, so each handler has its own
+                // cookie. If Advise throws, nothing is added to the list. The delegate is set
+                // only after Advise returns, so an event that arrives in between reaches a
+                // sink with a null delegate and is dropped.
+                m_ConnectionPoint.Advise(sink, out cookie);
+                sink.m_dwCookie = cookie;
+                sink.m_BufferReadDelegate = (_ICardWriterEvents_BufferReadEventHandler)Delegate.Combine(sink.m_BufferReadDelegate, handler);
+                // The sink is kept so that remove_BufferRead can find its cookie for Unadvise.
+                m_aEventSinkHelpers.Add(sink);
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(this);
             }
         }
 
         public void remove_BufferRead(_ICardWriterEvents_BufferReadEventHandler handler)
         {
             System.Threading.Monitor.Enter(this);
-            checked
+            try
             {
-                try
+                // The list is null before the first add and after the last remove, so removing
+                // a handler then does nothing.
+                if (m_aEventSinkHelpers != null)
                 {
-                    // The list is null before the first add and after the last remove, so removing
-                    // a handler then does nothing.
-                    if (m_aEventSinkHelpers != null)
+                    int count = m_aEventSinkHelpers.Count;
+                    int index = 0;
+                    if (0 < count)
                     {
-                        int count = m_aEventSinkHelpers.Count;
-                        int index = 0;
-                        if (0 < count)
+                        do
                         {
-                            do
+                            var sink = (_ICardWriterEvents_SinkHelper)m_aEventSinkHelpers[index];
+                            // Only the first sink whose delegate equals the handler is
+                            // removed. Adding the same handler twice creates two sinks, so it
+                            // must be removed twice. A handler that was never added is
+                            // ignored.
+                            if (sink.m_BufferReadDelegate != null && sink.m_BufferReadDelegate.Equals(handler))
                             {
-                                var sink = (_ICardWriterEvents_SinkHelper)m_aEventSinkHelpers[index];
-                                // Only the first sink whose delegate equals the handler is
-                                // removed. Adding the same handler twice creates two sinks, so it
-                                // must be removed twice. A handler that was never added is
-                                // ignored.
-                                if (sink.m_BufferReadDelegate != null && sink.m_BufferReadDelegate.Equals(handler))
+                                // The sink leaves the list before Unadvise runs. If Unadvise
+                                // throws, the handler is no longer tracked but may still be
+                                // advised on the COM side.
+                                m_aEventSinkHelpers.RemoveAt(index);
+                                m_ConnectionPoint.Unadvise(sink.m_dwCookie);
+                                // count was read before RemoveAt, so count <= 1 means the list
+                                // is now empty. For example, with one handler added, count is
+                                // 1 and the list holds nothing after removal. The connection
+                                // point is then released and both fields are nulled, so the
+                                // next add_BufferRead runs Init again.
+                                if (count <= 1)
                                 {
-                                    // The sink leaves the list before Unadvise runs. If Unadvise
-                                    // throws, the handler is no longer tracked but may still be
-                                    // advised on the COM side.
-                                    m_aEventSinkHelpers.RemoveAt(index);
-                                    m_ConnectionPoint.Unadvise(sink.m_dwCookie);
-                                    // count was read before RemoveAt, so count <= 1 means the list
-                                    // is now empty. For example, with one handler added, count is
-                                    // 1 and the list holds nothing after removal. The connection
-                                    // point is then released and both fields are nulled, so the
-                                    // next add_BufferRead runs Init again.
-                                    if (count <= 1)
-                                    {
-                                        Marshal.ReleaseComObject(m_ConnectionPoint);
-                                        m_ConnectionPoint = null;
-                                        m_aEventSinkHelpers = null;
-                                    }
-
-                                    break;
+                                    Marshal.ReleaseComObject(m_ConnectionPoint);
+                                    m_ConnectionPoint = null;
+                                    m_aEventSinkHelpers = null;
                                 }
 
-                                index++;
+                                break;
                             }
-                            while (index < count);
+
+                            index++;
                         }
+                        while (index < count);
                     }
                 }
-                finally
-                {
-                    System.Threading.Monitor.Exit(this);
-                }
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(this);
             }
         }
 
