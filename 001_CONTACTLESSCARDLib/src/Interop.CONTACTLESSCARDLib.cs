@@ -49,7 +49,7 @@ namespace CONTACTLESSCARDLib
             // m_ConnectionPoint stays null.
             var eventsInterfaceId = typeof(_ICardWriterEvents).GUID;
             m_ConnectionPointContainer.FindConnectionPoint(ref eventsInterfaceId, out pConnectionPoint);
-            m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)pConnectionPoint;
+            m_ConnectionPoint = pConnectionPoint;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
 

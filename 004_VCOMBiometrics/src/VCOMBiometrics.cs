@@ -148,7 +148,7 @@ namespace VCOMBiometrics
 				// Each record's address is the buffer start plus the summed sizes of the earlier
 				// records. The records are read as a packed array, so with a 40-byte struct the
 				// third one starts at byte 80.
-				IntPtr tl_i_ptr = new IntPtr(((IntPtr)ptr).ToInt64() + nSize);
+				IntPtr tl_i_ptr = new IntPtr(ptr.ToInt64() + nSize);
 				nSize += Marshal.SizeOf(tl[i]);
 				// The records are copied into managed structs here, before the buffer is released
 				// below, so they stay usable after the release.
@@ -435,7 +435,7 @@ namespace VCOMBiometrics
 
             for (int i = 0; i < nNumOfDBs; i++)
             {
-                IntPtr tl_i_ptr = new IntPtr(((IntPtr)ptr).ToInt64() + nSize);
+                IntPtr tl_i_ptr = new IntPtr(ptr.ToInt64() + nSize);
                 nSize += Marshal.SizeOf(tl[i]);
                 tl[i] = (MX00_DB_METRICS)Marshal.PtrToStructure(tl_i_ptr, typeof(MX00_DB_METRICS));
             }
@@ -743,7 +743,7 @@ namespace VCOMBiometrics
                                     {
                                         ret = V100_GENERAL_ERROR_CODES.GEN_OK;
                                         for (int i = 0; i < ls.m_V100InterfaceConfigType.Native_Image_Size_X * ls.m_V100InterfaceConfigType.Native_Image_Size_Y; i++)
-                                            pnFinalImage[i] = (byte)255;
+                                            pnFinalImage[i] = 255;
                                     }
                                     if (ret == V100_GENERAL_ERROR_CODES.GEN_OK)
                                     {
@@ -862,7 +862,7 @@ namespace VCOMBiometrics
                 else
                 {
                     for (int i = 0; i < ls.m_V100InterfaceConfigType.Native_Image_Size_X * ls.m_V100InterfaceConfigType.Native_Image_Size_Y; i++)
-                        imageBuf[i] = (byte)255;
+                        imageBuf[i] = 255;
                     int nUserCancelledFromCaptureCB = callbackFunc(imageBuf,
                                                                    ls.m_V100InterfaceConfigType.Native_Image_Size_X,
                                                                    ls.m_V100InterfaceConfigType.Native_Image_Size_Y,
@@ -993,7 +993,7 @@ namespace VCOMBiometrics
 
             // The first capture becomes the reference template. Later captures are matched against
             // it.
-            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageEnroll, ref nComSizeX, ref nComSizeY, TemplateEnroll, ref pTemplateSizeEnroll_1, ref pnLiveTemplateOrderingIndex, (int)1, (int)1);
+            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageEnroll, ref nComSizeX, ref nComSizeY, TemplateEnroll, ref pTemplateSizeEnroll_1, ref pnLiveTemplateOrderingIndex, 1, 1);
             if (ret != V100_GENERAL_ERROR_CODES.GEN_OK)
                 return VCOM_BIO_ENROLL_VERIFY_CODES.BIO_ENV_ERR;
 
@@ -1001,7 +1001,7 @@ namespace VCOMBiometrics
             int nUserCancelledFromCaptureCB = callbackFunc(compImageEnroll, V100InterfaceConfigType.Composite_Image_Size_X, V100InterfaceConfigType.Composite_Image_Size_Y, 1, 0, VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, eVCOM_sts);
             System.Threading.Thread.Sleep(100);
             
-            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageVerify, ref nComSizeX, ref nComSizeY, TemplateVerify, ref pTemplateSizeVerify_1, ref pnLiveTemplateOrderingIndex, (int)1, (int)1);
+            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageVerify, ref nComSizeX, ref nComSizeY, TemplateVerify, ref pTemplateSizeVerify_1, ref pnLiveTemplateOrderingIndex, 1, 1);
                  
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, V100InterfaceConfigType, null);
             nUserCancelledFromCaptureCB = callbackFunc(compImageVerify, V100InterfaceConfigType.Composite_Image_Size_X, V100InterfaceConfigType.Composite_Image_Size_Y, 1, 0, VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, eVCOM_sts);
@@ -1014,7 +1014,7 @@ namespace VCOMBiometrics
                 return VCOM_BIO_ENROLL_VERIFY_CODES.BIO_ENV_ERR_DIFF_FINGER;
 
             System.Threading.Thread.Sleep(100);
-            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageSecondVerify, ref nComSizeX, ref nComSizeY, TemplateSecondVerify, ref pTemplateSizeSecondVerify_1, ref pnLiveTemplateOrderingIndex, (int)1, (int)1);
+            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageSecondVerify, ref nComSizeX, ref nComSizeY, TemplateSecondVerify, ref pTemplateSizeSecondVerify_1, ref pnLiveTemplateOrderingIndex, 1, 1);
 
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, V100InterfaceConfigType, null);
             nUserCancelledFromCaptureCB = callbackFunc(compImageSecondVerify, V100InterfaceConfigType.Composite_Image_Size_X, V100InterfaceConfigType.Composite_Image_Size_Y, 1, 0, VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, eVCOM_sts);
@@ -1028,7 +1028,7 @@ namespace VCOMBiometrics
             System.Threading.Thread.Sleep(100);
             // The third capture overwrites the second verify buffers, so the final match compares
             // the first verify with this new capture.
-            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageSecondVerify, ref nComSizeX, ref nComSizeY, TemplateSecondVerify, ref pTemplateSizeSecondVerify_1, ref pnLiveTemplateOrderingIndex, (int)1, (int)1);
+            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageSecondVerify, ref nComSizeX, ref nComSizeY, TemplateSecondVerify, ref pTemplateSizeSecondVerify_1, ref pnLiveTemplateOrderingIndex, 1, 1);
 
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, V100InterfaceConfigType, null);
             nUserCancelledFromCaptureCB = callbackFunc(compImageSecondVerify, V100InterfaceConfigType.Composite_Image_Size_X, V100InterfaceConfigType.Composite_Image_Size_Y, 1, 0, VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, eVCOM_sts);
