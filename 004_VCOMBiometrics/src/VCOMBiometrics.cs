@@ -47,7 +47,7 @@ namespace VCOMBiometrics
 		{
 			m_LumiSensorList = new ArrayList();
 			int nNumOfSensors = 0;
-            V100_GENERAL_ERROR_CODES hr = VCOMWrapper.VCOMWrapper.V100_Get_Num_USB_Devices(ref nNumOfSensors);
+            V100_GENERAL_ERROR_CODES hr = V100_Get_Num_USB_Devices(ref nNumOfSensors);
 
 			if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
 				return false;
