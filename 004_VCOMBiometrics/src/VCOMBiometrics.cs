@@ -140,7 +140,7 @@ namespace VCOMBiometrics
 
 			arrgroupRecords = new DBGroupRecord[nNumOfDBs];
 
-			MX00_DB_METRICS[] tl = new MX00_DB_METRICS[nNumOfDBs];
+			MX00_DB_METRICS[] groupMetrics = new MX00_DB_METRICS[nNumOfDBs];
 			int nSize = 0;
 
 			for (int i = 0; i < nNumOfDBs; i++)
@@ -148,11 +148,11 @@ namespace VCOMBiometrics
 				// Each record's address is the buffer start plus the summed sizes of the earlier
 				// records. The records are read as a packed array, so with a 40-byte struct the
 				// third one starts at byte 80.
-				IntPtr tl_i_ptr = new IntPtr(ptr.ToInt64() + nSize);
-				nSize += Marshal.SizeOf(tl[i]);
+				IntPtr recordPtr = new IntPtr(ptr.ToInt64() + nSize);
+				nSize += Marshal.SizeOf(groupMetrics[i]);
 				// The records are copied into managed structs here, before the buffer is released
 				// below, so they stay usable after the release.
-				tl[i] = (MX00_DB_METRICS)Marshal.PtrToStructure(tl_i_ptr, typeof(MX00_DB_METRICS));
+				groupMetrics[i] = (MX00_DB_METRICS)Marshal.PtrToStructure(recordPtr, typeof(MX00_DB_METRICS));
 			}
 
 			// The native metrics buffer is handed back only after every record has been copied out
@@ -164,11 +164,11 @@ namespace VCOMBiometrics
 			for (int i = 0; i < nNumOfDBs; i++)
 			{
                 // Set the working DB on the sensor
-                hr = V100_ID_Set_Working_DB(ref V100DevTransInfo, tl[i].nGroupID);
+                hr = V100_ID_Set_Working_DB(ref V100DevTransInfo, groupMetrics[i].nGroupID);
                 V100_OP_ERROR eOPErr = WaitForOperationCompletion(ref V100DevTransInfo, V100InterfaceConfigType, null);
                 // The caller's display text is updated for each group in turn, so after the scan
                 // it shows the last group visited, not the one that was working before.
-                m_IDSetWorkingDBText(tl[i].nGroupID);
+                m_IDSetWorkingDBText(groupMetrics[i].nGroupID);
 
                 UserRecord[] userRecords;
                 MX00_DB_METRICS dbMetric = new MX00_DB_METRICS();
@@ -430,19 +430,19 @@ namespace VCOMBiometrics
                 return VCOM_BIO_ERROR_CODES.BIO_ERR_NO_DBS_FOUND;
             }
 
-            MX00_DB_METRICS[] tl = new MX00_DB_METRICS[nNumOfDBs];
+            MX00_DB_METRICS[] groupMetrics = new MX00_DB_METRICS[nNumOfDBs];
             int nSize = 0;
 
             for (int i = 0; i < nNumOfDBs; i++)
             {
-                IntPtr tl_i_ptr = new IntPtr(ptr.ToInt64() + nSize);
-                nSize += Marshal.SizeOf(tl[i]);
-                tl[i] = (MX00_DB_METRICS)Marshal.PtrToStructure(tl_i_ptr, typeof(MX00_DB_METRICS));
+                IntPtr recordPtr = new IntPtr(ptr.ToInt64() + nSize);
+                nSize += Marshal.SizeOf(groupMetrics[i]);
+                groupMetrics[i] = (MX00_DB_METRICS)Marshal.PtrToStructure(recordPtr, typeof(MX00_DB_METRICS));
             }
 
             m_LumiSensorDBList = new ArrayList();
             for (int i = 0; i < nNumOfDBs; i++)
-                m_LumiSensorDBList.Add(new DBMetric(tl[i]));
+                m_LumiSensorDBList.Add(new DBMetric(groupMetrics[i]));
 
             // The caller's reference is replaced with this component's own list, so both refer to
             // the same ArrayList.
