@@ -22,7 +22,7 @@ namespace VCOMBiometrics
         {
             m_strUserID = strUserID;
             m_nFingerID = nFingerID;
-            SetStrFingerID();
+            SetFingerName();
         }
 
         public string UserID
@@ -38,10 +38,10 @@ namespace VCOMBiometrics
         }
 
         /// <summary>
-        /// Despite its name this is the readable finger name; GetFingerID returns the number, and
+        /// The readable finger name; GetFingerID returns the number, and
         /// setting this does not change that number.
         /// </summary>
-        public string FingerID
+        public string FingerName
         {
             get
             {
@@ -62,7 +62,7 @@ namespace VCOMBiometrics
         /// Numbers 0 to 9 run from the left pinky across to the right pinky, 4 and 5 being the
         /// thumbs; any other number gives an empty name.
         /// </summary>
-        private void SetStrFingerID()
+        private void SetFingerName()
         {
             switch (m_nFingerID)
             {
