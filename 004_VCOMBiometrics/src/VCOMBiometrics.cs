@@ -730,26 +730,26 @@ namespace VCOMBiometrics
                                     // sets that field before it starts waiting.
                                     Sensor ls = (Sensor)m_LumiSensorList[(int)m_SelectedSensorID];
                                     uint pnImageSize = 0;
-                                    byte[] pnFinalImage = new byte[V100InterfaceConfigType.Native_Image_Size_X * V100InterfaceConfigType.Native_Image_Size_Y];
+                                    byte[] previewImage = new byte[V100InterfaceConfigType.Native_Image_Size_X * V100InterfaceConfigType.Native_Image_Size_Y];
                                     // MIRLIN and DUALIO sensors get a solid white frame of 255
                                     // bytes instead of a live image, so callers still receive a
                                     // frame of the native size.
                                     if ((ls.m_sensorType != _V100_SENSOR_TYPE.MIRLIN) &&
                                         (ls.m_sensorType != _V100_SENSOR_TYPE.DUALIO))
                                     {
-                                        ret = V100_Get_Image(ref pDev, V100_IMAGE_TYPE.IMAGE_NATIVE_1, pnFinalImage, ref pnImageSize);
+                                        ret = V100_Get_Image(ref pDev, V100_IMAGE_TYPE.IMAGE_NATIVE_1, previewImage, ref pnImageSize);
                                     }
                                     else
                                     {
                                         ret = V100_GENERAL_ERROR_CODES.GEN_OK;
                                         for (int i = 0; i < ls.m_V100InterfaceConfigType.Native_Image_Size_X * ls.m_V100InterfaceConfigType.Native_Image_Size_Y; i++)
-                                            pnFinalImage[i] = 255;
+                                            previewImage[i] = 255;
                                     }
                                     if (ret == V100_GENERAL_ERROR_CODES.GEN_OK)
                                     {
                                         if (callbackFunc != null)
                                         {
-                                            int userCancelled = callbackFunc(pnFinalImage,
+                                            int userCancelled = callbackFunc(previewImage,
                                                                              V100InterfaceConfigType.Native_Image_Size_X,
                                                                              V100InterfaceConfigType.Native_Image_Size_Y,
                                                                              1, 0,
