@@ -47,7 +47,7 @@ namespace VCOMBiometrics
 		{
 			m_LumiSensorList = new ArrayList();
 			int nNumOfSensors = 0;
-            V100_GENERAL_ERROR_CODES hr = VCOMWrapper.VCOMWrapper.V100_Get_Num_USB_Devices(ref nNumOfSensors);
+            V100_GENERAL_ERROR_CODES hr = V100_Get_Num_USB_Devices(ref nNumOfSensors);
 
 			if (hr != V100_GENERAL_ERROR_CODES.GEN_OK)
 				return false;
@@ -140,7 +140,7 @@ namespace VCOMBiometrics
 
 			arrgroupRecords = new DBGroupRecord[nNumOfDBs];
 
-			MX00_DB_METRICS[] tl = new MX00_DB_METRICS[nNumOfDBs];
+			MX00_DB_METRICS[] groupMetrics = new MX00_DB_METRICS[nNumOfDBs];
 			int nSize = 0;
 
 			for (int i = 0; i < nNumOfDBs; i++)
@@ -148,11 +148,11 @@ namespace VCOMBiometrics
 				// Each record's address is the buffer start plus the summed sizes of the earlier
 				// records. The records are read as a packed array, so with a 40-byte struct the
 				// third one starts at byte 80.
-				IntPtr tl_i_ptr = new IntPtr(((IntPtr)ptr).ToInt64() + nSize);
-				nSize += Marshal.SizeOf(tl[i]);
+				IntPtr recordPtr = new IntPtr(ptr.ToInt64() + nSize);
+				nSize += Marshal.SizeOf(groupMetrics[i]);
 				// The records are copied into managed structs here, before the buffer is released
 				// below, so they stay usable after the release.
-				tl[i] = (MX00_DB_METRICS)Marshal.PtrToStructure(tl_i_ptr, typeof(MX00_DB_METRICS));
+				groupMetrics[i] = (MX00_DB_METRICS)Marshal.PtrToStructure(recordPtr, typeof(MX00_DB_METRICS));
 			}
 
 			// The native metrics buffer is handed back only after every record has been copied out
@@ -164,11 +164,11 @@ namespace VCOMBiometrics
 			for (int i = 0; i < nNumOfDBs; i++)
 			{
                 // Set the working DB on the sensor
-                hr = V100_ID_Set_Working_DB(ref V100DevTransInfo, tl[i].nGroupID);
+                hr = V100_ID_Set_Working_DB(ref V100DevTransInfo, groupMetrics[i].nGroupID);
                 V100_OP_ERROR eOPErr = WaitForOperationCompletion(ref V100DevTransInfo, V100InterfaceConfigType, null);
                 // The caller's display text is updated for each group in turn, so after the scan
                 // it shows the last group visited, not the one that was working before.
-                m_IDSetWorkingDBText(tl[i].nGroupID);
+                m_IDSetWorkingDBText(groupMetrics[i].nGroupID);
 
                 UserRecord[] userRecords;
                 MX00_DB_METRICS dbMetric = new MX00_DB_METRICS();
@@ -430,19 +430,19 @@ namespace VCOMBiometrics
                 return VCOM_BIO_ERROR_CODES.BIO_ERR_NO_DBS_FOUND;
             }
 
-            MX00_DB_METRICS[] tl = new MX00_DB_METRICS[nNumOfDBs];
+            MX00_DB_METRICS[] groupMetrics = new MX00_DB_METRICS[nNumOfDBs];
             int nSize = 0;
 
             for (int i = 0; i < nNumOfDBs; i++)
             {
-                IntPtr tl_i_ptr = new IntPtr(((IntPtr)ptr).ToInt64() + nSize);
-                nSize += Marshal.SizeOf(tl[i]);
-                tl[i] = (MX00_DB_METRICS)Marshal.PtrToStructure(tl_i_ptr, typeof(MX00_DB_METRICS));
+                IntPtr recordPtr = new IntPtr(ptr.ToInt64() + nSize);
+                nSize += Marshal.SizeOf(groupMetrics[i]);
+                groupMetrics[i] = (MX00_DB_METRICS)Marshal.PtrToStructure(recordPtr, typeof(MX00_DB_METRICS));
             }
 
             m_LumiSensorDBList = new ArrayList();
             for (int i = 0; i < nNumOfDBs; i++)
-                m_LumiSensorDBList.Add(new DBMetric(tl[i]));
+                m_LumiSensorDBList.Add(new DBMetric(groupMetrics[i]));
 
             // The caller's reference is replaced with this component's own list, so both refer to
             // the same ArrayList.
@@ -730,26 +730,26 @@ namespace VCOMBiometrics
                                     // sets that field before it starts waiting.
                                     Sensor ls = (Sensor)m_LumiSensorList[(int)m_SelectedSensorID];
                                     uint pnImageSize = 0;
-                                    byte[] pnFinalImage = new byte[V100InterfaceConfigType.Native_Image_Size_X * V100InterfaceConfigType.Native_Image_Size_Y];
+                                    byte[] previewImage = new byte[V100InterfaceConfigType.Native_Image_Size_X * V100InterfaceConfigType.Native_Image_Size_Y];
                                     // MIRLIN and DUALIO sensors get a solid white frame of 255
                                     // bytes instead of a live image, so callers still receive a
                                     // frame of the native size.
                                     if ((ls.m_sensorType != _V100_SENSOR_TYPE.MIRLIN) &&
                                         (ls.m_sensorType != _V100_SENSOR_TYPE.DUALIO))
                                     {
-                                        ret = V100_Get_Image(ref pDev, V100_IMAGE_TYPE.IMAGE_NATIVE_1, pnFinalImage, ref pnImageSize);
+                                        ret = V100_Get_Image(ref pDev, V100_IMAGE_TYPE.IMAGE_NATIVE_1, previewImage, ref pnImageSize);
                                     }
                                     else
                                     {
                                         ret = V100_GENERAL_ERROR_CODES.GEN_OK;
                                         for (int i = 0; i < ls.m_V100InterfaceConfigType.Native_Image_Size_X * ls.m_V100InterfaceConfigType.Native_Image_Size_Y; i++)
-                                            pnFinalImage[i] = (byte)255;
+                                            previewImage[i] = 255;
                                     }
                                     if (ret == V100_GENERAL_ERROR_CODES.GEN_OK)
                                     {
                                         if (callbackFunc != null)
                                         {
-                                            int userCancelled = callbackFunc(pnFinalImage,
+                                            int userCancelled = callbackFunc(previewImage,
                                                                              V100InterfaceConfigType.Native_Image_Size_X,
                                                                              V100InterfaceConfigType.Native_Image_Size_Y,
                                                                              1, 0,
@@ -862,7 +862,7 @@ namespace VCOMBiometrics
                 else
                 {
                     for (int i = 0; i < ls.m_V100InterfaceConfigType.Native_Image_Size_X * ls.m_V100InterfaceConfigType.Native_Image_Size_Y; i++)
-                        imageBuf[i] = (byte)255;
+                        imageBuf[i] = 255;
                     int nUserCancelledFromCaptureCB = callbackFunc(imageBuf,
                                                                    ls.m_V100InterfaceConfigType.Native_Image_Size_X,
                                                                    ls.m_V100InterfaceConfigType.Native_Image_Size_Y,
@@ -993,7 +993,7 @@ namespace VCOMBiometrics
 
             // The first capture becomes the reference template. Later captures are matched against
             // it.
-            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageEnroll, ref nComSizeX, ref nComSizeY, TemplateEnroll, ref pTemplateSizeEnroll_1, ref pnLiveTemplateOrderingIndex, (int)1, (int)1);
+            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageEnroll, ref nComSizeX, ref nComSizeY, TemplateEnroll, ref pTemplateSizeEnroll_1, ref pnLiveTemplateOrderingIndex, 1, 1);
             if (ret != V100_GENERAL_ERROR_CODES.GEN_OK)
                 return VCOM_BIO_ENROLL_VERIFY_CODES.BIO_ENV_ERR;
 
@@ -1001,7 +1001,7 @@ namespace VCOMBiometrics
             int nUserCancelledFromCaptureCB = callbackFunc(compImageEnroll, V100InterfaceConfigType.Composite_Image_Size_X, V100InterfaceConfigType.Composite_Image_Size_Y, 1, 0, VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, eVCOM_sts);
             System.Threading.Thread.Sleep(100);
             
-            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageVerify, ref nComSizeX, ref nComSizeY, TemplateVerify, ref pTemplateSizeVerify_1, ref pnLiveTemplateOrderingIndex, (int)1, (int)1);
+            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageVerify, ref nComSizeX, ref nComSizeY, TemplateVerify, ref pTemplateSizeVerify_1, ref pnLiveTemplateOrderingIndex, 1, 1);
                  
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, V100InterfaceConfigType, null);
             nUserCancelledFromCaptureCB = callbackFunc(compImageVerify, V100InterfaceConfigType.Composite_Image_Size_X, V100InterfaceConfigType.Composite_Image_Size_Y, 1, 0, VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, eVCOM_sts);
@@ -1014,7 +1014,7 @@ namespace VCOMBiometrics
                 return VCOM_BIO_ENROLL_VERIFY_CODES.BIO_ENV_ERR_DIFF_FINGER;
 
             System.Threading.Thread.Sleep(100);
-            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageSecondVerify, ref nComSizeX, ref nComSizeY, TemplateSecondVerify, ref pTemplateSizeSecondVerify_1, ref pnLiveTemplateOrderingIndex, (int)1, (int)1);
+            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageSecondVerify, ref nComSizeX, ref nComSizeY, TemplateSecondVerify, ref pTemplateSizeSecondVerify_1, ref pnLiveTemplateOrderingIndex, 1, 1);
 
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, V100InterfaceConfigType, null);
             nUserCancelledFromCaptureCB = callbackFunc(compImageSecondVerify, V100InterfaceConfigType.Composite_Image_Size_X, V100InterfaceConfigType.Composite_Image_Size_Y, 1, 0, VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, eVCOM_sts);
@@ -1028,7 +1028,7 @@ namespace VCOMBiometrics
             System.Threading.Thread.Sleep(100);
             // The third capture overwrites the second verify buffers, so the final match compares
             // the first verify with this new capture.
-            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageSecondVerify, ref nComSizeX, ref nComSizeY, TemplateSecondVerify, ref pTemplateSizeSecondVerify_1, ref pnLiveTemplateOrderingIndex, (int)1, (int)1);
+            ret = V100_Capture(ref ls.m_V100DevTransInfo, compImageSecondVerify, ref nComSizeX, ref nComSizeY, TemplateSecondVerify, ref pTemplateSizeSecondVerify_1, ref pnLiveTemplateOrderingIndex, 1, 1);
 
             eOPErr = WaitForOperationCompletion(ref ls.m_V100DevTransInfo, V100InterfaceConfigType, null);
             nUserCancelledFromCaptureCB = callbackFunc(compImageSecondVerify, V100InterfaceConfigType.Composite_Image_Size_X, V100InterfaceConfigType.Composite_Image_Size_Y, 1, 0, VCOM_BIO_STATUS_TYPE.STATUS_COMPOSITE_IMAGE, eVCOM_sts);
