@@ -7,7 +7,7 @@ namespace PortalPluginsExtensionExample
 {
     public static class Extension
     {
-        private static JavaScriptSerializer json;
+        private static JavaScriptSerializer serializer;
 
         private static string enrollRequest = "enroll"; //ONLY WHEN THIS REQUEST IS RECEIVED, THE PLUGIN CAN SEND THE USER DATA
         private static string validationRequest = "validatePlugin"; //PORTAL APP WILL SEND THIS REQUEST TO PLUGIN WHEN USER CLICKS ON "VALIDATE" BUTTON
@@ -39,15 +39,15 @@ namespace PortalPluginsExtensionExample
             }
             else if (commandType == enrollRequest) //IF ENROLL REQUEST IS RECEIVED, PLUGIN CAN SEND THE USER DATA ON THE PORTAL APP
             {
-                    enrollDataTypes enrollDataTypes = new enrollDataTypes();
+                    enrollDataTypes dataTypes = new enrollDataTypes();
                     BiometricFingerPositions biometricFingerPositions = new BiometricFingerPositions();
 
                     // Each entry carries one real credential and sets the other fields to "0".
                     // Here the template goes in data, together with its finger position and
                     // quality.
-                    extension_response_enroll_data enrollData1 = new extension_response_enroll_data { type = enrollDataTypes.FINGER, data = "KJHDVJDSFSJDFOFSOF90847959084343843249", finger = biometricFingerPositions.RIGHT_THUMB, templateQuality = "45", card = "0", pin = "0" };
-                    extension_response_enroll_data enrollData2 = new extension_response_enroll_data { type = enrollDataTypes.CARD, data = "0", finger = biometricFingerPositions.UNKNOWN_FINGER, templateQuality = "0", card = "643764837644", pin = "0" };
-                    extension_response_enroll_data enrollData3 = new extension_response_enroll_data { type = enrollDataTypes.PIN, data = "0", finger = biometricFingerPositions.UNKNOWN_FINGER, templateQuality = "0", card = "0", pin = "1234" };
+                    extension_response_enroll_data enrollData1 = new extension_response_enroll_data { type = dataTypes.FINGER, data = "KJHDVJDSFSJDFOFSOF90847959084343843249", finger = biometricFingerPositions.RIGHT_THUMB, templateQuality = "45", card = "0", pin = "0" };
+                    extension_response_enroll_data enrollData2 = new extension_response_enroll_data { type = dataTypes.CARD, data = "0", finger = biometricFingerPositions.UNKNOWN_FINGER, templateQuality = "0", card = "643764837644", pin = "0" };
+                    extension_response_enroll_data enrollData3 = new extension_response_enroll_data { type = dataTypes.PIN, data = "0", finger = biometricFingerPositions.UNKNOWN_FINGER, templateQuality = "0", card = "0", pin = "1234" };
                     // Three entries are sent, in this order: finger, card, PIN.
                     extension_response_enroll_data[] enrollNewUserData = { enrollData1, enrollData2, enrollData3 };
                     // validatePlugin is left null here, so the serialized enroll answer carries no
@@ -60,7 +60,7 @@ namespace PortalPluginsExtensionExample
         /// <summary>
         /// The serializer is created on first use and then reused.
         /// </summary>
-        private static JavaScriptSerializer JSON { get { return json ?? (json = new JavaScriptSerializer()); } }
+        private static JavaScriptSerializer JSON { get { return serializer ?? (serializer = new JavaScriptSerializer()); } }
 
         /// <summary>
         /// An extension method on string. A null input throws at Trim. Surrounding whitespace is
