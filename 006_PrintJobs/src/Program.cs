@@ -140,11 +140,11 @@ namespace PrintJobs
             {
                 // job name has the format printer_name, job_id
                 string jobName = job.Properties["Name"].Value.ToString();
-                char[] c = new char[1];
-                c[0] = Convert.ToChar(",");
+                char[] separator = new char[1];
+                separator[0] = Convert.ToChar(",");
                 // The WMI job Name is "printer, id", so the text before the first comma is the
                 // printer and index 1 is the id part.
-                string printerName = jobName.Split(c)[0];
+                string printerName = jobName.Split(separator)[0];
                 string jobDocmentName = job.Properties["Document"].Value.ToString();
 
                 // A null or blank name lists jobs for every printer.
@@ -158,11 +158,11 @@ namespace PrintJobs
                         queuesCollection.TryGetValue(printerName, out queues);
                         // The list was fetched from the dictionary, so adding to it updates the
                         // stored entry in place.
-                        queues.Add(jobDocmentName + "[" + jobName.Split(c)[1]+ "]");
+                        queues.Add(jobDocmentName + "[" + jobName.Split(separator)[1]+ "]");
                     }
                     else
                     {
-                        queues.Add(jobDocmentName + "[" + jobName.Split(c)[1] + "]");
+                        queues.Add(jobDocmentName + "[" + jobName.Split(separator)[1] + "]");
                         queuesCollection.Add(printerName, queues);
                     }
                 }
@@ -205,21 +205,21 @@ namespace PrintJobs
                             using (PrintQueue printQueue = new PrintQueue(printServer, printerName))
                             {
                                 int job_id;
-                                int strStart = q.LastIndexOf('[') + 1;
+                                int idStart = q.LastIndexOf('[') + 1;
                                 // Length from the last '[' to the last ']', so an entry "report[42]"
                                 // gives start 7, length 2 and the text "42"; brackets inside the
                                 // document name do not shift it.
-                                int strEnd = q.LastIndexOf(']') - strStart;
+                                int idLength = q.LastIndexOf(']') - idStart;
                           
                                 // A failed parse is not checked and leaves job_id at 0, which is then
                                 // passed to GetJob.
-                                Int32.TryParse(q.Substring(strStart, strEnd).Trim(), out job_id);
+                                Int32.TryParse(q.Substring(idStart, idLength).Trim(), out job_id);
 
                             
                                 // Cancel the printer job.
-                                using (PrintSystemJobInfo il = printQueue.GetJob(job_id))
+                                using (PrintSystemJobInfo job = printQueue.GetJob(job_id))
                                 {
-                                    il.Cancel();
+                                    job.Cancel();
                                 }
 
                                 return true;
