@@ -105,7 +105,7 @@ namespace PrintJobs
 
         public static string GetDriverName(string strPrinterName)
         {
-            string strDefaultDriverName = String.Empty;
+            string driverName = String.Empty;
             if (strPrinterName.Contains(@"\"))
             {
                 // Backslashes are doubled and quotes escaped because the name is placed inside a
@@ -117,16 +117,16 @@ namespace PrintJobs
             {
                 strPrinterName = strPrinterName.Replace(@"'", @"\'");
             }
-            ManagementObjectSearcher mosDefaultPrinter = new ManagementObjectSearcher(string.Format("Select * FROM Win32_Printer Where Name = '{0}'", strPrinterName));
+            ManagementObjectSearcher printerSearcher = new ManagementObjectSearcher(string.Format("Select * FROM Win32_Printer Where Name = '{0}'", strPrinterName));
 
-            foreach (ManagementObject moDefaultPrinter in mosDefaultPrinter.Get())
+            foreach (ManagementObject printer in printerSearcher.Get())
             {
                 // Only the first matching printer is read; an unknown name returns an empty
                 // string.
-                strDefaultDriverName = moDefaultPrinter.Properties["DriverName"].Value.ToString();
+                driverName = printer.Properties["DriverName"].Value.ToString();
                 break;
             }
-            return strDefaultDriverName;
+            return driverName;
         }
 
         public static Dictionary<string, List<string>> GetPrintJobsCollection(string name)
