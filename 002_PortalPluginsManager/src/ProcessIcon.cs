@@ -653,11 +653,11 @@ namespace PortalPluginsManager
             var ret = "";
             if (commandEnrollType == EXT_GET_FEATURES_REQUEST)
             {
-                ret = Models.Features.features.Replace("%appVersion%", Messages.MessageHelpers.getAppVersion());
+                ret = Features.features.Replace("%appVersion%", MessageHelpers.getAppVersion());
             }
             else if (commandEnrollType == EXT_GET_SCHEMA_REQUEST)
             {
-                ret = Models.Features.schema.Replace("%appVersion%", Messages.MessageHelpers.getAppVersion());
+                ret = Features.schema.Replace("%appVersion%", MessageHelpers.getAppVersion());
             }
             else
             {

@@ -12,9 +12,9 @@ namespace PortalPluginsManager.Messages
         /// Builds a fresh PACSData on every call, so callers may modify the result without touching
         /// later calls.
         /// </summary>
-        private static PortalPluginsManager.Models.PACSData getPacsDevData() 
+        private static PACSData getPacsDevData() 
         {
-            PortalPluginsManager.Models.PACSData returnData = new PortalPluginsManager.Models.PACSData();
+            PACSData returnData = new PACSData();
 
             returnData.PACSMessage = "Success";
             // Each string value here is returned as written, with nothing parsed or recomputed, so
