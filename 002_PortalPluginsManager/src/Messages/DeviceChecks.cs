@@ -265,7 +265,7 @@ namespace PortalPluginsManager.Messages
                 {
                     // The capture form and finger position only satisfy the scanner manager's
                     // constructor. No capture is performed.
-                    SupremaCaptureForm supremaCaptureForm = new SupremaCaptureForm(2001, BiometricFingerPosition.RIGHT_INDEX);
+                    SupremaCaptureForm supremaCaptureForm = new SupremaCaptureForm((int)SupremaFormatEnum.UFM_TEMPLATE_TYPE_SUPREMA, BiometricFingerPosition.RIGHT_INDEX);
                     UFScannerManager ufScannerManager = new UFScannerManager(supremaCaptureForm);
                     UFS_STATUS result = ufScannerManager.Init();
 
@@ -327,14 +327,14 @@ namespace PortalPluginsManager.Messages
                             // Closing first clears an open left behind by an earlier call, so
                             // OpenDevice does not fail on a device that is already open. The
                             // device opened with 255 (auto) is closed with the same ID.
-                            short ntDeviceIdx = (short)0;
-                            short ntDeviceInfo = (short)255;
+                            short ntDeviceIdx = NBioAPI.Type.DEVICE_ID.NONE;
+                            short ntDeviceInfo = NBioAPI.Type.DEVICE_ID.AUTO;
                             nBioAPI.CloseDevice(ntDeviceIdx);
                             uint errorCode = nBioAPI.OpenDevice(ntDeviceInfo);
 
                             // Only a zero error code counts as connected. Any other code is
                             // reported as unplugged.
-                            if (errorCode == 0U)
+                            if (errorCode == NBioAPI.Error.NONE)
                             {
                                 nitgenCheck = StringConstants.VALID;
                             }
