@@ -54,10 +54,10 @@ namespace PortalPluginsManager.Messages
             store.Open(OpenFlags.ReadWrite);
             store.Add(new X509Certificate2(X509Certificate2.CreateFromCertFile(certPath)));
             store.Close();
-            X509Store store2 = new X509Store(StoreName.TrustedPublisher, StoreLocation.LocalMachine);
-            store2.Open(OpenFlags.ReadWrite);
-            store2.Add(new X509Certificate2(X509Certificate2.CreateFromCertFile(certPath)));
-            store2.Close();
+            X509Store publisherStore = new X509Store(StoreName.TrustedPublisher, StoreLocation.LocalMachine);
+            publisherStore.Open(OpenFlags.ReadWrite);
+            publisherStore.Add(new X509Certificate2(X509Certificate2.CreateFromCertFile(certPath)));
+            publisherStore.Close();
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace PortalPluginsManager.Messages
         /// </summary>
         public static string DevicesCheckMORPHO()
         {
-            string moprhoCheck = StringConstants.NOT_VALID;
+            string morphoCheck = StringConstants.NOT_VALID;
             
                 bool skipMOPHO = PluginHelpers.GetPluginValidation(StringConstants.COMMAND_MORPHO) == StringConstants.VALID;
                 bool skipIdemiaMorpho = PluginHelpers.GetPluginValidation(StringConstants.COMMAND_IDEMIA) == StringConstants.VALID;
@@ -235,25 +235,25 @@ namespace PortalPluginsManager.Messages
                                 Int32 numOfDevices = moDevice.GetNumberOfDevices();
 
                                 if (numOfDevices > 0)
-                                    moprhoCheck = StringConstants.VALID;
+                                    morphoCheck = StringConstants.VALID;
                                 else
-                                    moprhoCheck = StringConstants.UNPLUGGED;
+                                    morphoCheck = StringConstants.UNPLUGGED;
                             }
 
                         }
                     }
                     catch
                     {
-                        moprhoCheck = StringConstants.UNPLUGGED;
+                        morphoCheck = StringConstants.UNPLUGGED;
                     }
 
                 }
                 else
                 {
-                    moprhoCheck = StringConstants.NOT_VALID;
+                    morphoCheck = StringConstants.NOT_VALID;
                 }
             
-            return moprhoCheck;
+            return morphoCheck;
         }
 
         public static string DevicesCheckSUPREMA()
@@ -328,9 +328,9 @@ namespace PortalPluginsManager.Messages
                             // OpenDevice does not fail on a device that is already open. The
                             // device opened with 255 (auto) is closed with the same ID.
                             short ntDeviceIdx = NBioAPI.Type.DEVICE_ID.NONE;
-                            short ntDeviceInfo = NBioAPI.Type.DEVICE_ID.AUTO;
+                            short autoDevice = NBioAPI.Type.DEVICE_ID.AUTO;
                             nBioAPI.CloseDevice(ntDeviceIdx);
-                            uint errorCode = nBioAPI.OpenDevice(ntDeviceInfo);
+                            uint errorCode = nBioAPI.OpenDevice(autoDevice);
 
                             // Only a zero error code counts as connected. Any other code is
                             // reported as unplugged.
@@ -343,7 +343,7 @@ namespace PortalPluginsManager.Messages
                                 nitgenCheck = StringConstants.UNPLUGGED;
                             }
 
-                            nBioAPI.CloseDevice(ntDeviceInfo);
+                            nBioAPI.CloseDevice(autoDevice);
                         }
                     }
                 }
