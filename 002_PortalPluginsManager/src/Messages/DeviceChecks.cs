@@ -128,14 +128,13 @@ namespace PortalPluginsManager.Messages
                         foreach (COMPortInfo comPort in COMPortInfo.GetCOMPortsInfo())
                         {
 
-                            COMPortInfo COMPort = comPort;
                             // A port counts as an MDE device when its description contains any of
                             // the configured name fragments. The setting is created with defaults
                             // if it is missing.
-                            if (PluginHelpers.ContainsAny(COMPort.Description, PluginHelpers.setOrGetSettingElseCreateWithDefaults("MDE_Comm_Devices_Names")))
+                            if (PluginHelpers.ContainsAny(comPort.Description, PluginHelpers.setOrGetSettingElseCreateWithDefaults("MDE_Comm_Devices_Names")))
                             {
                                 mdeCheck[0] = StringConstants.VALID;
-                                mdeCheck[1] = "MDE (" + COMPort.Name.ToString() + ")";
+                                mdeCheck[1] = "MDE (" + comPort.Name.ToString() + ")";
 
                             }
                         }
@@ -152,11 +151,10 @@ namespace PortalPluginsManager.Messages
                                 foreach (COMPortInfo comPort in COMPortInfo.GetCOMPortsInfo())
                                 {
 
-                                    COMPortInfo COMPort = comPort;
-                                    if (PluginHelpers.ContainsAny(COMPort.Description, PluginHelpers.setOrGetSettingElseCreateWithDefaults("MDE_Comm_Devices_Names")))
+                                    if (PluginHelpers.ContainsAny(comPort.Description, PluginHelpers.setOrGetSettingElseCreateWithDefaults("MDE_Comm_Devices_Names")))
                                     {
                                         mdeCheck[0] = StringConstants.VALID;
-                                        mdeCheck[1] = "MDE (" + COMPort.Name.ToString() + ")";
+                                        mdeCheck[1] = "MDE (" + comPort.Name.ToString() + ")";
 
                                     }
                                 }
