@@ -226,20 +226,20 @@ namespace PortalPluginsManager.Messages
                 // Every field of each entry is read with ToString(), so a null field in any entry
                 // throws. The whole command then ends in the catch block, and entries already
                 // appended are dropped.
-                var obj_cn = 0;
+                var entryIndex = 0;
                 foreach (var item in enrollData)
                 {
-                    var type = enrollData[obj_cn].type.ToString();
-                    var data = enrollData[obj_cn].data.ToString();
-                    var finger = enrollData[obj_cn].finger.ToString();
-                    var templateQuality = enrollData[obj_cn].templateQuality.ToString();
-                    var card = enrollData[obj_cn].card.ToString();
-                    var pin = enrollData[obj_cn].pin.ToString();
+                    var type = enrollData[entryIndex].type.ToString();
+                    var data = enrollData[entryIndex].data.ToString();
+                    var finger = enrollData[entryIndex].finger.ToString();
+                    var templateQuality = enrollData[entryIndex].templateQuality.ToString();
+                    var card = enrollData[entryIndex].card.ToString();
+                    var pin = enrollData[entryIndex].pin.ToString();
 
                     // One record per entry: fields are separated by ':' and records end with ';'.
                     // For example, type=T:data=D:finger=F:templateQuality=Q:card=C:pin=P;
                     sb.Append("type=" + type + ":data=" + data + ":finger=" + finger + ":templateQuality=" + templateQuality + ":card=" + card + ":pin=" + pin + ";");
-                    obj_cn++;
+                    entryIndex++;
                 }
 
                 //populate response from extension into our typical response
@@ -438,7 +438,7 @@ namespace PortalPluginsManager.Messages
                 int quality = ParseHelpers.ParseSingleJSON<command>(msg).qualityThreshold == null ? 50 : Convert.ToInt32(ParseHelpers.ParseSingleJSON<command>(msg).qualityThreshold);
                 string coderType = ParseHelpers.ParseSingleJSON<command>(msg).coderAlgorithm == null ? "V10" : ParseHelpers.ParseSingleJSON<command>(msg).coderAlgorithm.ToString();
                 bool juvenile = ParseHelpers.ParseSingleJSON<command>(msg).juvenileMode == null ? false : Convert.ToBoolean(ParseHelpers.ParseSingleJSON<command>(msg).juvenileMode);
-                bool fut = ParseHelpers.ParseSingleJSON<command>(msg).acceptBadQualityEnrollment == null ? false : Convert.ToBoolean(ParseHelpers.ParseSingleJSON<command>(msg).acceptBadQualityEnrollment);
+                bool acceptBadQuality = ParseHelpers.ParseSingleJSON<command>(msg).acceptBadQualityEnrollment == null ? false : Convert.ToBoolean(ParseHelpers.ParseSingleJSON<command>(msg).acceptBadQualityEnrollment);
                 int size = ParseHelpers.ParseSingleJSON<command>(msg).compressedSize == null ? 170 : Convert.ToInt32(ParseHelpers.ParseSingleJSON<command>(msg).compressedSize);
                 
                 // When compression is forced, it overrides both the command's compressed flag and
@@ -480,7 +480,7 @@ namespace PortalPluginsManager.Messages
                 }
                 else
                 {
-                    enrollResp = PluginHelpers.enrollMorpho(type, consolidate, quality, coderType, juvenile, fut, iscompressed, size, finger, device);
+                    enrollResp = PluginHelpers.enrollMorpho(type, consolidate, quality, coderType, juvenile, acceptBadQuality, iscompressed, size, finger, device);
                 }
                 
                 // empty or null data throw plugin error
@@ -606,7 +606,7 @@ namespace PortalPluginsManager.Messages
             try
             {
                 // create an empty tag if none is provided to know that we should not write any data to the tag
-                SagemTemplateTLVData SagemTemplateTLVData = null;
+                SagemTemplateTLVData tlvData = null;
 
                 // Only the exact lowercase string "true" turns writing on.
                 if (ParseHelpers.ParseSingleJSON<command>(msg).writeCardData != null)
@@ -619,7 +619,7 @@ namespace PortalPluginsManager.Messages
                         TLV_TAG_CARD_MODE tagCardModeEnum = (TLV_TAG_CARD_MODE)Enum.Parse(typeof(TLV_TAG_CARD_MODE), tagCardMode);
                         TLV_TAG_CARD_MODE_HEX tagCardModeHex = (TLV_TAG_CARD_MODE_HEX)Enum.Parse(typeof(TLV_TAG_CARD_MODE_HEX), tagCardMode);
 
-                        SagemTemplateTLVData = new SagemTemplateTLVData
+                        tlvData = new SagemTemplateTLVData
                         {
                             TAG_ID = ParseHelpers.ParseSingleJSON<command>(msg).tagCode,
                             TAG_NAME = ParseHelpers.ParseSingleJSON<command>(msg).tagholderName,
@@ -635,9 +635,9 @@ namespace PortalPluginsManager.Messages
 
 						// An empty holder name cancels the write, so passing null means read only.
 						// A missing name (null) throws here instead and ends in the catch block.
-						if (SagemTemplateTLVData.TAG_NAME.Length < 1)
+						if (tlvData.TAG_NAME.Length < 1)
 						{
-							SagemTemplateTLVData = null;
+							tlvData = null;
 						}
                     }
                 }
@@ -656,7 +656,7 @@ namespace PortalPluginsManager.Messages
                     }
                 }
 
-                PACSData pacsData = PluginHelpers.readTagFromOmnikeyDevice(SagemTemplateTLVData, standardWiegand);
+                PACSData pacsData = PluginHelpers.readTagFromOmnikeyDevice(tlvData, standardWiegand);
 
                 // formatType is the numeric value of Portal_Card_Type.
                 string dataVals = "data=" + pacsData.PACS + ":formatType=" + (int)pacsData.Portal_Card_Type + ":statusMsg=" + pacsData.PACSMessage + ":facilityCode=" + pacsData.CID_FC + ":cardNumber=" + pacsData.CardNumber + ":detectedType=" + pacsData.DetectedCardType.ToString()+":cardNumberFullParity="+pacsData.rawPacsDataNumberFullParity+":rawPacsNumber="+pacsData.rawPacsDataNumberFullParity+":rawPacsHex="+pacsData.rawPacsDataHex+":rawBits="+pacsData.rawBits+":readType="+pacsData.readType+":cardType="+pacsData.cardType+":cardType="+pacsData.cardType+":reversedBytes="+pacsData.reversedBytes+";";
@@ -693,7 +693,7 @@ namespace PortalPluginsManager.Messages
             PrintJobTypeEnum printType = (PrintJobTypeEnum)Enum.Parse(typeof(PrintJobTypeEnum), ParseHelpers.ParseSingleJSON<command>(msg).printType);
 
             // create an empty tag if none is provided to know that we should not write any data to the tag
-            SagemTemplateTLVData SagemTemplateTLVData = null;
+            SagemTemplateTLVData tlvData = null;
 
             // PRINT_JOB, SCAN_WAIT,SCAN_ONLY,SCAN_WRITE_WAIT,SCAN_WRITE_ONLY, CANCEL_JOB
             if (ParseHelpers.ParseSingleJSON<command>(msg).writeCardData != null)
@@ -706,7 +706,7 @@ namespace PortalPluginsManager.Messages
                     TLV_TAG_CARD_MODE tagCardModeEnum = (TLV_TAG_CARD_MODE)Enum.Parse(typeof(TLV_TAG_CARD_MODE), tagCardMode);
                     TLV_TAG_CARD_MODE_HEX tagCardModeHex = (TLV_TAG_CARD_MODE_HEX)Enum.Parse(typeof(TLV_TAG_CARD_MODE_HEX), tagCardMode);
 
-                    SagemTemplateTLVData = new SagemTemplateTLVData
+                    tlvData = new SagemTemplateTLVData
                     {
                         TAG_ID = ParseHelpers.ParseSingleJSON<command>(msg).tagCode,
                         TAG_NAME = ParseHelpers.ParseSingleJSON<command>(msg).tagholderName,
@@ -721,9 +721,9 @@ namespace PortalPluginsManager.Messages
                     };
 
 					// A null TAG_NAME throws here rather than cancelling the write.
-					if (SagemTemplateTLVData.TAG_NAME.Length < 1)
+					if (tlvData.TAG_NAME.Length < 1)
 					{
-						SagemTemplateTLVData = null;
+						tlvData = null;
 					}
                 }
             }
@@ -773,14 +773,14 @@ namespace PortalPluginsManager.Messages
                 //SCAN_WRITE_WAIT : write to tag and return Data from the read tag then wait for eject to complete before updating printer
                 // create Sagem TemplateTLV for writing data to the Card read
 
-                pacsData = PluginHelpers.readTagFromFargoOmnikey(false, SagemTemplateTLVData);
+                pacsData = PluginHelpers.readTagFromFargoOmnikey(false, tlvData);
                 responseMessage = pacsData.PACSMessage;
             }
             else if (printType == PrintJobTypeEnum.SCAN_WRITE_ONLY)
             {
                 //SCAN_WRITE_ONLY : write to tag and return Data from the read tag
                 // create Sagem TemplateTLV for writing data to the Card read
-                pacsData = PluginHelpers.readTagFromFargoOmnikey(true, SagemTemplateTLVData);
+                pacsData = PluginHelpers.readTagFromFargoOmnikey(true, tlvData);
                 responseMessage = pacsData.PACSMessage;
             }
 			else if (printType == PrintJobTypeEnum.SCAN_THEN_PRINT)
