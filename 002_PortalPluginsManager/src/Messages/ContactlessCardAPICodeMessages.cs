@@ -13,13 +13,13 @@ namespace PortalPluginsManager.Messages
         /// Unlisted codes, including 0, give "Unknown Error." with a trailing period. Messages here
         /// end in a period, unlike those in getErrorMessage.
         /// </summary>
-        public static string CodeToMessage(int i_i_ErrCode)
+        public static string CodeToMessage(int errorCode)
         {
             string szMessage = "Unknown Error.";
 
             // Casting to uint lets the negative HRESULT-style int match the hex case labels; for
             // example, -2147220991 becomes 0x80040201.
-            switch ((uint)i_i_ErrCode)
+            switch ((uint)errorCode)
             {
                 case 0x80040201:
                     szMessage = "Cannot load dll plugin for answered card.";
