@@ -107,12 +107,12 @@ namespace PortalPluginsManager
     /// </summary>
     public class WiegandBitData
     {
-        private string _bit_format;
-        private string _numeric_bits;
+        private string _facilityCode;
+        private string _cardNumber;
         private CardBitLengthCheckEnum _detectedType;
 
-        public string CID_FC { get { return _bit_format; } set { _bit_format = value; } }
-        public string Card_Number { get { return _numeric_bits; } set { _numeric_bits = value; } }
+        public string CID_FC { get { return _facilityCode; } set { _facilityCode = value; } }
+        public string Card_Number { get { return _cardNumber; } set { _cardNumber = value; } }
         public CardBitLengthCheckEnum DetectedCardType { get { return _detectedType; } set { _detectedType = value; } }
     }
 }
