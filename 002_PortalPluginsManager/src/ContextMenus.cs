@@ -13,7 +13,7 @@ namespace PortalPluginsManager
     {
         private bool isConfigMDELoaded = false;
         private ContextMenuStrip menu;
-        private IntPtr ptr;
+        private IntPtr serialCommDllHandle;
 
         private bool disposed;
 
@@ -95,10 +95,10 @@ namespace PortalPluginsManager
                 bool result = DLLImportHelper.SetDllDirectory(PluginHelpers.GetPortalPath(StringConstants.COMMAND_MDE));
                 if (result)
                 {
-                    ptr = DLLImportHelper.LoadLibrary("SerialCommDll.dll");
+                    serialCommDllHandle = DLLImportHelper.LoadLibrary("SerialCommDll.dll");
                     // A failed load is only logged with the Win32 error code, and configuration is
                     // skipped.
-                    if (ptr == IntPtr.Zero)
+                    if (serialCommDllHandle == IntPtr.Zero)
                     {
                         PluginHelpers.LogException(DateTime.Now.ToString(), "P/Invoke marshal failed on SerialCommDll with Error - " + System.Runtime.InteropServices.Marshal.GetLastWin32Error()
                             , System.Diagnostics.EventLogEntryType.Information, 105, "configMDE_Click");
