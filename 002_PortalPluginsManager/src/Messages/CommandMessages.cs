@@ -820,8 +820,7 @@ namespace PortalPluginsManager.Messages
 						if(printData.ToLowerInvariant().Contains("success"))
 						{
 							printResponse res = MessageHelpers.GetPrintData(commandEnrollType, "success", PRINT_MASTERID, pacsData.PACS, ((int)pacsData.Portal_Card_Type).ToString(), ParseHelpers.ParseSingleJSON<command>(msg).printType, pacsData);
-							string response = new JavaScriptSerializer().Serialize(res);
-							return response;
+							return new JavaScriptSerializer().Serialize(res);
 						}
 						responseMessage = ParseHelpers.ParseSingleJSON<printResponse>(printData).status;
 					}

@@ -98,8 +98,7 @@ namespace PortalPluginsManager.Messages
             {
                 return "";
             }
-            string extractedValue = value.Substring(adjustedPosA, posB - adjustedPosA);
-            return extractedValue;
+            return value.Substring(adjustedPosA, posB - adjustedPosA);
         }
 
         public static validateResponse GetJSONValidation(string enrolltype, string validateplugin)
