@@ -538,25 +538,25 @@ namespace PortalPluginsManager
             {
                 List<MIB_TCPROW_OWNER_PID> ps = Winsock.GetAllTCPConnections();
                 var wsProcessInfo = ps.Find(pid => pid.LocalPort == Convert.ToInt32(WS_Port));
-                var processName1 = Process.GetProcessById((int)wsProcessInfo.ProcessId).ProcessName;
+                var wsProcessName = Process.GetProcessById((int)wsProcessInfo.ProcessId).ProcessName;
 
                 var wssProcessInfo = ps.Find(pid => pid.LocalPort == Convert.ToInt32(WSS_Port));
-                var processName2 = Process.GetProcessById((int)wssProcessInfo.ProcessId).ProcessName;
-                if(processName1 != "Idle" && processName2 == "Idle")
+                var wssProcessName = Process.GetProcessById((int)wssProcessInfo.ProcessId).ProcessName;
+                if(wsProcessName != "Idle" && wssProcessName == "Idle")
                 {
-                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WS_Port + " is already in use by '" + processName1 + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, EventLogEntryType.Error, 561);
-                    MessageBox.Show("Port " + WS_Port + " is already in use by '" + processName1 + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, "Port Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WS_Port + " is already in use by '" + wsProcessName + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, EventLogEntryType.Error, 561);
+                    MessageBox.Show("Port " + WS_Port + " is already in use by '" + wsProcessName + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, "Port Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
-                else if (processName1 == "Idle" && processName2 != "Idle")
+                else if (wsProcessName == "Idle" && wssProcessName != "Idle")
                 {
-                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WSS_Port + " is already in use by '" + processName2 + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, EventLogEntryType.Error, 570);
-                    MessageBox.Show("Port " + WSS_Port + " is already in use by '" + processName2 + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, "Port Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WSS_Port + " is already in use by '" + wssProcessName + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, EventLogEntryType.Error, 570);
+                    MessageBox.Show("Port " + WSS_Port + " is already in use by '" + wssProcessName + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, "Port Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 else
                 {
 
-                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WS_Port + " is already in use by '" + processName1 + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Port " + WSS_Port + " is already in use by '" + processName2 + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, EventLogEntryType.Error, 579);
-                    MessageBox.Show("Port " + WS_Port + " is already in use by '" + processName1 + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Port "+ WSS_Port + " is already in use by '" + processName2 + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, "Port Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    PluginHelpers.LogException(Translations.PluginManager, "Port " + WS_Port + " is already in use by '" + wsProcessName + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Port " + WSS_Port + " is already in use by '" + wssProcessName + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, EventLogEntryType.Error, 579);
+                    MessageBox.Show("Port " + WS_Port + " is already in use by '" + wsProcessName + ".exe' (Process TAG_ID: " + wsProcessInfo.ProcessId + ")!" + Environment.NewLine + "Port "+ WSS_Port + " is already in use by '" + wssProcessName + ".exe' (Process TAG_ID: " + wssProcessInfo.ProcessId + ")!" + Environment.NewLine + "Plugin Manager will now close." + ex.Message, "Port Error!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 CleanupAndExit();             
             }
