@@ -54,10 +54,10 @@ namespace PortalPluginsManager.Messages
             store.Open(OpenFlags.ReadWrite);
             store.Add(new X509Certificate2(X509Certificate2.CreateFromCertFile(certPath)));
             store.Close();
-            X509Store store2 = new X509Store(StoreName.TrustedPublisher, StoreLocation.LocalMachine);
-            store2.Open(OpenFlags.ReadWrite);
-            store2.Add(new X509Certificate2(X509Certificate2.CreateFromCertFile(certPath)));
-            store2.Close();
+            X509Store publisherStore = new X509Store(StoreName.TrustedPublisher, StoreLocation.LocalMachine);
+            publisherStore.Open(OpenFlags.ReadWrite);
+            publisherStore.Add(new X509Certificate2(X509Certificate2.CreateFromCertFile(certPath)));
+            publisherStore.Close();
         }
 
         /// <summary>
@@ -128,14 +128,13 @@ namespace PortalPluginsManager.Messages
                         foreach (COMPortInfo comPort in COMPortInfo.GetCOMPortsInfo())
                         {
 
-                            COMPortInfo COMPort = comPort;
                             // A port counts as an MDE device when its description contains any of
                             // the configured name fragments. The setting is created with defaults
                             // if it is missing.
-                            if (PluginHelpers.ContainsAny(COMPort.Description, PluginHelpers.setOrGetSettingElseCreateWithDefaults("MDE_Comm_Devices_Names")))
+                            if (PluginHelpers.ContainsAny(comPort.Description, PluginHelpers.setOrGetSettingElseCreateWithDefaults("MDE_Comm_Devices_Names")))
                             {
                                 mdeCheck[0] = StringConstants.VALID;
-                                mdeCheck[1] = "MDE (" + COMPort.Name.ToString() + ")";
+                                mdeCheck[1] = "MDE (" + comPort.Name.ToString() + ")";
 
                             }
                         }
@@ -152,11 +151,10 @@ namespace PortalPluginsManager.Messages
                                 foreach (COMPortInfo comPort in COMPortInfo.GetCOMPortsInfo())
                                 {
 
-                                    COMPortInfo COMPort = comPort;
-                                    if (PluginHelpers.ContainsAny(COMPort.Description, PluginHelpers.setOrGetSettingElseCreateWithDefaults("MDE_Comm_Devices_Names")))
+                                    if (PluginHelpers.ContainsAny(comPort.Description, PluginHelpers.setOrGetSettingElseCreateWithDefaults("MDE_Comm_Devices_Names")))
                                     {
                                         mdeCheck[0] = StringConstants.VALID;
-                                        mdeCheck[1] = "MDE (" + COMPort.Name.ToString() + ")";
+                                        mdeCheck[1] = "MDE (" + comPort.Name.ToString() + ")";
 
                                     }
                                 }
@@ -198,7 +196,7 @@ namespace PortalPluginsManager.Messages
         /// </summary>
         public static string DevicesCheckMORPHO()
         {
-            string moprhoCheck = StringConstants.NOT_VALID;
+            string morphoCheck = StringConstants.NOT_VALID;
             
                 bool skipMOPHO = PluginHelpers.GetPluginValidation(StringConstants.COMMAND_MORPHO) == StringConstants.VALID;
                 bool skipIdemiaMorpho = PluginHelpers.GetPluginValidation(StringConstants.COMMAND_IDEMIA) == StringConstants.VALID;
@@ -235,25 +233,25 @@ namespace PortalPluginsManager.Messages
                                 Int32 numOfDevices = moDevice.GetNumberOfDevices();
 
                                 if (numOfDevices > 0)
-                                    moprhoCheck = StringConstants.VALID;
+                                    morphoCheck = StringConstants.VALID;
                                 else
-                                    moprhoCheck = StringConstants.UNPLUGGED;
+                                    morphoCheck = StringConstants.UNPLUGGED;
                             }
 
                         }
                     }
                     catch
                     {
-                        moprhoCheck = StringConstants.UNPLUGGED;
+                        morphoCheck = StringConstants.UNPLUGGED;
                     }
 
                 }
                 else
                 {
-                    moprhoCheck = StringConstants.NOT_VALID;
+                    morphoCheck = StringConstants.NOT_VALID;
                 }
             
-            return moprhoCheck;
+            return morphoCheck;
         }
 
         public static string DevicesCheckSUPREMA()
@@ -265,7 +263,7 @@ namespace PortalPluginsManager.Messages
                 {
                     // The capture form and finger position only satisfy the scanner manager's
                     // constructor. No capture is performed.
-                    SupremaCaptureForm supremaCaptureForm = new SupremaCaptureForm(2001, BiometricFingerPosition.RIGHT_INDEX);
+                    SupremaCaptureForm supremaCaptureForm = new SupremaCaptureForm((int)SupremaFormatEnum.UFM_TEMPLATE_TYPE_SUPREMA, BiometricFingerPosition.RIGHT_INDEX);
                     UFScannerManager ufScannerManager = new UFScannerManager(supremaCaptureForm);
                     UFS_STATUS result = ufScannerManager.Init();
 
@@ -327,14 +325,14 @@ namespace PortalPluginsManager.Messages
                             // Closing first clears an open left behind by an earlier call, so
                             // OpenDevice does not fail on a device that is already open. The
                             // device opened with 255 (auto) is closed with the same ID.
-                            short ntDeviceIdx = (short)0;
-                            short ntDeviceInfo = (short)255;
+                            short ntDeviceIdx = NBioAPI.Type.DEVICE_ID.NONE;
+                            short autoDevice = NBioAPI.Type.DEVICE_ID.AUTO;
                             nBioAPI.CloseDevice(ntDeviceIdx);
-                            uint errorCode = nBioAPI.OpenDevice(ntDeviceInfo);
+                            uint errorCode = nBioAPI.OpenDevice(autoDevice);
 
                             // Only a zero error code counts as connected. Any other code is
                             // reported as unplugged.
-                            if (errorCode == 0U)
+                            if (errorCode == NBioAPI.Error.NONE)
                             {
                                 nitgenCheck = StringConstants.VALID;
                             }
@@ -343,7 +341,7 @@ namespace PortalPluginsManager.Messages
                                 nitgenCheck = StringConstants.UNPLUGGED;
                             }
 
-                            nBioAPI.CloseDevice(ntDeviceInfo);
+                            nBioAPI.CloseDevice(autoDevice);
                         }
                     }
                 }
