@@ -286,8 +286,7 @@ namespace PortalPluginsManager.Utils
             // value.Trim() throws on null even though the helper would accept it.
             if (!HidUtils.ifStringIsNullZeroOrEmptyReturnTrue(value.Trim()))
             {
-                byte[] bytearray = HexEncoding.HexStringToByteArray(value);
-                byte[] bytes = bytearray;
+                byte[] bytes = HexEncoding.HexStringToByteArray(value);
                 string bin = string.Join("", bytes.Select(x => System.Convert.ToString(x, 2).PadLeft(8, '0')));
                 if (bin.Length > 0)
                 {

@@ -44,10 +44,7 @@ namespace PortalPluginsManager.Utils
             {
                 // JPEG has no alpha channel, so transparent pixels lose their transparency.
                 bitmap.Save(m, ImageFormat.Jpeg);
-                byte[] bitmapByteArray = m.ToArray();
-                string bitmapAsBase64String = Convert.ToBase64String(bitmapByteArray);
-
-                return bitmapAsBase64String;
+                return Convert.ToBase64String(m.ToArray());
             }
         }
     }

@@ -111,7 +111,6 @@ namespace PortalPluginsManager.Utils
 
         public static byte[] ConvertByteArrLen(byte[] ba)
         {
-            byte[] originalArr = ba;
             // The output is always exactly 2048 bytes. Shorter input is padded with spaces (byte
             // 32), and longer input is cut at 2048.
             byte[] resizedArr = new byte[2048];
@@ -121,7 +120,7 @@ namespace PortalPluginsManager.Utils
                 resizedArr[i] = 32;
             }
 
-            Buffer.BlockCopy(originalArr, 0, resizedArr, 0, Math.Min(originalArr.Length, 2048));
+            Buffer.BlockCopy(ba, 0, resizedArr, 0, Math.Min(ba.Length, 2048));
             return resizedArr;
         }
 
@@ -665,13 +664,12 @@ namespace PortalPluginsManager.Utils
                                 if (BitConverter.IsLittleEndian)
                                     Array.Reverse(test);
 
-                                byte[] b = test;
                                 // The bytes were reversed to little-endian, which BigInteger
                                 // expects. The extra zero byte on top keeps the number positive
                                 // even when the high bit is set. Example: tag code "ABC" is padded
                                 // to "0ABC", giving bytes 0A BC, reversed to BC 0A, plus 00, which
                                 // is 0x0ABC = 2748.
-                                BigInteger reverseNumber = new BigInteger(b.Concat(new byte[1]).ToArray());
+                                BigInteger reverseNumber = new BigInteger(test.Concat(new byte[1]).ToArray());
 
                                 cardStringAndTypeRead = new Tuple<string, PortalCardTypes>(reverseNumber.ToString(), cardTypeRead);
 
