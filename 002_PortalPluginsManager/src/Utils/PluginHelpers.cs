@@ -660,16 +660,16 @@ namespace PortalPluginsManager.Utils
                                     tagCode = "0" + tagCode;
                                 }
 
-                                var test = HexEncoding.stringToBytes(tagCode);
+                                var tagCodeBytes = HexEncoding.stringToBytes(tagCode);
                                 if (BitConverter.IsLittleEndian)
-                                    Array.Reverse(test);
+                                    Array.Reverse(tagCodeBytes);
 
                                 // The bytes were reversed to little-endian, which BigInteger
                                 // expects. The extra zero byte on top keeps the number positive
                                 // even when the high bit is set. Example: tag code "ABC" is padded
                                 // to "0ABC", giving bytes 0A BC, reversed to BC 0A, plus 00, which
                                 // is 0x0ABC = 2748.
-                                BigInteger reverseNumber = new BigInteger(test.Concat(new byte[1]).ToArray());
+                                BigInteger reverseNumber = new BigInteger(tagCodeBytes.Concat(new byte[1]).ToArray());
 
                                 cardStringAndTypeRead = new Tuple<string, PortalCardTypes>(reverseNumber.ToString(), cardTypeRead);
 
@@ -1412,9 +1412,9 @@ namespace PortalPluginsManager.Utils
             // "Card Printing.exe" is missing.
             string status = "{\"enrollType\":\"print\",\"masterId\":\"" + masterId + "\",\"tagCode\":\"" + tagCode + "\",\"tagType\":\"" + tagType + "\",\"status\":\"" + Translations.failed + "\"}";
 
-            TcpClient s1 = null;
-            Socket sock1 = null;
-            int printRetriesLeft = 0;
+            TcpClient client = null;
+            Socket socket = null;
+            int connected = 0;
             int maxPrintRetries = 12;
             string printApplicationPath = PluginHelpers.GetPortalPath(StringConstants.COMMAND_PRINT);
             if (PluginHelpers.DirectoriesExist(StringConstants.COMMAND_PRINT) && PluginHelpers.doesFileExist(printApplicationPath, "Card Printing.exe"))
@@ -1428,11 +1428,11 @@ namespace PortalPluginsManager.Utils
                     processes = results.Cast<ManagementObject>().Select(mo => Process.GetProcessById((int)(uint)mo["ProcessId"])).ToList();
 
                 // True means no matching process was found, so the app is launched here.
-                bool isCardPrintingAppStarted = processes.Count == 0;
+                bool launchCardPrintingApp = processes.Count == 0;
 
                 try
                 {
-                    if (isCardPrintingAppStarted)
+                    if (launchCardPrintingApp)
                     {
                         ProcessHelper.RunAsAdmin(printApplicationPath + "bin\\Card Printing.exe", "Card Printing");
                     }
@@ -1443,25 +1443,25 @@ namespace PortalPluginsManager.Utils
                     {
                         try
                         {
-                            s1 = new TcpClient("127.0.0.1", Convert.ToInt32(setOrGetSettingElseCreateWithDefaults("PrintingPort", false, null)));
-                            sock1 = s1.Client;
-                            printRetriesLeft = 1;
+                            client = new TcpClient("127.0.0.1", Convert.ToInt32(setOrGetSettingElseCreateWithDefaults("PrintingPort", false, null)));
+                            socket = client.Client;
+                            connected = 1;
                             maxPrintRetries = 0;
                         }
                         catch
                         {
-                            printRetriesLeft = 0;
+                            connected = 0;
                             maxPrintRetries--;
                             System.Threading.Thread.Sleep(10000);
                         }
                     }
-                    while (printRetriesLeft == 0 && maxPrintRetries > 0);
+                    while (connected == 0 && maxPrintRetries > 0);
 
                     try
                     {
                         // Send and receive each wait up to PrintJobTimeoutInMinutes × 60 seconds.
                         // With the default of 1, that is 60 seconds.
-                        SocketHelper.Send(sock1, dataByte, 0, dataByte.Length, PrintJobTimeoutInMinutes * 60);
+                        SocketHelper.Send(socket, dataByte, 0, dataByte.Length, PrintJobTimeoutInMinutes * 60);
                     }
                     catch (Exception ePSend)
                     {
@@ -1474,11 +1474,11 @@ namespace PortalPluginsManager.Utils
                     byte[] bytes = new byte[1024];
                     try
                     {
-                        SocketHelper.Receive(sock1, bytes, 0, bytes.Length, PrintJobTimeoutInMinutes * 60);
+                        SocketHelper.Receive(socket, bytes, 0, bytes.Length, PrintJobTimeoutInMinutes * 60);
                         status = System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length).Replace("\0", "");
                         // This cleanup runs only when the app was already running before this
                         // call.
-                        if (!isCardPrintingAppStarted)
+                        if (!launchCardPrintingApp)
                         {
                             status = status.Replace("'null':'null',", "");
                         }
@@ -1525,10 +1525,10 @@ namespace PortalPluginsManager.Utils
 
             string status = "{\"enrollType\":\"printDebug\",\"masterId\":\"" + masterId + "\",\"tagCode\":\"0\",\"tagType\":\"0\",\"status\":\"" + Translations.Error + " - " + Translations.PrintScanJobResult_NoResponseFromCardPrintingApp + "\"}";
 
-            TcpClient s1 = null;
-            Socket sock1 = null;
+            TcpClient client = null;
+            Socket socket = null;
 
-            int printRetriesLeft = 0;
+            int connected = 0;
             // Only 3 connection attempts, 10 seconds apart, so about 30 seconds.
             int maxPrintRetries = 3;
 
@@ -1553,23 +1553,23 @@ namespace PortalPluginsManager.Utils
                     {
                         try
                         {
-                            s1 = new TcpClient("127.0.0.1", Convert.ToInt32(setOrGetSettingElseCreateWithDefaults("PrintingPort", false, null)));
-                            sock1 = s1.Client;
-                            printRetriesLeft = 1;
+                            client = new TcpClient("127.0.0.1", Convert.ToInt32(setOrGetSettingElseCreateWithDefaults("PrintingPort", false, null)));
+                            socket = client.Client;
+                            connected = 1;
                             maxPrintRetries = 0;
                         }
                         catch
                         {
-                            printRetriesLeft = 0;
+                            connected = 0;
                             maxPrintRetries--;
                             System.Threading.Thread.Sleep(10000);
                         }
                     }
-                    while (printRetriesLeft == 0 && maxPrintRetries > 0);
+                    while (connected == 0 && maxPrintRetries > 0);
 
                     try
                     {
-                        SocketHelper.Send(sock1, dataByte, 0, dataByte.Length, PrintJobTimeoutInMinutes * 60);
+                        SocketHelper.Send(socket, dataByte, 0, dataByte.Length, PrintJobTimeoutInMinutes * 60);
                     }
                     catch
                     {
@@ -1580,7 +1580,7 @@ namespace PortalPluginsManager.Utils
                     byte[] bytes = new byte[1024];
                     try
                     {
-                        SocketHelper.Receive(sock1, bytes, 0, bytes.Length, PrintJobTimeoutInMinutes * 60);
+                        SocketHelper.Receive(socket, bytes, 0, bytes.Length, PrintJobTimeoutInMinutes * 60);
                         status = System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length).Replace("\0", "");
                     }
                     catch
@@ -1691,13 +1691,13 @@ namespace PortalPluginsManager.Utils
 
                     if (isExtensionValidated)
                     {
-                        string Path = System.IO.Path.Combine(PluginHelpers.GetPortalPath(StringConstants.COMMAND_EXTENSION), setOrGetSettingElseCreateWithDefaults("Plugin_Extension_Assembly_Filename", false, null) + ".dll");
+                        string assemblyPath = Path.Combine(PluginHelpers.GetPortalPath(StringConstants.COMMAND_EXTENSION), setOrGetSettingElseCreateWithDefaults("Plugin_Extension_Assembly_Filename", false, null) + ".dll");
 
                         string sAssemblyFile = PluginHelpers.setOrGetSettingElseCreateWithDefaults("Plugin_Extension_Assembly_Filename", false, null);
                         string sClassName = PluginHelpers.setOrGetSettingElseCreateWithDefaults("Plugin_Extension_Assembly_ClassName", false, null);
                         string sMethodName = PluginHelpers.setOrGetSettingElseCreateWithDefaults("Plugin_Extension_Assembly_Class_MethodName", false, null);
 
-                        Assembly assembly = Assembly.LoadFile(Path);
+                        Assembly assembly = Assembly.LoadFile(assemblyPath);
                         // The type is looked up as "<assembly file name>.<class name>", so the
                         // DLL's namespace must equal its file name without ".dll".
                         Type type = assembly.GetType(sAssemblyFile + "." + sClassName);
