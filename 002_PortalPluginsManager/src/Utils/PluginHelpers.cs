@@ -497,14 +497,14 @@ namespace PortalPluginsManager.Utils
             char[] splitTypeInner = { ':' };
             string returnValueTagType = "0:0";
 
-            String[] tagNumber = decodeThisValue.Split(splitType);
+            String[] parts = decodeThisValue.Split(splitType);
 
-            string SagemValue = tagNumber[0].ToString();
+            string typePart = parts[0];
 
-            string SagemValue2 = tagNumber[1].ToString();
+            string numberPart = parts[1];
 
-            String[] splitFirst = SagemValue.Split(splitTypeInner);
-            String[] splitLast = SagemValue2.Split(splitTypeInner);
+            String[] splitFirst = typePart.Split(splitTypeInner);
+            String[] splitLast = numberPart.Split(splitTypeInner);
 
             if (type == 0)
             {
