@@ -71,7 +71,7 @@ namespace PortalPluginsManager.Printing
         /// </summary>
         public static bool GetOrientationLandscape(Image cardFrontImage, Image cardBackImage)
         {
-            Boolean bVal = true;
+            Boolean isLandscape = true;
             int nHeight = 661;
             int nWidth = 1035;
             if (cardFrontImage != null)
@@ -87,14 +87,14 @@ namespace PortalPluginsManager.Printing
 
             if (nHeight > nWidth && nHeight != nWidth)
             {
-                bVal = false;
+                isLandscape = false;
             }
             else
             {
-                bVal = true;
+                isLandscape = true;
             }
 
-            return bVal;
+            return isLandscape;
         }
 
         /// <summary>
@@ -102,21 +102,21 @@ namespace PortalPluginsManager.Printing
         /// </summary>
         public static bool GetCardDualSidedPrint(Image cardFrontImage, Image cardBackImage)
         {
-            Boolean bVal = false;
+            Boolean isDualSided = false;
             if (cardBackImage == null && cardFrontImage == null)
             {
-                bVal = false;
+                isDualSided = false;
             }
             else if (cardBackImage == null && cardFrontImage != null)
             {
-                bVal = false;
+                isDualSided = false;
             }
             else
             {
-                bVal = true;
+                isDualSided = true;
             }
 
-            return bVal;
+            return isDualSided;
         }
     }
 

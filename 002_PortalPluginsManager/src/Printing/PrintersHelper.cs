@@ -67,21 +67,21 @@ namespace PortalPluginsManager.Printing
 
                 strPrinterName = strPrinterName.Replace("'", "\\'");
 
-            String str = string.Format("Select * FROM Win32_Printer Where Name = '{0}'", strPrinterName);
+            String query = string.Format("Select * FROM Win32_Printer Where Name = '{0}'", strPrinterName);
 
             // The searcher, the collection and each row are released after use.
-            using (ManagementObjectSearcher mgmtSearcher = new ManagementObjectSearcher(str))
+            using (ManagementObjectSearcher mgmtSearcher = new ManagementObjectSearcher(query))
 
             using (ManagementObjectCollection mgmtPrintersCollection = mgmtSearcher.Get())
 
-            foreach (ManagementObject mo in mgmtPrintersCollection)
+            foreach (ManagementObject printer in mgmtPrintersCollection)
 
-            using (mo)
+            using (printer)
             {
 
                 // Only the first match is used; an unknown printer leaves the result as an empty
                 // string.
-                strDriverName = mo.Properties["DriverName"].Value.ToString();
+                strDriverName = printer.Properties["DriverName"].Value.ToString();
 
                 break;
 
