@@ -4,8 +4,6 @@ namespace PortalPluginsManager.Utils
 {
     public class HidUtils
     {
-        private static System.Func<byte, string> hd;
-
 
         /// <summary>
         /// Compares the first comparisonLength bytes of two arrays; either array that is too short
