@@ -211,16 +211,16 @@ namespace PortalPluginsManager.Utils
 
 
         /// <summary>
-        /// str2 is a mask where 'X' matches any character; it must be at least as long as str1, or
+        /// In mask, 'X' matches any character; mask must be at least as long as response, or
         /// indexing throws.
         /// </summary>
-        public static bool responseCheckHex(string str1, string str2)
+        public static bool responseCheckHex(string response, string mask)
         {
-            for (int i = 0; i < str1.Length; i++)
+            for (int i = 0; i < response.Length; i++)
             {
-                if (str2[i] != 'X')
+                if (mask[i] != 'X')
                 {
-                    if (str1[i] != str2[i])
+                    if (response[i] != mask[i])
                     {
                         return false;
                     }
