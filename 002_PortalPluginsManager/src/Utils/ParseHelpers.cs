@@ -15,9 +15,9 @@ namespace PortalPluginsManager.Utils
         /// <summary>
         /// Surrounding whitespace is removed before parsing. A null input throws at Trim.
         /// </summary>
-        public static T ParseSingleJSON<T>(String @this) where T : class
+        public static T ParseSingleJSON<T>(String text) where T : class
         {
-            return JSON.Deserialize<T>(@this.Trim());
+            return JSON.Deserialize<T>(text.Trim());
         }
     }
 }
