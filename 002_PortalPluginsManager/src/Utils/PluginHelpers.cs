@@ -885,9 +885,7 @@ namespace PortalPluginsManager.Utils
                         mfingerIndex++;
                     }
 
-                    string allFingersRepeatTemplate = "Number=7" + MorphoTemplate7 + "Number=8" + MorphoTemplate8 + "Number=9" + MorphoTemplate9 + "Number=10" + MorphoTemplate10;
-
-                    return allFingersRepeatTemplate;
+                    return "Number=7" + MorphoTemplate7 + "Number=8" + MorphoTemplate8 + "Number=9" + MorphoTemplate9 + "Number=10" + MorphoTemplate10;
                 }
                 else if (morphoEnrollDevice == BioEnrollDevice.WAVE_LEFT)
                 {
@@ -930,9 +928,7 @@ namespace PortalPluginsManager.Utils
                         mfingerIndex++;
                     }
 
-                    string allFingersRepeatTemplate = "Number=4" + MorphoTemplate4 + "Number=3" + MorphoTemplate3 + "Number=2" + MorphoTemplate2 + "Number=1" + MorphoTemplate1;
-
-                    return allFingersRepeatTemplate;
+                    return "Number=4" + MorphoTemplate4 + "Number=3" + MorphoTemplate3 + "Number=2" + MorphoTemplate2 + "Number=1" + MorphoTemplate1;
                 }
                 else if (morphoEnrollDevice == BioEnrollDevice.WAVE_BOTH)
                 {
@@ -991,9 +987,7 @@ namespace PortalPluginsManager.Utils
 
                         mfingerIndex++;
                     }
-                    string allFingersRepeatTemplate = "Number=7" + MorphoTemplate7 + "Number=8" + MorphoTemplate8 + "Number=9" + MorphoTemplate9 + "Number=10" + MorphoTemplate10 + "Number=4" + MorphoTemplate4 + "Number=3" + MorphoTemplate3 + "Number=2" + MorphoTemplate2 + "Number=1" + MorphoTemplate1;
-
-                    return allFingersRepeatTemplate;
+                    return "Number=7" + MorphoTemplate7 + "Number=8" + MorphoTemplate8 + "Number=9" + MorphoTemplate9 + "Number=10" + MorphoTemplate10 + "Number=4" + MorphoTemplate4 + "Number=3" + MorphoTemplate3 + "Number=2" + MorphoTemplate2 + "Number=1" + MorphoTemplate1;
                 }
                 else if (fingerEnroll != BiometricFingerPosition.UNKNOWN_FINGER && morphoEnrollDevice == BioEnrollDevice.SINGLE)
                 {
