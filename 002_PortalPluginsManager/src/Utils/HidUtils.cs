@@ -4,8 +4,6 @@ namespace PortalPluginsManager.Utils
 {
     public class HidUtils
     {
-        private static System.Func<byte, string> hd;
-
 
         /// <summary>
         /// Compares the first comparisonLength bytes of two arrays; either array that is too short
@@ -213,16 +211,16 @@ namespace PortalPluginsManager.Utils
 
 
         /// <summary>
-        /// str2 is a mask where 'X' matches any character; it must be at least as long as str1, or
+        /// In mask, 'X' matches any character; mask must be at least as long as response, or
         /// indexing throws.
         /// </summary>
-        public static bool responseCheckHex(string str1, string str2)
+        public static bool responseCheckHex(string response, string mask)
         {
-            for (int i = 0; i < str1.Length; i++)
+            for (int i = 0; i < response.Length; i++)
             {
-                if (str2[i] != 'X')
+                if (mask[i] != 'X')
                 {
-                    if (str1[i] != str2[i])
+                    if (response[i] != mask[i])
                     {
                         return false;
                     }
@@ -286,8 +284,7 @@ namespace PortalPluginsManager.Utils
             // value.Trim() throws on null even though the helper would accept it.
             if (!HidUtils.ifStringIsNullZeroOrEmptyReturnTrue(value.Trim()))
             {
-                byte[] bytearray = HexEncoding.HexStringToByteArray(value);
-                byte[] bytes = bytearray;
+                byte[] bytes = HexEncoding.HexStringToByteArray(value);
                 string bin = string.Join("", bytes.Select(x => System.Convert.ToString(x, 2).PadLeft(8, '0')));
                 if (bin.Length > 0)
                 {
