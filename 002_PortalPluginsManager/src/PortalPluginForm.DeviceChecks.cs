@@ -681,15 +681,15 @@ namespace PortalPluginsManager
                 ControlIDStatusPictureBox.Image = Properties.Resources.Status_LED_BLUE_A_16;
                 try
                 {
-                    ControliD.CIDBio CIDBio = new ControliD.CIDBio();
-                    // Init is called on the type, not on the CIDBio instance, and must return
+                    ControliD.CIDBio cidBio = new ControliD.CIDBio();
+                    // Init is called on the type, not on the cidBio instance, and must return
                     // SUCCESS before device info is read. Any other code shows red rather than
                     // blue.
                     ControliD.RetCode res = ControliD.CIDBio.Init();
                     if (res == ControliD.RetCode.RET_OK)
                     {
                         String publickey = "", deviceInfo = "", userAgent = "";
-                        ControliD.RetCode retCode = CIDBio.GetDeviceInfo(out publickey, out deviceInfo, out userAgent);
+                        ControliD.RetCode retCode = cidBio.GetDeviceInfo(out publickey, out deviceInfo, out userAgent);
                         // A negative return code means failure and shows blue. Zero and positive
                         // codes count as a device found.
                         if ((int) retCode < 0)
@@ -768,8 +768,8 @@ namespace PortalPluginsManager
                     {
                         try
                         {
-                            IntPtr ptrSJ = PluginHelpers.readTagFromMDE();
-                            String em4100_String = Marshal.PtrToStringAnsi(ptrSJ);
+                            IntPtr tagPtr = PluginHelpers.readTagFromMDE();
+                            String em4100_String = Marshal.PtrToStringAnsi(tagPtr);
                             // "0:0;0:0" is the value taken to mean no tag was read. Any other
                             // string is reported as a successful read.
                             if (em4100_String != "0:0;0:0")

@@ -460,8 +460,8 @@ namespace PortalPluginsManager
                     comm.flushBuffers();
 
                     //send asic protocol read command
-                    string read_cmd = ImproxCommandsAndResponses.getCRC(ImproxCommandsAndResponses.CMD_HEADER + "0002" + ImproxCommandsAndResponses.CMD_REQUEST_TAG_ID);
-                    comm.WriteData(ImproxCommandsAndResponses.CMD_HEADER + "0002" + ImproxCommandsAndResponses.CMD_REQUEST_TAG_ID + read_cmd + "\r\n");
+                    string crc = ImproxCommandsAndResponses.getCRC(ImproxCommandsAndResponses.CMD_HEADER + "0002" + ImproxCommandsAndResponses.CMD_REQUEST_TAG_ID);
+                    comm.WriteData(ImproxCommandsAndResponses.CMD_HEADER + "0002" + ImproxCommandsAndResponses.CMD_REQUEST_TAG_ID + crc + "\r\n");
 
                     string tag_type = string.Empty, tag_number = string.Empty;
 
@@ -558,9 +558,9 @@ namespace PortalPluginsManager
             foreach (COMPortInfo PortInfo in COMPortInfo.GetCOMPortsInfo())
             {
                 // The port description is checked against the configured device names setting.
-                var ports = PluginHelpers.ContainsAny(PortInfo.Description, PluginHelpers.setOrGetSettingElseCreateWithDefaults("MDE_Comm_Devices_Names", false, null));
+                var nameMatches = PluginHelpers.ContainsAny(PortInfo.Description, PluginHelpers.setOrGetSettingElseCreateWithDefaults("MDE_Comm_Devices_Names", false, null));
 
-                if (ports) { Console.WriteLine("port: " + PortInfo.Name); port = PortInfo.Name; }
+                if (nameMatches) { Console.WriteLine("port: " + PortInfo.Name); port = PortInfo.Name; }
             }
 
             if (port != null)
@@ -722,10 +722,10 @@ namespace PortalPluginsManager
                 LogException(Translations.PluginManager, "Populating Allavan device list", EventLogEntryType.Information, 2831, "PopulateAllavanSensorComboBox");
 
                 ArrayList sensorsArray = m_vcomBiometrics.GetSensors();
-                foreach (VCOMBiometrics.Sensor sensorObj in sensorsArray)
+                foreach (VCOMBiometrics.Sensor sensor in sensorsArray)
                 {
-                    LogException(Translations.PluginManager, "Add '" + sensorObj.m_V100InterfaceConfigType.Device_Serial_Number.ToString() + "' too list", EventLogEntryType.Information, 2835, "PopulateAllavanSensorComboBox");
-                    cboAllavanDevicesAdd(sensorObj.GetSensorTypeString() + " SN " + sensorObj.m_V100InterfaceConfigType.Device_Serial_Number.ToString() + "(" + ((int)sensorObj.m_nSensorID).ToString() + ")");
+                    LogException(Translations.PluginManager, "Add '" + sensor.m_V100InterfaceConfigType.Device_Serial_Number.ToString() + "' too list", EventLogEntryType.Information, 2835, "PopulateAllavanSensorComboBox");
+                    cboAllavanDevicesAdd(sensor.GetSensorTypeString() + " SN " + sensor.m_V100InterfaceConfigType.Device_Serial_Number.ToString() + "(" + ((int)sensor.m_nSensorID).ToString() + ")");
                 }
 
                 // This assumes at least one sensor was added. It relies on the count check above

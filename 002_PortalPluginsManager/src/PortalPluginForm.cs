@@ -543,9 +543,9 @@ namespace PortalPluginsManager
             DevicesTryCatchChecks();
 
             // Populate the printer names into this collection
-            foreach (string PrinterName in PrinterSettings.InstalledPrinters)
+            foreach (string installedPrinter in PrinterSettings.InstalledPrinters)
             {
-                cboPrinters.Items.Add(PrinterName);
+                cboPrinters.Items.Add(installedPrinter);
             }
 
             // select the printer name we stored in the settings.ini
@@ -558,10 +558,10 @@ namespace PortalPluginsManager
             }
 
             // Populate the printer options
-            foreach (Station Station in Enum.GetValues(typeof(Station)))
+            foreach (Station station in Enum.GetValues(typeof(Station)))
             {
-                Console.WriteLine(Station);
-                cbPrinterReadStation.Items.Add(Station);
+                Console.WriteLine(station);
+                cbPrinterReadStation.Items.Add(station);
             }
 
             // The stations are added to the list before the saved station is selected, so the
@@ -616,7 +616,7 @@ namespace PortalPluginsManager
 
             /* Find all cameras and list as COMBO box selection */
             CaptureDevice = new FilterInfoCollection(FilterCategory.VideoInputDevice);
-            int c = 0;
+            int cameraIndex = 0;
             foreach (FilterInfo Device in CaptureDevice)
             {
                 cbWebcams.Items.Add(Device.Name);
@@ -624,9 +624,9 @@ namespace PortalPluginsManager
                 // selected.
                 if (Device.Name == DefaultCamera)
                 {
-                    cbWebcams.SelectedIndex = c;
+                    cbWebcams.SelectedIndex = cameraIndex;
                 }
-                c = c + 1;
+                cameraIndex = cameraIndex + 1;
             }
 
             // start the status check timer
