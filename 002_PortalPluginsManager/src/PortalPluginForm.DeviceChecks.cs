@@ -475,15 +475,15 @@ namespace PortalPluginsManager
                         else
                         {
                             NITGEN.SDK.NBioBSP.NBioAPI iNBioAPI = new NITGEN.SDK.NBioBSP.NBioAPI();
-                            Int16 uID = 0;
-                            // 0xFF is passed as the OpenDevice flag. uID 0 is the id handed to
+                            Int16 uID = NITGEN.SDK.NBioBSP.NBioAPI.Type.DEVICE_ID.NONE;
+                            // DEVICE_ID.AUTO is passed as the OpenDevice id. uID 0 is the id handed to
                             // CloseDevice.
-                            Int16 Flag = 0xFF;
+                            Int16 autoDevice = NITGEN.SDK.NBioBSP.NBioAPI.Type.DEVICE_ID.AUTO;
 
                             //close device
                             iNBioAPI.CloseDevice(uID);
 
-                            uint nRetdevice = iNBioAPI.OpenDevice(Flag);
+                            uint nRetdevice = iNBioAPI.OpenDevice(autoDevice);
                             if (nRetdevice == NITGEN.SDK.NBioBSP.NBioAPI.Error.NONE)
                             {
                                 NitgenStatusPictureBox.Image = Properties.Resources.Status_LED_GREEN_A_16;
