@@ -504,10 +504,8 @@ namespace PortalPluginsManager
                                 // For example, "0102" becomes bytes {02,01} and the value 258.
                                 if (BitConverter.IsLittleEndian) Array.Reverse(bytes);
 
-                                byte[] bytesNew = bytes;
-
                                 //convert new portal display
-                                BigInteger number = new BigInteger(bytesNew.Concat(new byte[] { 0 }).ToArray());
+                                BigInteger number = new BigInteger(bytes.Concat(new byte[] { 0 }).ToArray());
 
                                 DevicesTextBoxChange("Tag Test Device Successful: " + Environment.NewLine + "Tag Type - " + tag_type + ", " + cardType.ToString() + Environment.NewLine + "Tag Number - " + tag_number + ", " + number);
                                 
