@@ -18,7 +18,7 @@ namespace PortalPluginsManager
         private bool m_threadStarted;
         private System.Threading.Thread m_ThreadScan;
         private System.Timers.Timer updateStatus;
-        private string[] dn;
+        private string[] trackData;
         /// <summary>
         /// Selects which worker CreateThreads builds: 1 read, 2 write, 3 initialise, 4 erase, 5
         /// high and 6 low coercivity. Zero means idle, and Start ignores it.
@@ -29,8 +29,8 @@ namespace PortalPluginsManager
 
         public string[] TrackData
         {
-            get { return dn; }
-            set { dn = value; }
+            get { return trackData; }
+            set { trackData = value; }
         }
         public frmMagstripe()
         {
@@ -419,10 +419,10 @@ namespace PortalPluginsManager
             txtTrack2DataInvoke(tracks[1]);
             txtTrack3DataInvoke(tracks[2]);
             // Tracks are converted to hex text before Write_Data, which takes the hex form.
-            string ascii_Track1String = HexEncoding.AsciiStringToHexString(tracks[0]);
-            string ascii_Track2String = HexEncoding.AsciiStringToHexString(tracks[1]);
-            string ascii_Track3String = HexEncoding.AsciiStringToHexString(tracks[2]);
-            msr206u.Write_Data(ascii_Track1String, ascii_Track2String, ascii_Track3String);
+            string hexTrack1 = HexEncoding.AsciiStringToHexString(tracks[0]);
+            string hexTrack2 = HexEncoding.AsciiStringToHexString(tracks[1]);
+            string hexTrack3 = HexEncoding.AsciiStringToHexString(tracks[2]);
+            msr206u.Write_Data(hexTrack1, hexTrack2, hexTrack3);
             txtCardStatusChange("", "Writing Track Data Done");
             contentPanelChangeEnable(true);
             Stop();
