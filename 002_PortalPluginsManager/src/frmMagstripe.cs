@@ -282,7 +282,7 @@ namespace PortalPluginsManager
         /// </summary>
         private void contentPanelChangeEnable(bool state)
         {
-            MethodInvoker d = (MethodInvoker)delegate
+            MethodInvoker d = delegate
             {
                 contentPanel.Enabled = state;
             };
@@ -291,7 +291,7 @@ namespace PortalPluginsManager
         }
         private void txtTrack1DataInvoke(string Track1Data)
         {
-            MethodInvoker d = (MethodInvoker)delegate
+            MethodInvoker d = delegate
             {
                 txtTrack1Data.Text = Track1Data;
                 txtTrack1Data.Refresh();
@@ -300,7 +300,7 @@ namespace PortalPluginsManager
         }
         private void txtTrack2DataInvoke(string Track2Data)
         {
-            MethodInvoker d = (MethodInvoker)delegate
+            MethodInvoker d = delegate
             {
                 txtTrack2Data.Text = Track2Data;
                 txtTrack2Data.Refresh();
@@ -310,7 +310,7 @@ namespace PortalPluginsManager
 
         private void txtTrack3DataInvoke(string Track3Data)
         {
-            MethodInvoker d = (MethodInvoker)delegate
+            MethodInvoker d = delegate
             {
                 txtTrack3Data.Text = Track3Data;
                 txtTrack3Data.Refresh();
@@ -320,7 +320,7 @@ namespace PortalPluginsManager
 
         private void rtbDisplayInvoke(string text)
         {
-            MethodInvoker d = (MethodInvoker)delegate
+            MethodInvoker d = delegate
             {
                 rtbDisplay.AppendText(text + "\n");
             };       
@@ -329,7 +329,7 @@ namespace PortalPluginsManager
 
         private void initButtonToggle(bool state)
         {
-            MethodInvoker d = (MethodInvoker)delegate
+            MethodInvoker d = delegate
             {
                 btnMagInit.Visible = state;
             };
