@@ -23,7 +23,7 @@ namespace PortalPluginsManager
         /// Selects which worker CreateThreads builds: 1 read, 2 write, 3 initialise, 4 erase, 5
         /// high and 6 low coercivity. Zero means idle, and Start ignores it.
         /// </summary>
-        private int isTask = 0;
+        private int taskCode = 0;
 
         #endregion
 
@@ -103,7 +103,7 @@ namespace PortalPluginsManager
 
             // The task code must be set before Start, because CreateThreads reads it to pick the
             // worker.
-            isTask = 3;
+            taskCode = 3;
             Start("InitializeMagStripeThread" + Guid.NewGuid());
             txtCardStatusChange("","");
         }
@@ -230,19 +230,19 @@ namespace PortalPluginsManager
             txtTrack1DataInvoke("");
             txtTrack2DataInvoke("");
             txtTrack3DataInvoke("");
-            isTask = 1;
+            taskCode = 1;
             Start("ReadMagDataThread" + Guid.NewGuid());
         }
 
         private void btnWriteCardData_Click(object sender, EventArgs e)
         {
-            isTask = 2;
+            taskCode = 2;
             Start("WriteMagDataThread" + Guid.NewGuid());
         }
 
         private void btnTracksErase_Click(object sender, EventArgs e)
         {
-            isTask = 4;
+            taskCode = 4;
             Start("EraseTracksDataThread" + Guid.NewGuid());
         }
 
@@ -254,12 +254,12 @@ namespace PortalPluginsManager
         {
             if (rbHighCoercivity.Checked)
             {
-                isTask = 5;
+                taskCode = 5;
                 Start("HighCoercivitySetThread" + Guid.NewGuid());
             }
             else
             {
-                isTask = 6;
+                taskCode = 6;
                 Start("LowCoercivitySetThread" + Guid.NewGuid());
             }       
             // This runs as soon as the worker is launched, not after the device answers, so the
@@ -269,7 +269,7 @@ namespace PortalPluginsManager
 
         private void btnMagInit_Click(object sender, EventArgs e)
         {            
-            isTask = 3;
+            taskCode = 3;
             Start("InitializeMagStripeThread" + Guid.NewGuid());
             txtCardStatusChange("", "");
         }
@@ -464,11 +464,11 @@ namespace PortalPluginsManager
         #region Start / Stop
         /// <summary>
         /// Only one worker runs at a time. While m_threadStarted is set, later requests are
-        /// dropped, but isTask has already been overwritten by the caller.
+        /// dropped, but taskCode has already been overwritten by the caller.
         /// </summary>
         public void Start(string ThreadName)
         {
-            if (isTask != 0)
+            if (taskCode != 0)
             {
                 if (!(m_threadStarted))
                 {
@@ -481,38 +481,38 @@ namespace PortalPluginsManager
 
         private void CreateThreads(string ThreadName)
         {
-            if (isTask == 1)
+            if (taskCode == 1)
             {
                 m_ThreadScan = new System.Threading.Thread(new System.Threading.ThreadStart(ReadMagData));
                 m_ThreadScan.Name = ThreadName;
                 // Background threads do not keep the process alive after the form closes.
                 m_ThreadScan.IsBackground = true;
             }
-            else if (isTask == 2)
+            else if (taskCode == 2)
             {
                 m_ThreadScan = new System.Threading.Thread(new System.Threading.ThreadStart(WriteMagData));
                 m_ThreadScan.Name = ThreadName;
                 m_ThreadScan.IsBackground = true;
             }
-            else if (isTask == 3)
+            else if (taskCode == 3)
             {
                 m_ThreadScan = new System.Threading.Thread(new System.Threading.ThreadStart(InitializeMagStripe));
                 m_ThreadScan.Name = ThreadName;
                 m_ThreadScan.IsBackground = true;
             }
-            else if (isTask == 4)
+            else if (taskCode == 4)
             {
                 m_ThreadScan = new System.Threading.Thread(new System.Threading.ThreadStart(EraseTracksData));
                 m_ThreadScan.Name = ThreadName;
                 m_ThreadScan.IsBackground = true;
             }
-            else if (isTask == 5)
+            else if (taskCode == 5)
             {
                 m_ThreadScan = new System.Threading.Thread(new System.Threading.ThreadStart(HighCoercivitySet));
                 m_ThreadScan.Name = ThreadName;
                 m_ThreadScan.IsBackground = true;
             }
-            else if (isTask == 6)
+            else if (taskCode == 6)
             {
                 m_ThreadScan = new System.Threading.Thread(new System.Threading.ThreadStart(LowCoercivitySet));
                 m_ThreadScan.Name = ThreadName;
@@ -544,7 +544,7 @@ namespace PortalPluginsManager
             {
                 m_ThreadScan.Abort();
             }
-            isTask = 0;
+            taskCode = 0;
             m_ThreadScan = null;
         }
         #endregion
