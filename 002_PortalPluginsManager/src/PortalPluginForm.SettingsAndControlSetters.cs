@@ -112,8 +112,7 @@ namespace PortalPluginsManager
         public static bool IsInteger(string value)
      {
       int number;
-      bool result = Int32.TryParse(value, out number);
-      if (result)
+      if (Int32.TryParse(value, out number))
       {
        return true;
       }
