@@ -32,11 +32,11 @@ namespace PortalPluginsManager.HID {
                 HidUtils.DebugPrintBuffer(receiveBuffer, receiveBufferLen, "[ECOM]   ");
             }
             // The encoded command must fit in BUFFER_SIZE bytes or this copy throws.
-            System.Array.Copy((Array)receiveBuffer, (Array)sendReceiveBuffer, receiveBufferLen);
+            Array.Copy(receiveBuffer, sendReceiveBuffer, receiveBufferLen);
             sendReceiveBufferLen = receiveBufferLen;
 
             // Write the response
-            receiveBufferLen = (int)receiveBuffer.Length; // Needs to be called after encoding communication as this will overwrite part of the response buffer
+            receiveBufferLen = receiveBuffer.Length; // Needs to be called after encoding communication as this will overwrite part of the response buffer
 
             // Send command to the card
             if (dataForSam) {
@@ -58,13 +58,13 @@ namespace PortalPluginsManager.HID {
             if (receiveBufferLen < 2 || receiveBuffer[receiveBufferLen - 2] != 0x90 || receiveBuffer[receiveBufferLen - 1] != 0x00) {
                 return false;
             }
-            System.Array.Copy((Array)receiveBuffer, (Array)sendReceiveBuffer, receiveBufferLen);
+            Array.Copy(receiveBuffer, sendReceiveBuffer, receiveBufferLen);
             // The last two bytes are the status word, so an 18-byte reply yields 16 bytes for
             // DecodeSecure.
             sendReceiveBufferLen = receiveBufferLen - 2; // Remove 9000 from mifare sw response
 
             // Write the response
-            receiveBufferLen = (int)receiveBuffer.Length; // Needs to be called after communication verification as this will overwrite part of the response buffer
+            receiveBufferLen = receiveBuffer.Length; // Needs to be called after communication verification as this will overwrite part of the response buffer
 
             // Decrypt response from card
             if (hsc.DecodeSecure(sendReceiveBuffer, sendReceiveBufferLen, receiveBuffer, ref receiveBufferLen)) {
@@ -98,7 +98,7 @@ namespace PortalPluginsManager.HID {
             // Initiate secure channel connection
             receiveBufferLen = receiveBuffer.Length;
             hsc.InitAuth(receiveBuffer, ref receiveBufferLen); // Get the INIT command to send to the card
-            System.Array.Copy((Array)receiveBuffer, (Array)sendReceiveBuffer, receiveBufferLen);
+            Array.Copy(receiveBuffer, sendReceiveBuffer, receiveBufferLen);
             sendReceiveBufferLen = receiveBufferLen;
             receiveBufferLen = receiveBuffer.Length;
             HidUtils.DebugPrintBuffer(sendReceiveBuffer, sendReceiveBufferLen, DateTime.Now.ToString() + " - [> INIT] ");
@@ -112,14 +112,14 @@ namespace PortalPluginsManager.HID {
                 // that word is 90 00.
                 if ((receiveBuffer[receiveBufferLen - 2] == 0x90) && (receiveBuffer[receiveBufferLen - 1] == 0x00)) {
                     // Respond to CONT AUTH1 from card
-                    System.Array.Copy((Array)receiveBuffer, (Array)sendReceiveBuffer, receiveBufferLen);
+                    Array.Copy(receiveBuffer, sendReceiveBuffer, receiveBufferLen);
                     // For example, a 34-byte reply passes 32 bytes to ContAuth1.
                     sendReceiveBufferLen = receiveBufferLen - 2; // handle sw removal
                     receiveBufferLen = receiveBuffer.Length;
                     hsc.ContAuth1(sendReceiveBuffer, sendReceiveBufferLen, receiveBuffer, ref receiveBufferLen);
 
                     // Write the response
-                    System.Array.Copy((Array)receiveBuffer, (Array)sendReceiveBuffer, receiveBufferLen);
+                    Array.Copy(receiveBuffer, sendReceiveBuffer, receiveBufferLen);
                     sendReceiveBufferLen = receiveBufferLen;
                     receiveBufferLen = receiveBuffer.Length;
                     HidUtils.DebugPrintBuffer(sendReceiveBuffer, sendReceiveBufferLen, DateTime.Now.ToString() + " - [> CONT] ");
@@ -127,7 +127,7 @@ namespace PortalPluginsManager.HID {
                     HidUtils.DebugPrintBuffer(receiveBuffer, receiveBufferLen, DateTime.Now.ToString() + " - [< CONT] ");
 
                     // Write the response
-                    System.Array.Copy((Array)receiveBuffer, (Array)sendReceiveBuffer, receiveBufferLen);
+                    Array.Copy(receiveBuffer, sendReceiveBuffer, receiveBufferLen);
                     sendReceiveBufferLen = receiveBufferLen - 2; // handle sw removal
                     receiveBufferLen = receiveBuffer.Length;
                     resp = hsc.ContAuth2(sendReceiveBuffer, sendReceiveBufferLen);
@@ -162,14 +162,14 @@ namespace PortalPluginsManager.HID {
             // GetTerminateCommand writes the command into receiveBuffer. It is copied to the send
             // buffer before receiveBuffer is reused for the reply.
             hsc.GetTerminateCommand(receiveBuffer, ref receiveBufferLen);
-            System.Array.Copy((Array)receiveBuffer, (Array)sendReceiveBuffer, receiveBufferLen);
+            Array.Copy(receiveBuffer, sendReceiveBuffer, receiveBufferLen);
             sendReceiveBufferLen = receiveBufferLen;
             receiveBufferLen = receiveBuffer.Length;
             HidUtils.DebugPrintBuffer(sendReceiveBuffer, sendReceiveBufferLen, "[>ENDSC] ");
             resp = rdr.SendToReader(sendReceiveBuffer, sendReceiveBufferLen, receiveBuffer, ref receiveBufferLen, false);
             // Write the response
             HidUtils.DebugPrintBuffer(receiveBuffer, receiveBufferLen, "[<ENDSC] ");
-            System.Array.Copy((Array)receiveBuffer, (Array)sendReceiveBuffer, receiveBufferLen);
+            Array.Copy(receiveBuffer, sendReceiveBuffer, receiveBufferLen);
             sendReceiveBufferLen = receiveBufferLen - 2; // handle sw removal
             receiveBufferLen = receiveBuffer.Length;
             // Only CheckTerminateResponse decides the result; the send result held in resp is
