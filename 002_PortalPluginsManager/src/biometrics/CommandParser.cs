@@ -24,7 +24,7 @@ namespace PortalPluginsManager.biometrics
             StringBuilder builder = new StringBuilder();
             builder.Append("----------|\n");
             builder.Append(getCommandName(ilv.identifier[0]) + "\n");
-            builder.Append(" L  : " + TLV.parseIntBigEndian(ilv.length) + "\n");
+            builder.Append(" L  : " + TLV.parseIntLittleEndian(ilv.length) + "\n");
             builder.Append(" Vb : " + HexEncoding.ByteArrayToString(ilv.value) + "\n");
             ilv.setMessage(builder.ToString());
         }
@@ -67,8 +67,8 @@ namespace PortalPluginsManager.biometrics
             offset += (int)valueLengthShouldBe;
 
             // The first length byte is read as the least significant, matching
-            // TLV.formatLengthBigEndian.
-            valueLengthShouldBe = TLV.parseIntBigEndian(length);
+            // TLV.formatLengthLittleEndian.
+            valueLengthShouldBe = TLV.parseIntLittleEndian(length);
             if (valueLengthShouldBe > (input.Length - offset))
             {
 

@@ -30,7 +30,7 @@ namespace PortalPluginsManager.biometrics.morpho
                 string hex = num.ToString("X2");
                 TAGBioPIN += hex;
             }
-            response = TAG_BIOPIN_TLV + TLV.formatLengthBigEndian(toBeSentBioPIN.Length) + TAGBioPIN;
+            response = TAG_BIOPIN_TLV + TLV.formatLengthLittleEndian(toBeSentBioPIN.Length) + TAGBioPIN;
             return response;
         }
     }

@@ -28,9 +28,9 @@ namespace PortalPluginsManager.biometrics.morpho
             }
 
             response = TAG_BIO_DATA.TAG_BIO_DATA_TLV
-                       + TLV.formatLengthBigEndian(FinaltoBeSentTemplate.Length + 3)
+                       + TLV.formatLengthLittleEndian(FinaltoBeSentTemplate.Length + 3)
                        + "02"
-                       + TLV.formatLengthBigEndian(FinaltoBeSentTemplate.Length)
+                       + TLV.formatLengthLittleEndian(FinaltoBeSentTemplate.Length)
                        + NFIQTAG;
             return response;
         }

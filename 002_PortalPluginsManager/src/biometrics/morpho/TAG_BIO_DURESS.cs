@@ -31,9 +31,9 @@ namespace PortalPluginsManager.biometrics.morpho
                 NFIQTAG += hex;
             }
             response = TAG_BIO_DATA_DURESS_TLV
-                       + TLV.formatLengthBigEndian(toBeSentTemplate.Length + 3)
+                       + TLV.formatLengthLittleEndian(toBeSentTemplate.Length + 3)
                        + "02"
-                       + TLV.formatLengthBigEndian(toBeSentTemplate.Length)
+                       + TLV.formatLengthLittleEndian(toBeSentTemplate.Length)
                        + NFIQTAG;
 
             return response;

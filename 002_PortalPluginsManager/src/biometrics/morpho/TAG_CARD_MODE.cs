@@ -12,7 +12,7 @@ namespace PortalPluginsManager.biometrics.morpho
         /// </summary>
         public static string GetTAG_CARD_MODE(TLV_TAG_CARD_MODE CARD_MODE)
         {
-            string response = TAG_CARD_MODE_TLV + TLV.formatLengthBigEndian(1)
+            string response = TAG_CARD_MODE_TLV + TLV.formatLengthLittleEndian(1)
                         + ((int)CARD_MODE).ToString("00");
             return response;
         }

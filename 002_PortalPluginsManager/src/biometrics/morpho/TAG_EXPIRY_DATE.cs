@@ -37,7 +37,7 @@ namespace PortalPluginsManager.biometrics.morpho
                         string hex = num.ToString("X2");
                         TAGID += hex;
                     }
-                    response = TAG_EXPIRY_DATE_TLV + TLV.formatLengthBigEndian(toBeSentTAGID.Length) + TAGID;
+                    response = TAG_EXPIRY_DATE_TLV + TLV.formatLengthLittleEndian(toBeSentTAGID.Length) + TAGID;
                 }
                 else
                 {
@@ -57,7 +57,7 @@ namespace PortalPluginsManager.biometrics.morpho
         /// </summary>
         public static string GetNoTAG_EXPIRY_DATE()
         {
-            string response = TAG_EXPIRY_DATE_TLV + TLV.formatLengthBigEndian(12)
+            string response = TAG_EXPIRY_DATE_TLV + TLV.formatLengthLittleEndian(12)
                         + "000000000000000000000000";
             return response;
         }

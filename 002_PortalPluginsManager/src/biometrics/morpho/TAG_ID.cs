@@ -29,7 +29,7 @@ namespace PortalPluginsManager.biometrics.morpho
                 string hex = num.ToString("X2");
                 TAGID += hex;
             }
-            response = TAG_ID_TLV + TLV.formatLengthBigEndian(toBeSentTAGID.Length) + TAGID;
+            response = TAG_ID_TLV + TLV.formatLengthLittleEndian(toBeSentTAGID.Length) + TAGID;
             return response;
         }
     }

@@ -28,7 +28,7 @@ namespace PortalPluginsManager.biometrics.morpho
                 string hex = num.ToString("X2");
                 TAGID += hex;
             }
-            response = TAG_NAME_TLV + TLV.formatLengthBigEndian(toBeSentTAGID.Length) + TAGID;
+            response = TAG_NAME_TLV + TLV.formatLengthLittleEndian(toBeSentTAGID.Length) + TAGID;
             return response;
         }
     }

@@ -30,7 +30,7 @@ namespace PortalPluginsManager.biometrics.morpho
                 string hex = num.ToString("X2");
                 TAGPIN += hex;
             }
-            response = TAG_PIN_TLV + TLV.formatLengthBigEndian(toBeSentPIN.Length) + TAGPIN;
+            response = TAG_PIN_TLV + TLV.formatLengthLittleEndian(toBeSentPIN.Length) + TAGPIN;
             return response;
         }
     }

@@ -47,7 +47,7 @@ namespace PortalPluginsManager.biometrics.morpho
         /// Pads to four hex digits and swaps the two bytes, so the low byte comes first: 300
         /// (0x012C) becomes "2C01". Only 0 to 65535 fit in four digits.
         /// </summary>
-        public static string formatLengthBigEndian(int Length)
+        public static string formatLengthLittleEndian(int Length)
         {
             string hexLen = Length.ToString("X2");
             for (; hexLen.Length < 4; hexLen = "0" + hexLen)
@@ -59,9 +59,9 @@ namespace PortalPluginsManager.biometrics.morpho
 
         /// <summary>
         /// Reads up to four bytes with the first byte least significant, the inverse of
-        /// formatLengthBigEndian: {0xAD, 0x00} gives 173. Five or more bytes throw.
+        /// formatLengthLittleEndian: {0xAD, 0x00} gives 173. Five or more bytes throw.
         /// </summary>
-        public static System.Numerics.BigInteger parseIntBigEndian(byte[] data)
+        public static System.Numerics.BigInteger parseIntLittleEndian(byte[] data)
         {
             System.Numerics.BigInteger value = 0x00;
             int length = data.Length;
