@@ -24,20 +24,20 @@ namespace PortalPluginsManager.biometrics.morpho
                 {
                     // The hex digits are the bytes of the date, cut to its 12 below, as in the
                     // empty form.
-                    byte[] toBeSentTAGID = Utils.HexEncoding.stringToBytes(EXPIRY_DATE);
-                    if (toBeSentTAGID.Length > maxLength)
+                    byte[] toBeSentExpiryDate = Utils.HexEncoding.stringToBytes(EXPIRY_DATE);
+                    if (toBeSentExpiryDate.Length > maxLength)
                     {
-                        toBeSentTAGID = toBeSentTAGID.Take(maxLength).ToArray();
+                        toBeSentExpiryDate = toBeSentExpiryDate.Take(maxLength).ToArray();
                     }
 
-                    string TAGID = "";
-                    for (int i = 0; i < toBeSentTAGID.Length; i++)
+                    string TAGExpiryDate = "";
+                    for (int i = 0; i < toBeSentExpiryDate.Length; i++)
                     {
-                        int num = Convert.ToInt32(toBeSentTAGID[i]);
+                        int num = Convert.ToInt32(toBeSentExpiryDate[i]);
                         string hex = num.ToString("X2");
-                        TAGID += hex;
+                        TAGExpiryDate += hex;
                     }
-                    response = TAG_EXPIRY_DATE_TLV + TLV.formatLengthLittleEndian(toBeSentTAGID.Length) + TAGID;
+                    response = TAG_EXPIRY_DATE_TLV + TLV.formatLengthLittleEndian(toBeSentExpiryDate.Length) + TAGExpiryDate;
                 }
                 else
                 {
@@ -70,7 +70,7 @@ namespace PortalPluginsManager.biometrics.morpho
         {
             bool reply = false;
 
-            DateTime mydate = DateTime.UtcNow;
+            DateTime now = DateTime.UtcNow;
 
             String inputDate = dateValue.Substring(0, 4);
 
@@ -86,7 +86,7 @@ namespace PortalPluginsManager.biometrics.morpho
             {
                 // DateTime comparison uses ticks and ignores Kind, so the card time is compared as
                 // if it were UTC.
-                if (ValueDate > mydate)
+                if (ValueDate > now)
                 {
                     reply = true;
                 }

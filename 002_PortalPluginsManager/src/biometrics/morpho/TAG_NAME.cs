@@ -15,20 +15,20 @@ namespace PortalPluginsManager.biometrics.morpho
         public static string GetTAG_NAME(String NAME)
         {
             string response = string.Empty;
-            byte[] toBeSentTAGID = Utils.HexEncoding.stringToBytes(Utils.HexEncoding.AsciiStringToHexString(NAME));
-            if (toBeSentTAGID.Length > maxLength)
+            byte[] toBeSentName = Utils.HexEncoding.stringToBytes(Utils.HexEncoding.AsciiStringToHexString(NAME));
+            if (toBeSentName.Length > maxLength)
             {
-                toBeSentTAGID = toBeSentTAGID.Take(maxLength).ToArray();
+                toBeSentName = toBeSentName.Take(maxLength).ToArray();
             }
 
-            string TAGID = "";
-            for (int i = 0; i < toBeSentTAGID.Length; i++)
+            string TAGName = "";
+            for (int i = 0; i < toBeSentName.Length; i++)
             {
-                int num = Convert.ToInt32(toBeSentTAGID[i]);
+                int num = Convert.ToInt32(toBeSentName[i]);
                 string hex = num.ToString("X2");
-                TAGID += hex;
+                TAGName += hex;
             }
-            response = TAG_NAME_TLV + TLV.formatLengthLittleEndian(toBeSentTAGID.Length) + TAGID;
+            response = TAG_NAME_TLV + TLV.formatLengthLittleEndian(toBeSentName.Length) + TAGName;
             return response;
         }
     }
