@@ -355,8 +355,8 @@ namespace PortalPluginsManager.HID
 
                         switch (firstTag)
                         {
-                            case 2: // biometric template
-                            case 129:
+                            case (byte)includes.VCOM_TAGS.TAG_BIO1: // biometric template
+                            case (byte)includes.VCOM_TAGS.TAG_CMOC_ENCRYPTED_ENROL:
                                 if (firstKeyHit)
                                 {
                                     tlvData.PK2 = (byte[])retElement;
