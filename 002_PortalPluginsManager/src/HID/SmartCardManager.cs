@@ -158,13 +158,13 @@ namespace PortalPluginsManager.HID
 
 
 
-        public long ConvByteArraytoInteger(byte[] b, int i = 0)
+        public long ConvByteArraytoInteger(byte[] bytes, int offset = 0)
         {
             Int16 value;
 
             try
             {
-                value = BitConverter.ToInt16(b, i);
+                value = BitConverter.ToInt16(bytes, offset);
             }
             catch (Exception e)
             {
@@ -339,21 +339,21 @@ namespace PortalPluginsManager.HID
 
                 if (ret == 0)
                 {//Ok
-                    byte firstTag;
+                    byte tag;
                     dynamic retElement = null;
                     // Get All elements
                     bool firstKeyHit = false;
                     int nbBlock = cardBuffer.GetNbElem();
                     // The SDK walks elements with a cursor: the first call is GetFirstElement, and
                     // each later one must be GetNextElement.
-                    for (var err = 1; err <= nbBlock; err++)
+                    for (var elementNumber = 1; elementNumber <= nbBlock; elementNumber++)
                     {
-                        if (err == 1)
-                            retElement = cardBuffer.GetFirstElement(out firstTag);
+                        if (elementNumber == 1)
+                            retElement = cardBuffer.GetFirstElement(out tag);
                         else
-                            retElement = cardBuffer.GetNextElement(out firstTag);
+                            retElement = cardBuffer.GetNextElement(out tag);
 
-                        switch (firstTag)
+                        switch (tag)
                         {
                             case (byte)includes.VCOM_TAGS.TAG_BIO1: // biometric template
                             case (byte)includes.VCOM_TAGS.TAG_CMOC_ENCRYPTED_ENROL:
@@ -765,15 +765,15 @@ namespace PortalPluginsManager.HID
             {
 
                 //Parse and Seperate the buffer into its components
-                string tmpPACSLength = tmpPACS.Substring(0, tmpPACS.Length - 4);
-                int tempPACSLength = (int)HexEncoding.stringToByte(tmpPACSLength.Substring(2, 2));
-                int tmpPACSUnusedBits = (int)HexEncoding.stringToByte(tmpPACSLength.Substring(4, 2));
+                string tmpPACSString = tmpPACS.Substring(0, tmpPACS.Length - 4);
+                int tempPACSLength = (int)HexEncoding.stringToByte(tmpPACSString.Substring(2, 2));
+                int tmpPACSUnusedBits = (int)HexEncoding.stringToByte(tmpPACSString.Substring(4, 2));
 
                 // The payload starts at character 6, so each two-character hex pair after the
                 // header is one PACS byte.
-                tmpPACSLength = tmpPACS.Substring(6, tmpPACSLength.Length - 6);
+                tmpPACSString = tmpPACS.Substring(6, tmpPACSString.Length - 6);
 
-                byte[] tmpPACSBinary = HexEncoding.stringToBytes(tmpPACSLength);
+                byte[] tmpPACSBinary = HexEncoding.stringToBytes(tmpPACSString);
 
                 // Shifting right by the unused-bit count drops the padding bits, so the value
                 // holds only the real Wiegand bits. For example, 26 bits in 4 bytes have 6 unused
@@ -791,7 +791,7 @@ namespace PortalPluginsManager.HID
                 // reads the value as unsigned.
                 var bigInt = new System.Numerics.BigInteger(byteArray.Concat(new byte[] { 0x00 }).ToArray());
                 string tmpPACSHex = (!(HidUtils.ifStringIsNullZeroOrEmptyReturnTrue(bigInt.ToString())) ? HidUtils.getNumberHexValue(bigInt.ToString()) : "");
-                PluginHelpers.LogException(DateTime.Now.ToString(), "getPACS() (Omnikey), get wiegand format, unused bits: " + tmpPACSUnusedBits + Environment.NewLine + "PACS String after cleanup: " + tmpPACSLength.ToString(), System.Diagnostics.EventLogEntryType.Information, 822, "getPACS");
+                PluginHelpers.LogException(DateTime.Now.ToString(), "getPACS() (Omnikey), get wiegand format, unused bits: " + tmpPACSUnusedBits + Environment.NewLine + "PACS String after cleanup: " + tmpPACSString, System.Diagnostics.EventLogEntryType.Information, 822, "getPACS");
                 // The true bit length is the byte count times 8, minus the padding. For example, 4
                 // bytes with 6 unused bits gives 26.
                 int tmpPACSBitLength = (tmpPACSBinary.Length * 8) - tmpPACSUnusedBits;
