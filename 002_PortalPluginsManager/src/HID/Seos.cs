@@ -47,8 +47,8 @@ namespace PortalPluginsManager.HID
         public static bool GetAlgoInfo(SecureChannel hsc, SCardWrapper rdr, ref byte[] receiveBuffer, ref int receiveBufferLen, ref string cipherAlgo, ref string hashAlgo)
         {
             Console.WriteLine("Get Seos algo info ...");
-            string selectApp = "A006A504A6028900";
-            General.SecureTransceive(hsc, rdr, selectApp, receiveBuffer, ref receiveBufferLen, false); //Send
+            string getAlgoInfo = "A006A504A6028900";
+            General.SecureTransceive(hsc, rdr, getAlgoInfo, receiveBuffer, ref receiveBufferLen, false); //Send
             if (receiveBuffer[receiveBufferLen - 2] != 0x90 || receiveBuffer[receiveBufferLen - 1] != 0x00)
             {
                 Console.WriteLine("ERROR: Seos get algorithm info fail");
@@ -120,11 +120,11 @@ namespace PortalPluginsManager.HID
         public static bool ReadCustomADF(SecureChannel hsc, SCardWrapper rdr, String dataObject, ref byte[] receiveBuffer, ref int receiveBufferLen)
         {
             Console.WriteLine("Reading Custom Seos Application ...");
-            string readResponse = "A00AA508A606A204800200";
+            string readCommand = "A00AA508A606A204800200";
             // dataObject is appended raw after a fixed-length header, so it must be hex and match
             // the length that header declares.
-            readResponse = readResponse + dataObject;
-            General.SecureTransceive(hsc, rdr, readResponse, receiveBuffer, ref receiveBufferLen, false);
+            readCommand = readCommand + dataObject;
+            General.SecureTransceive(hsc, rdr, readCommand, receiveBuffer, ref receiveBufferLen, false);
             if (receiveBuffer[receiveBufferLen - 2] != 0x90 || receiveBuffer[receiveBufferLen - 1] != 0x00)
             {
                 Console.WriteLine("ERROR: Seos read data fail");
