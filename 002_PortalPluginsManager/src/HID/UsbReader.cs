@@ -22,9 +22,9 @@ namespace PortalPluginsManager.HID
         private SCARD_IO_REQUEST sioreq = new SCARD_IO_REQUEST();
         private SCARD_IO_REQUEST rioreq = new SCARD_IO_REQUEST();
         /// <summary>
-        /// Scope value 2 is passed to PC/SC context creation as a raw number.
+        /// Scope passed to PC/SC context creation.
         /// </summary>
-        private uint dwscope = 2;
+        private uint dwscope = (uint)SCardContextScope.System;
         private uint pcchReaders = 0;
         private string readerName = null;
         private int nullindex = -1;

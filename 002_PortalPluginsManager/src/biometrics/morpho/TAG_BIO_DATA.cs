@@ -47,11 +47,11 @@ namespace PortalPluginsManager.biometrics.morpho
                 byte[] bytesSendToMorpho = new byte[] { };
                 Converter converter = new Converter();
                 bytesSendToMorpho = converter.Convert(TEMPLATE, TemplateFormat.FMR_V2011, (byte)0, TemplateFormat.MORPHO_PK_MAT);
-                byte[] COMPRESSED_TEMPLATE = new byte[170];   //compressed template => >170
+                byte[] COMPRESSED_TEMPLATE = new byte[TAG_BIO_DATA.maxLength];   //compressed template => >170
 
                 TemplateCompressor compressor = new TemplateCompressor();
 
-                COMPRESSED_TEMPLATE = compressor.Compress(bytesSendToMorpho, 170);
+                COMPRESSED_TEMPLATE = compressor.Compress(bytesSendToMorpho, TAG_BIO_DATA.maxLength);
                 return COMPRESSED_TEMPLATE;
             }
             else return TEMPLATE;
