@@ -285,7 +285,6 @@ namespace PortalPluginsManager.HID
             //keep looking until we find end of data or an error.
             int pos = 0; //Start of buffer
             int nextLength = 0;
-            nextLength = 0;
 
             while (true)
             {
