@@ -13,7 +13,7 @@ namespace PortalPluginsManager
 {
     public partial class frmWebCamCapture : Form
     {
-        FilterInfoCollection CaptureDevice;
+        FilterInfoCollection captureDevices;
         VideoCaptureDevice videoCaptureDevice;
         public static System.Timers.Timer windowTimer;
         public static System.Timers.Timer recordingTimer;
@@ -96,7 +96,7 @@ namespace PortalPluginsManager
                     videoCaptureDevice.Stop();
                 }
             }
-            CaptureDevice.Clear();
+            captureDevices.Clear();
         }
 
         /// <summary>
@@ -130,17 +130,17 @@ namespace PortalPluginsManager
             ImageCaptured = "data=0:statusMsg=Error - Unknown Failure;";
             // Enumeration order matches the combo box indices, and startCapture indexes this
             // collection with SelectedIndex.
-            CaptureDevice = new FilterInfoCollection(FilterCategory.VideoInputDevice);
-            bool alreadyWiithDefaultCamera = false;
+            captureDevices = new FilterInfoCollection(FilterCategory.VideoInputDevice);
+            bool defaultCameraSelected = false;
             int index = 0;
-            foreach (FilterInfo AvailableDevice in CaptureDevice)
+            foreach (FilterInfo AvailableDevice in captureDevices)
             {
                 cbCameraDevice.Items.Add(AvailableDevice.Name);
                 // If there is a default webcam configured in settings use that one
                 if (AvailableDevice.Name == PluginHelpers.setOrGetSettingElseCreateWithDefaults("DefaultCamera", false, null).Trim())
                 {
                     cbCameraDevice.SelectedIndex = index;
-                    alreadyWiithDefaultCamera = true;
+                    defaultCameraSelected = true;
                 }
                 index++;
             }
@@ -158,9 +158,9 @@ namespace PortalPluginsManager
             }        // If there are multiple webcam devices show combo box to allow user to select which device to use
             else
             {
-                if (CaptureDevice.Count > 0)
+                if (captureDevices.Count > 0)
                 {
-                    if (!alreadyWiithDefaultCamera)
+                    if (!defaultCameraSelected)
                     {
                         cbCameraDevice.SelectedIndex = 0; // Selects the first element by default
                     }
@@ -197,7 +197,7 @@ namespace PortalPluginsManager
             recordingTimer.Start();
             // The device is chosen at start. Changing the combo box during capture has no effect
             // until the next start.
-            videoCaptureDevice = new VideoCaptureDevice(CaptureDevice[cbCameraDevice.SelectedIndex].MonikerString);
+            videoCaptureDevice = new VideoCaptureDevice(captureDevices[cbCameraDevice.SelectedIndex].MonikerString);
             videoCaptureDevice.NewFrame += new NewFrameEventHandler(FinalFrame_NewFrame);
             videoCaptureDevice.Start();
         }
