@@ -74,7 +74,7 @@ namespace PortalPluginsManager
         private System.Windows.Forms.ProgressBar actualQuality;
         private System.Windows.Forms.PictureBox pbImageFrame;
         private int nTemplateType = 2001;
-        private string nTemplateTypeFull = "UFM_TEMPLATE_TYPE_SUPREMA";
+        private string templateFormatName = "UFM_TEMPLATE_TYPE_SUPREMA";
         private System.ComponentModel.IContainer components = null;
         #endregion
 
@@ -85,7 +85,7 @@ namespace PortalPluginsManager
             this.nTemplateType = TemplateType;
             // The format name comes from SupremaFormatEnum; an int with no matching member gives
             // null, and the record then carries an empty formatType.
-            this.nTemplateTypeFull = Enum.GetName(typeof(SupremaFormatEnum), TemplateType);
+            this.templateFormatName = Enum.GetName(typeof(SupremaFormatEnum), TemplateType);
             this.nFingerEnroll = fingerEnroll;
 
             FormClosing += SupremaCaptureForm_FormClosing;
@@ -519,7 +519,7 @@ namespace PortalPluginsManager
                         }
                         // Record layout is ":data=<768
                         // hex>:formatType=<name>:templateQuality=<n>:finger=<position>;".
-                        SupremaTemplate = ":data=" + ByteArrayToString(m_EnrollTemplate_input[0]) + ":formatType=" + nTemplateTypeFull + ":templateQuality=" + nQuality.ToString() + ":finger=" + nFingerEnroll + ";";
+                        SupremaTemplate = ":data=" + ByteArrayToString(m_EnrollTemplate_input[0]) + ":formatType=" + templateFormatName + ":templateQuality=" + nQuality.ToString() + ":finger=" + nFingerEnroll + ";";
                         SetStatusLabelMessage("✓ Capture success, please remove fingerprint.");
                         timer.Enabled = true;
                         timer.Start();
