@@ -111,8 +111,8 @@ namespace PortalPluginsManager
                 this.m_ScannerManager.Uninit();
                 return;
             }
-            UFS_STATUS uFS_STATUS = this.m_Scanner.AbortCapturing();
-            uFS_STATUS = this.m_ScannerManager.Uninit();
+            this.m_Scanner.AbortCapturing();
+            this.m_ScannerManager.Uninit();
             this.m_Scanner.CaptureEvent -= this.EnrollEvent;
             while (this.m_Scanner.IsCapturing)
             {
