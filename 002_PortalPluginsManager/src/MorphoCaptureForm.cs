@@ -228,7 +228,7 @@ namespace PortalPluginsManager
         #region morpho
         private bool EnumeratedDeviceFound()
         {
-            bool flag = false;
+            bool deviceFound = false;
 
             Cursor.Current = Cursors.WaitCursor;
 
@@ -239,16 +239,16 @@ namespace PortalPluginsManager
                 if (devices.Count > 0)
                 {
                     SelectedDevice = devices[0];
-                    flag = true;
+                    deviceFound = true;
                 }
             }
             catch (Exception ex)
             {
                 PluginHelpers.LogException("Error", ex.Message, EventLogEntryType.Information);
-                flag = false;
+                deviceFound = false;
             }
 
-            return flag;
+            return deviceFound;
         }
 
         /// <summary>

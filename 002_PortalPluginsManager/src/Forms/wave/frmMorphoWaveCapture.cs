@@ -332,7 +332,7 @@ namespace PortalPluginsManager.Forms.wave
 
         private bool EnumeratedDeviceFound()
         {
-            bool flag = false;
+            bool deviceFound = false;
 
             Cursor.Current = Cursors.WaitCursor;
 
@@ -341,10 +341,10 @@ namespace PortalPluginsManager.Forms.wave
             }
             catch (Exception)
             {
-                flag = false;
+                deviceFound = false;
             }
 
-            return flag;
+            return deviceFound;
         }
 
         private void SetSelectedDeviceOptions()
@@ -864,16 +864,16 @@ namespace PortalPluginsManager.Forms.wave
         /// </summary>
         private void panel1_VisibleChanged(object sender, EventArgs e)
         {
-            bool flag = false;
+            bool visible = false;
             if ((sender as Panel).Visible)
             {
-                flag = true;
+                visible = true;
             }
 
             foreach (Control c in (sender as Panel).Controls)
             {
                 if (c.GetType() == typeof(Button))
-                    (c as Button).Enabled = flag;
+                    (c as Button).Enabled = visible;
             }
         }
 
