@@ -559,11 +559,11 @@ namespace PortalPluginsManager.Forms.allavan
 				nDstWidth = height;
 				nDstHeight = width;
 			}
-			Bitmap m__bmp = new Bitmap(nDstWidth, nDstHeight, PixelFormat.Format24bppRgb);
+			Bitmap frame = new Bitmap(nDstWidth, nDstHeight, PixelFormat.Format24bppRgb);
 
-			System.Drawing.Imaging.BitmapData bitmapData = m__bmp.LockBits
-				(new Rectangle(0, 0, m__bmp.Width, m__bmp.Height),
-				 ImageLockMode.WriteOnly, m__bmp.PixelFormat);
+			System.Drawing.Imaging.BitmapData bitmapData = frame.LockBits
+				(new Rectangle(0, 0, frame.Width, frame.Height),
+				 ImageLockMode.WriteOnly, frame.PixelFormat);
 
 			Marshal.Copy(greyscaleimage, 0, bitmapData.Scan0, greyscaleimage.Length);
 
@@ -588,9 +588,9 @@ namespace PortalPluginsManager.Forms.allavan
 				newWidth = pbEnrollFingerDisplay.Width;
 				newHeight = pbEnrollFingerDisplay.Height;
 			}
-			m__bmp.UnlockBits(bitmapData);
-			SetPreviewImage(ResizeBitmap(m__bmp, newWidth, newHeight));
-			m__bmp.Dispose();
+			frame.UnlockBits(bitmapData);
+			SetPreviewImage(ResizeBitmap(frame, newWidth, newHeight));
+			frame.Dispose();
 
 			return 0;
 		}
