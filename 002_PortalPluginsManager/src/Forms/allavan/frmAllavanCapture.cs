@@ -37,8 +37,8 @@ namespace PortalPluginsManager.Forms.allavan
 
         public delegate void EnrollDoneDelegate(VCOM_BIO_ERROR_CODES rc);
 
-        public delegate void CaptureForEnrollNVerifyDoneDelegate(bool bFromENVThread, string str,
-                                                                byte[] template, int num);
+        public delegate void CaptureForEnrollNVerifyDoneDelegate(bool bFromENVThread, string message,
+                                                                byte[] template, int slot);
         private Thread m_EnrollNVerifyThread;
 
         public delegate void MatchDoneDelegate(bool bFromENVThread);
@@ -223,24 +223,24 @@ namespace PortalPluginsManager.Forms.allavan
         }
 
         /// <summary>
-        /// Called once per capture with num 1, 2 or 3, which picks the template slot. Any other num
+        /// Called once per capture with slot 1, 2 or 3, which picks the template slot. Any other slot
         /// stores nothing. On failure the slots already filled are kept.
         /// </summary>
-        public void CaptureForEnrollNVerifyDone(bool bFromENVThread, string str, byte[] template, int num)
+        public void CaptureForEnrollNVerifyDone(bool bFromENVThread, string message, byte[] template, int slot)
         {
             if (bFromENVThread)
             {
-                SetText(str, Blue);
+                SetText(message, Blue);
 
-                if (num == 1)
+                if (slot == 1)
                 {
                     template1 = ByteArrayToString(ConvertByteArrLen(template));
                 }
-                else if (num == 2)
+                else if (slot == 2)
                 {
                     template2 = ByteArrayToString(ConvertByteArrLen(template));
                 }
-                else if (num == 3)
+                else if (slot == 3)
                 {
                     template3 = ByteArrayToString(ConvertByteArrLen(template));
                 }
