@@ -719,9 +719,9 @@ namespace PortalPluginsManager.Forms.allavan
 			int rows = nHeight;
 
 			int i, j;
-			byte[] garr2 = new byte[nWidth * nHeight * 3];//blue
-			byte[] garr3 = new byte[nWidth * nHeight * 3];
-			byte[] garr4 = new byte[nWidth * nHeight * 3];//red
+			byte[] blue = new byte[nWidth * nHeight * 3];
+			byte[] green = new byte[nWidth * nHeight * 3];
+			byte[] red = new byte[nWidth * nHeight * 3];
 
 			for (i = 0; i < rows; i += 2)
 			{
@@ -729,10 +729,10 @@ namespace PortalPluginsManager.Forms.allavan
 				{
 					// Only the first byte of each 3-byte slot is used in these arrays. The final
 					// loop reads index i - 2, which is that first byte.
-					garr4[(i * columns + j) * 3] = inptr[i * columns + j];
-					garr2[((i + 1) * columns + (j + 1)) * 3] = inptr[(i + 1) * columns + (j + 1)];
-					garr3[(i * columns + (j + 1)) * 3] = inptr[i * columns + j + 1];
-					garr3[((i + 1) * columns + j) * 3] = inptr[(i + 1) * columns + j];
+					red[(i * columns + j) * 3] = inptr[i * columns + j];
+					blue[((i + 1) * columns + (j + 1)) * 3] = inptr[(i + 1) * columns + (j + 1)];
+					green[(i * columns + (j + 1)) * 3] = inptr[i * columns + j + 1];
+					green[((i + 1) * columns + j) * 3] = inptr[(i + 1) * columns + j];
 				}
 			}
 
@@ -740,9 +740,9 @@ namespace PortalPluginsManager.Forms.allavan
 			{
 				for (j = 0; j < columns - 1; j += 2)
 				{
-					garr2[(i * columns + j) * 3] = garr2[((i + 1) * columns + j + 1) * 3];
-					garr2[(i * columns + j + 1) * 3] = garr2[((i + 1) * columns + j + 1) * 3];
-					garr2[((i + 1) * columns + j) * 3] = garr2[((i + 1) * columns + j + 1) * 3];
+					blue[(i * columns + j) * 3] = blue[((i + 1) * columns + j + 1) * 3];
+					blue[(i * columns + j + 1) * 3] = blue[((i + 1) * columns + j + 1) * 3];
+					blue[((i + 1) * columns + j) * 3] = blue[((i + 1) * columns + j + 1) * 3];
 				}
 			}
 
@@ -750,28 +750,28 @@ namespace PortalPluginsManager.Forms.allavan
 			{
 				for (j = 0; j < columns - 1; j += 2)
 				{
-					garr4[((i + 1) * columns + j) * 3] = garr4[(i * columns + j) * 3];
-					garr4[(i * columns + j + 1) * 3] = garr4[(i * columns + j) * 3];
-					garr4[((i + 1) * columns + j + 1) * 3] = garr4[(i * columns + j) * 3];
+					red[((i + 1) * columns + j) * 3] = red[(i * columns + j) * 3];
+					red[(i * columns + j + 1) * 3] = red[(i * columns + j) * 3];
+					red[((i + 1) * columns + j + 1) * 3] = red[(i * columns + j) * 3];
 				}
 			}
 
 			for (i = 0; i < rows - 1; i += 2)
 			{
 				for (j = 0; j < columns - 1; j += 2)
-					garr3[(i * columns + j) * 3] = garr3[((i + 1) * columns + j) * 3];
+					green[(i * columns + j) * 3] = green[((i + 1) * columns + j) * 3];
 			}
 
 			for (i = 1; i < rows - 2; i += 2)
 			{
 				for (j = 0; j < columns - 1; j += 2)
-					garr3[(i * columns + j + 1) * 3] = garr3[((i + 1) * columns + j + 1) * 3];
+					green[(i * columns + j + 1) * 3] = green[((i + 1) * columns + j + 1) * 3];
 
 			}
-			// The last row has no row below it to copy from, so its garr3 values are copied from
+			// The last row has no row below it to copy from, so its green values are copied from
 			// the row above.
 			for (j = 0; j < columns - 1; j += 2)
-				garr3[((rows - 1) * columns + j + 1) * 3] = garr3[((rows - 2) * columns + j + 1) * 3];
+				green[((rows - 1) * columns + j + 1) * 3] = green[((rows - 2) * columns + j + 1) * 3];
 
 			int rowCount = 3;
 
@@ -782,11 +782,11 @@ namespace PortalPluginsManager.Forms.allavan
 
 				if (rowCount == 0)
 				{
-					// garr2, garr3 and garr4 are written to the third, second and first byte of
+					// blue, green and red are written to the third, second and first byte of
 					// each pixel, in that order.
-					outptr[i] = garr2[i - 2];
-					outptr[i - 1] = garr3[i - 2];
-					outptr[i - 2] = garr4[i - 2];
+					outptr[i] = blue[i - 2];
+					outptr[i - 1] = green[i - 2];
+					outptr[i - 2] = red[i - 2];
 					rowCount = 3;
 				}
 			}
