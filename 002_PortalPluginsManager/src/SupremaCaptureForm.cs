@@ -430,7 +430,7 @@ namespace PortalPluginsManager
             {
                 Scanner.DrawCaptureImageBuffer(graphics, rcDraw, true);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 PluginHelpers.LogException(
                     DateTime.Now.ToString(),
@@ -451,7 +451,7 @@ namespace PortalPluginsManager
         /// </summary>
         public static string ByteArrayToString(byte[] ba)
         {
-            System.Array.Resize(ref ba, 384);
+            Array.Resize(ref ba, 384);
             StringBuilder hex = new StringBuilder();
             foreach (byte b in ba)
                 hex.AppendFormat("{0:X2}", b);

@@ -78,7 +78,7 @@ namespace PortalPluginsManager.Forms.ControlID
             {
                 for (int y = 0; y < bmp.Height; y++)
                 {
-                    System.Drawing.Color pixel = System.Drawing.Color.FromArgb(imageBuf[x + bmp.Width * y], imageBuf[x + bmp.Width * y], imageBuf[x + bmp.Width * y]);
+                    Color pixel = Color.FromArgb(imageBuf[x + bmp.Width * y], imageBuf[x + bmp.Width * y], imageBuf[x + bmp.Width * y]);
                     bmp.SetPixel(x, y, pixel);
                 }
             }
@@ -156,7 +156,7 @@ namespace PortalPluginsManager.Forms.ControlID
         /// </summary>
         private void setTemplate(string templateString, int quality)
         {
-            controlIdTemplate = HexEncoding.ByteArrayToString(System.Text.Encoding.Default.GetBytes(templateString));
+            controlIdTemplate = HexEncoding.ByteArrayToString(Encoding.Default.GetBytes(templateString));
             templatequality = quality;
         }
 

@@ -189,7 +189,7 @@ namespace PortalPluginsManager.Forms.allavan
             stoptimer.Enabled = true;
             // The overall timeout is twice the configured capture timeout. For example, a setting
             // of 10000 gives a 20000 ms limit before the dialog cancels itself.
-            stoptimer.Interval = System.Convert.ToInt32(PluginHelpers.setOrGetSettingElseCreateWithDefaults("FingerCaptureTimeoutInMilliseconds", false, null)) * 2;
+            stoptimer.Interval = Convert.ToInt32(PluginHelpers.setOrGetSettingElseCreateWithDefaults("FingerCaptureTimeoutInMilliseconds", false, null)) * 2;
             stoptimer.Elapsed += stoptimer_Elapsed;
             stoptimer.Start();
 
@@ -203,8 +203,8 @@ namespace PortalPluginsManager.Forms.allavan
 
             m_bStayInCapture = true;
             m_bStayInEnrollandVerify = true;
-            m_EnrollNVerifyThread = new System.Threading.Thread(new
-                System.Threading.ThreadStart(EnrollAndVerifyThreadFunction));
+            m_EnrollNVerifyThread = new Thread(new
+                ThreadStart(EnrollAndVerifyThreadFunction));
 
             m_EnrollNVerifyThread.Name = "EnrollNVerifyThread";
             // The worker starts once Load has returned and the window exists, so its first Invoke

@@ -27,7 +27,7 @@ namespace PortalPluginsManager.Forms.wave
         private bool AcceptBadQualityEnrollment = false;
         private bool Compressed = false;
         private int CompressedSize;
-        private PortalPluginsManager.Models.BioEnrollDevice HandSelected;
+        private BioEnrollDevice HandSelected;
         private AcquisitionContext _acqContext = null;
         private string SelectedDevice;
 
@@ -612,7 +612,7 @@ namespace PortalPluginsManager.Forms.wave
             // 120000 bytes, and a shorter buffer makes Marshal.Copy throw.
             for (int y = 0; y < height; y++)
             {
-                System.Runtime.InteropServices.Marshal.Copy(buffer, y * width, _data.Scan0 + y * _data.Stride, width);
+                Marshal.Copy(buffer, y * width, _data.Scan0 + y * _data.Stride, width);
             }
             _bitmap.UnlockBits(_data);
 
