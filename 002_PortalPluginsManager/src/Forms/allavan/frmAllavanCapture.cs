@@ -581,7 +581,7 @@ namespace PortalPluginsManager.Forms.allavan
 			if (Math.Abs((size.Width - size.Height) / size.Width) > 0.070) //Resize image to dilate without loss in quality
 			{
 				newWidth = pbEnrollFingerDisplay.Width;
-				newHeight = (int)((float)pbEnrollFingerDisplay.Width / size.Width);
+				newHeight = (int)(pbEnrollFingerDisplay.Width / size.Width);
 			}
 			else
 			{
@@ -650,7 +650,7 @@ namespace PortalPluginsManager.Forms.allavan
 		public Bitmap ResizeBitmap(Bitmap image, int nWidth, int nHeight)
 		{
             Bitmap result = new Bitmap(nWidth, nHeight);
-            using (Graphics g = Graphics.FromImage((System.Drawing.Image)result))
+            using (Graphics g = Graphics.FromImage(result))
             {
                 g.DrawImage(image, 0, 0, nWidth, nHeight);
             }
