@@ -172,10 +172,10 @@ namespace PortalPluginsManager.Forms.ControlID
 
         private FingerImage CaptureImageAndTemplate()
         {
-            FingerImage fingerImage = new FingerImage();
-            fingerImage.ret = idbio.CaptureImageAndTemplate(out fingerImage.TemplateString, out fingerImage.ImageBuf,
-                out fingerImage.Width, out fingerImage.Height, out fingerImage.Quality);
-            return fingerImage;
+            FingerImage capture = new FingerImage();
+            capture.ret = idbio.CaptureImageAndTemplate(out capture.TemplateString, out capture.ImageBuf,
+                out capture.Width, out capture.Height, out capture.Quality);
+            return capture;
         }
 
         /// <summary>
