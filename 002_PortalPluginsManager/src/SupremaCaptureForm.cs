@@ -73,7 +73,7 @@ namespace PortalPluginsManager
         private System.Windows.Forms.ProgressBar requiredQuality;
         private System.Windows.Forms.ProgressBar actualQuality;
         private System.Windows.Forms.PictureBox pbImageFrame;
-        private int nTemplateType = 2001;
+        private int nTemplateType = (int)SupremaFormatEnum.UFM_TEMPLATE_TYPE_SUPREMA;
         private string templateFormatName = "UFM_TEMPLATE_TYPE_SUPREMA";
         private System.ComponentModel.IContainer components = null;
         #endregion
