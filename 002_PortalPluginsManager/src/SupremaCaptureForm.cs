@@ -73,8 +73,8 @@ namespace PortalPluginsManager
         private System.Windows.Forms.ProgressBar requiredQuality;
         private System.Windows.Forms.ProgressBar actualQuality;
         private System.Windows.Forms.PictureBox pbImageFrame;
-        private int nTemplateType = 2001;
-        private string nTemplateTypeFull = "UFM_TEMPLATE_TYPE_SUPREMA";
+        private int nTemplateType = (int)SupremaFormatEnum.UFM_TEMPLATE_TYPE_SUPREMA;
+        private string templateFormatName = "UFM_TEMPLATE_TYPE_SUPREMA";
         private System.ComponentModel.IContainer components = null;
         #endregion
 
@@ -85,7 +85,7 @@ namespace PortalPluginsManager
             this.nTemplateType = TemplateType;
             // The format name comes from SupremaFormatEnum; an int with no matching member gives
             // null, and the record then carries an empty formatType.
-            this.nTemplateTypeFull = Enum.GetName(typeof(SupremaFormatEnum), TemplateType);
+            this.templateFormatName = Enum.GetName(typeof(SupremaFormatEnum), TemplateType);
             this.nFingerEnroll = fingerEnroll;
 
             FormClosing += SupremaCaptureForm_FormClosing;
@@ -111,8 +111,8 @@ namespace PortalPluginsManager
                 this.m_ScannerManager.Uninit();
                 return;
             }
-            UFS_STATUS uFS_STATUS = this.m_Scanner.AbortCapturing();
-            uFS_STATUS = this.m_ScannerManager.Uninit();
+            this.m_Scanner.AbortCapturing();
+            this.m_ScannerManager.Uninit();
             this.m_Scanner.CaptureEvent -= this.EnrollEvent;
             while (this.m_Scanner.IsCapturing)
             {
@@ -430,7 +430,7 @@ namespace PortalPluginsManager
             {
                 Scanner.DrawCaptureImageBuffer(graphics, rcDraw, true);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 PluginHelpers.LogException(
                     DateTime.Now.ToString(),
@@ -451,7 +451,7 @@ namespace PortalPluginsManager
         /// </summary>
         public static string ByteArrayToString(byte[] ba)
         {
-            System.Array.Resize(ref ba, 384);
+            Array.Resize(ref ba, 384);
             StringBuilder hex = new StringBuilder();
             foreach (byte b in ba)
                 hex.AppendFormat("{0:X2}", b);
@@ -519,7 +519,7 @@ namespace PortalPluginsManager
                         }
                         // Record layout is ":data=<768
                         // hex>:formatType=<name>:templateQuality=<n>:finger=<position>;".
-                        SupremaTemplate = ":data=" + ByteArrayToString(m_EnrollTemplate_input[0]) + ":formatType=" + nTemplateTypeFull + ":templateQuality=" + nQuality.ToString() + ":finger=" + nFingerEnroll + ";";
+                        SupremaTemplate = ":data=" + ByteArrayToString(m_EnrollTemplate_input[0]) + ":formatType=" + templateFormatName + ":templateQuality=" + nQuality.ToString() + ":finger=" + nFingerEnroll + ";";
                         SetStatusLabelMessage("✓ Capture success, please remove fingerprint.");
                         timer.Enabled = true;
                         timer.Start();

@@ -78,7 +78,7 @@ namespace PortalPluginsManager.Forms.ControlID
             {
                 for (int y = 0; y < bmp.Height; y++)
                 {
-                    System.Drawing.Color pixel = System.Drawing.Color.FromArgb(imageBuf[x + bmp.Width * y], imageBuf[x + bmp.Width * y], imageBuf[x + bmp.Width * y]);
+                    Color pixel = Color.FromArgb(imageBuf[x + bmp.Width * y], imageBuf[x + bmp.Width * y], imageBuf[x + bmp.Width * y]);
                     bmp.SetPixel(x, y, pixel);
                 }
             }
@@ -156,7 +156,7 @@ namespace PortalPluginsManager.Forms.ControlID
         /// </summary>
         private void setTemplate(string templateString, int quality)
         {
-            controlIdTemplate = HexEncoding.ByteArrayToString(System.Text.Encoding.Default.GetBytes(templateString));
+            controlIdTemplate = HexEncoding.ByteArrayToString(Encoding.Default.GetBytes(templateString));
             templatequality = quality;
         }
 
@@ -172,10 +172,10 @@ namespace PortalPluginsManager.Forms.ControlID
 
         private FingerImage CaptureImageAndTemplate()
         {
-            FingerImage fingerImage = new FingerImage();
-            fingerImage.ret = idbio.CaptureImageAndTemplate(out fingerImage.TemplateString, out fingerImage.ImageBuf,
-                out fingerImage.Width, out fingerImage.Height, out fingerImage.Quality);
-            return fingerImage;
+            FingerImage capture = new FingerImage();
+            capture.ret = idbio.CaptureImageAndTemplate(out capture.TemplateString, out capture.ImageBuf,
+                out capture.Width, out capture.Height, out capture.Quality);
+            return capture;
         }
 
         /// <summary>

@@ -37,8 +37,8 @@ namespace PortalPluginsManager.Forms.allavan
 
         public delegate void EnrollDoneDelegate(VCOM_BIO_ERROR_CODES rc);
 
-        public delegate void CaptureForEnrollNVerifyDoneDelegate(bool bFromENVThread, string str,
-                                                                byte[] template, int num);
+        public delegate void CaptureForEnrollNVerifyDoneDelegate(bool bFromENVThread, string message,
+                                                                byte[] template, int slot);
         private Thread m_EnrollNVerifyThread;
 
         public delegate void MatchDoneDelegate(bool bFromENVThread);
@@ -189,7 +189,7 @@ namespace PortalPluginsManager.Forms.allavan
             stoptimer.Enabled = true;
             // The overall timeout is twice the configured capture timeout. For example, a setting
             // of 10000 gives a 20000 ms limit before the dialog cancels itself.
-            stoptimer.Interval = System.Convert.ToInt32(PluginHelpers.setOrGetSettingElseCreateWithDefaults("FingerCaptureTimeoutInMilliseconds", false, null)) * 2;
+            stoptimer.Interval = Convert.ToInt32(PluginHelpers.setOrGetSettingElseCreateWithDefaults("FingerCaptureTimeoutInMilliseconds", false, null)) * 2;
             stoptimer.Elapsed += stoptimer_Elapsed;
             stoptimer.Start();
 
@@ -203,8 +203,8 @@ namespace PortalPluginsManager.Forms.allavan
 
             m_bStayInCapture = true;
             m_bStayInEnrollandVerify = true;
-            m_EnrollNVerifyThread = new System.Threading.Thread(new
-                System.Threading.ThreadStart(EnrollAndVerifyThreadFunction));
+            m_EnrollNVerifyThread = new Thread(new
+                ThreadStart(EnrollAndVerifyThreadFunction));
 
             m_EnrollNVerifyThread.Name = "EnrollNVerifyThread";
             // The worker starts once Load has returned and the window exists, so its first Invoke
@@ -223,24 +223,24 @@ namespace PortalPluginsManager.Forms.allavan
         }
 
         /// <summary>
-        /// Called once per capture with num 1, 2 or 3, which picks the template slot. Any other num
+        /// Called once per capture with slot 1, 2 or 3, which picks the template slot. Any other slot
         /// stores nothing. On failure the slots already filled are kept.
         /// </summary>
-        public void CaptureForEnrollNVerifyDone(bool bFromENVThread, string str, byte[] template, int num)
+        public void CaptureForEnrollNVerifyDone(bool bFromENVThread, string message, byte[] template, int slot)
         {
             if (bFromENVThread)
             {
-                SetText(str, Blue);
+                SetText(message, Blue);
 
-                if (num == 1)
+                if (slot == 1)
                 {
                     template1 = ByteArrayToString(ConvertByteArrLen(template));
                 }
-                else if (num == 2)
+                else if (slot == 2)
                 {
                     template2 = ByteArrayToString(ConvertByteArrLen(template));
                 }
-                else if (num == 3)
+                else if (slot == 3)
                 {
                     template3 = ByteArrayToString(ConvertByteArrLen(template));
                 }
@@ -559,11 +559,11 @@ namespace PortalPluginsManager.Forms.allavan
 				nDstWidth = height;
 				nDstHeight = width;
 			}
-			Bitmap m__bmp = new Bitmap(nDstWidth, nDstHeight, PixelFormat.Format24bppRgb);
+			Bitmap frame = new Bitmap(nDstWidth, nDstHeight, PixelFormat.Format24bppRgb);
 
-			System.Drawing.Imaging.BitmapData bitmapData = m__bmp.LockBits
-				(new Rectangle(0, 0, m__bmp.Width, m__bmp.Height),
-				 ImageLockMode.WriteOnly, m__bmp.PixelFormat);
+			System.Drawing.Imaging.BitmapData bitmapData = frame.LockBits
+				(new Rectangle(0, 0, frame.Width, frame.Height),
+				 ImageLockMode.WriteOnly, frame.PixelFormat);
 
 			Marshal.Copy(greyscaleimage, 0, bitmapData.Scan0, greyscaleimage.Length);
 
@@ -581,16 +581,16 @@ namespace PortalPluginsManager.Forms.allavan
 			if (Math.Abs((size.Width - size.Height) / size.Width) > 0.070) //Resize image to dilate without loss in quality
 			{
 				newWidth = pbEnrollFingerDisplay.Width;
-				newHeight = (int)((float)pbEnrollFingerDisplay.Width / size.Width);
+				newHeight = (int)(pbEnrollFingerDisplay.Width / size.Width);
 			}
 			else
 			{
 				newWidth = pbEnrollFingerDisplay.Width;
 				newHeight = pbEnrollFingerDisplay.Height;
 			}
-			m__bmp.UnlockBits(bitmapData);
-			SetPreviewImage(ResizeBitmap(m__bmp, newWidth, newHeight));
-			m__bmp.Dispose();
+			frame.UnlockBits(bitmapData);
+			SetPreviewImage(ResizeBitmap(frame, newWidth, newHeight));
+			frame.Dispose();
 
 			return 0;
 		}
@@ -650,7 +650,7 @@ namespace PortalPluginsManager.Forms.allavan
 		public Bitmap ResizeBitmap(Bitmap image, int nWidth, int nHeight)
 		{
             Bitmap result = new Bitmap(nWidth, nHeight);
-            using (Graphics g = Graphics.FromImage((System.Drawing.Image)result))
+            using (Graphics g = Graphics.FromImage(result))
             {
                 g.DrawImage(image, 0, 0, nWidth, nHeight);
             }
@@ -719,9 +719,9 @@ namespace PortalPluginsManager.Forms.allavan
 			int rows = nHeight;
 
 			int i, j;
-			byte[] garr2 = new byte[nWidth * nHeight * 3];//blue
-			byte[] garr3 = new byte[nWidth * nHeight * 3];
-			byte[] garr4 = new byte[nWidth * nHeight * 3];//red
+			byte[] blue = new byte[nWidth * nHeight * 3];
+			byte[] green = new byte[nWidth * nHeight * 3];
+			byte[] red = new byte[nWidth * nHeight * 3];
 
 			for (i = 0; i < rows; i += 2)
 			{
@@ -729,10 +729,10 @@ namespace PortalPluginsManager.Forms.allavan
 				{
 					// Only the first byte of each 3-byte slot is used in these arrays. The final
 					// loop reads index i - 2, which is that first byte.
-					garr4[(i * columns + j) * 3] = inptr[i * columns + j];
-					garr2[((i + 1) * columns + (j + 1)) * 3] = inptr[(i + 1) * columns + (j + 1)];
-					garr3[(i * columns + (j + 1)) * 3] = inptr[i * columns + j + 1];
-					garr3[((i + 1) * columns + j) * 3] = inptr[(i + 1) * columns + j];
+					red[(i * columns + j) * 3] = inptr[i * columns + j];
+					blue[((i + 1) * columns + (j + 1)) * 3] = inptr[(i + 1) * columns + (j + 1)];
+					green[(i * columns + (j + 1)) * 3] = inptr[i * columns + j + 1];
+					green[((i + 1) * columns + j) * 3] = inptr[(i + 1) * columns + j];
 				}
 			}
 
@@ -740,9 +740,9 @@ namespace PortalPluginsManager.Forms.allavan
 			{
 				for (j = 0; j < columns - 1; j += 2)
 				{
-					garr2[(i * columns + j) * 3] = garr2[((i + 1) * columns + j + 1) * 3];
-					garr2[(i * columns + j + 1) * 3] = garr2[((i + 1) * columns + j + 1) * 3];
-					garr2[((i + 1) * columns + j) * 3] = garr2[((i + 1) * columns + j + 1) * 3];
+					blue[(i * columns + j) * 3] = blue[((i + 1) * columns + j + 1) * 3];
+					blue[(i * columns + j + 1) * 3] = blue[((i + 1) * columns + j + 1) * 3];
+					blue[((i + 1) * columns + j) * 3] = blue[((i + 1) * columns + j + 1) * 3];
 				}
 			}
 
@@ -750,28 +750,28 @@ namespace PortalPluginsManager.Forms.allavan
 			{
 				for (j = 0; j < columns - 1; j += 2)
 				{
-					garr4[((i + 1) * columns + j) * 3] = garr4[(i * columns + j) * 3];
-					garr4[(i * columns + j + 1) * 3] = garr4[(i * columns + j) * 3];
-					garr4[((i + 1) * columns + j + 1) * 3] = garr4[(i * columns + j) * 3];
+					red[((i + 1) * columns + j) * 3] = red[(i * columns + j) * 3];
+					red[(i * columns + j + 1) * 3] = red[(i * columns + j) * 3];
+					red[((i + 1) * columns + j + 1) * 3] = red[(i * columns + j) * 3];
 				}
 			}
 
 			for (i = 0; i < rows - 1; i += 2)
 			{
 				for (j = 0; j < columns - 1; j += 2)
-					garr3[(i * columns + j) * 3] = garr3[((i + 1) * columns + j) * 3];
+					green[(i * columns + j) * 3] = green[((i + 1) * columns + j) * 3];
 			}
 
 			for (i = 1; i < rows - 2; i += 2)
 			{
 				for (j = 0; j < columns - 1; j += 2)
-					garr3[(i * columns + j + 1) * 3] = garr3[((i + 1) * columns + j + 1) * 3];
+					green[(i * columns + j + 1) * 3] = green[((i + 1) * columns + j + 1) * 3];
 
 			}
-			// The last row has no row below it to copy from, so its garr3 values are copied from
+			// The last row has no row below it to copy from, so its green values are copied from
 			// the row above.
 			for (j = 0; j < columns - 1; j += 2)
-				garr3[((rows - 1) * columns + j + 1) * 3] = garr3[((rows - 2) * columns + j + 1) * 3];
+				green[((rows - 1) * columns + j + 1) * 3] = green[((rows - 2) * columns + j + 1) * 3];
 
 			int rowCount = 3;
 
@@ -782,11 +782,11 @@ namespace PortalPluginsManager.Forms.allavan
 
 				if (rowCount == 0)
 				{
-					// garr2, garr3 and garr4 are written to the third, second and first byte of
+					// blue, green and red are written to the third, second and first byte of
 					// each pixel, in that order.
-					outptr[i] = garr2[i - 2];
-					outptr[i - 1] = garr3[i - 2];
-					outptr[i - 2] = garr4[i - 2];
+					outptr[i] = blue[i - 2];
+					outptr[i - 1] = green[i - 2];
+					outptr[i - 2] = red[i - 2];
 					rowCount = 3;
 				}
 			}
