@@ -87,7 +87,7 @@ namespace PrintJobs
             foreach (ManagementObject printer in searcher.Get())
             {
                 // Process query results.
-                if (printer["Name"].ToString().ToLower().ToLower().Equals(printerNm.ToLower()))
+                if (printer["Name"].ToString().ToLower().Equals(printerNm.ToLower()))
                 {
                     // WorkOffline is compared as text, so "True" and "true" both count as offline;
                     // an unmatched name returns false.
