@@ -138,42 +138,42 @@ namespace PortalPluginsManager.HID
         }
 
         /// <summary>
-        /// Splits writeData into chunks of `buffer` bytes and writes them into objects C0 to C7. It
+        /// Splits writeData into chunks of `chunkSize` bytes and writes them into objects C0 to C7. It
         /// can clear the objects first when asked or when writeData is "00".
         /// </summary>
         public static bool WriteCustomADF(SecureChannel hsc, SCardWrapper rdr, ref byte[] receiveBuffer, ref int receiveBufferLen, string writeData, bool clearDataFirst)
         {
-            //Write a buffer size of the data read specified in the configuration file
-            int buffer = Convert.ToInt32(PluginHelpers.setOrGetSettingElseCreateWithDefaults("OMNIKEY_WRITE_BUFFER", false));
+            //The chunk size to write is read from the configuration file
+            int chunkSize = Convert.ToInt32(PluginHelpers.setOrGetSettingElseCreateWithDefaults("OMNIKEY_WRITE_BUFFER", false));
             // The setting is clamped to at most 100. Values from 75 to 99 become 74, more than 100
             // becomes 100, 74 or less stays as set, and 0 or less becomes 100. For example 80
             // gives 74 and 50 gives 50. A setting that is not a number makes Convert.ToInt32 throw.
-            if (buffer > 100)
+            if (chunkSize > 100)
             {
-                buffer = 100;
+                chunkSize = 100;
             }
-            else if (buffer > 74 && buffer < 100)
+            else if (chunkSize > 74 && chunkSize < 100)
             {
-                buffer = 74;
+                chunkSize = 74;
             }
-            else if (buffer < 1)
+            else if (chunkSize < 1)
             {
-                buffer = 100;
+                chunkSize = 100;
             }
 
-            byte[] csnBytes = new byte[0];
-            csnBytes = HexEncoding.stringToBytes(writeData);
+            byte[] dataBytes = new byte[0];
+            dataBytes = HexEncoding.stringToBytes(writeData);
 
             List<Tuple<Int32, String>> fields = new List<Tuple<Int32, String>>();
-            // Field i takes bytes buffer*i to buffer*(i+1)-1.
-            fields.Add(Tuple.Create<Int32, String>(0, HexEncoding.BytesToHexString(csnBytes.Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(1, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 1).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(2, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 2).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(3, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 3).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(4, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 4).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(5, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 5).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(6, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 6).Take(buffer).ToArray())));
-            fields.Add(Tuple.Create<Int32, String>(7, HexEncoding.BytesToHexString(csnBytes.Skip(buffer * 7).Take(buffer).ToArray())));
+            // Field i takes bytes chunkSize*i to chunkSize*(i+1)-1.
+            fields.Add(Tuple.Create<Int32, String>(0, HexEncoding.BytesToHexString(dataBytes.Take(chunkSize).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(1, HexEncoding.BytesToHexString(dataBytes.Skip(chunkSize * 1).Take(chunkSize).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(2, HexEncoding.BytesToHexString(dataBytes.Skip(chunkSize * 2).Take(chunkSize).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(3, HexEncoding.BytesToHexString(dataBytes.Skip(chunkSize * 3).Take(chunkSize).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(4, HexEncoding.BytesToHexString(dataBytes.Skip(chunkSize * 4).Take(chunkSize).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(5, HexEncoding.BytesToHexString(dataBytes.Skip(chunkSize * 5).Take(chunkSize).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(6, HexEncoding.BytesToHexString(dataBytes.Skip(chunkSize * 6).Take(chunkSize).ToArray())));
+            fields.Add(Tuple.Create<Int32, String>(7, HexEncoding.BytesToHexString(dataBytes.Skip(chunkSize * 7).Take(chunkSize).ToArray())));
 
             // Clearing writes "00" to each object in turn and stops at the first failed status.
             if (writeData == "00" || clearDataFirst == true)
@@ -200,18 +200,18 @@ namespace PortalPluginsManager.HID
                 }
             }
 
-            if (csnBytes.Length > buffer)
+            if (dataBytes.Length > chunkSize)
             {
                 for (int i = 0; i < fields.Count; i++)
                 {
                     string key = "C" + fields[i].Item1.ToString().ToUpperInvariant();
                     string value = fields[i].Item2.ToString().ToUpperInvariant();
                     string samCommandCardApi;
-                    // A short, non-empty chunk is padded with '0' to a full buffer*2 hex
+                    // A short, non-empty chunk is padded with '0' to a full chunkSize*2 hex
                     // characters. An empty chunk is sent empty.
-                    if (value.Length < buffer * 2 && value.Length > 0)
+                    if (value.Length < chunkSize * 2 && value.Length > 0)
                     {
-                        samCommandCardApi = samCommandCardApiSeosPutData(value.PadRight(buffer * 2, '0'), key);
+                        samCommandCardApi = samCommandCardApiSeosPutData(value.PadRight(chunkSize * 2, '0'), key);
                     }
                     else
                     {
@@ -242,7 +242,7 @@ namespace PortalPluginsManager.HID
             }
             else
             {
-                // Data that fits in one buffer goes to C0 in a single command. This is the only
+                // Data that fits in one chunk goes to C0 in a single command. This is the only
                 // send here with dataForSam set to true.
                 string samCommandCardApi = samCommandCardApiSeosPutData(writeData, "C0");
                 General.SecureTransceive(hsc, rdr, samCommandCardApi, receiveBuffer, ref receiveBufferLen, true);
