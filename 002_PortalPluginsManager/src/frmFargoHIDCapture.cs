@@ -393,7 +393,7 @@ namespace PortalPluginsManager
             card.readType = ReadType.UID;
             card.cardType = CardType.Mifare;
             card.Portal_Card_Type = (PortalCardTypes)card.cardType;
-            card.reversedBytes = uid.Flag;
+            card.reversedBytes = uid.ReversedBytes;
             return card;
         }
 
