@@ -128,21 +128,21 @@ namespace PortalPluginsManager
             try
             {
                 //To close a children from children
-                MethodInvoker headBullet = delegate
+                MethodInvoker closeAll = delegate
                 {
                     CloseAll();                   
                 };
 
                 //To close itself                
-                MethodInvoker formBullet = delegate
+                MethodInvoker closeSelf = delegate
                 {
                     this.Close();
                 };
 
                 // Both delegates run synchronously on the UI thread; teardown finishes before
                 // Close runs.
-                this.Invoke(headBullet);
-                this.Invoke(formBullet);
+                this.Invoke(closeAll);
+                this.Invoke(closeSelf);
             }
             catch
             {
