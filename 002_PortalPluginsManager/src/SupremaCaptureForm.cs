@@ -198,7 +198,7 @@ namespace PortalPluginsManager
             if (this.actualQuality.InvokeRequired)
             {
                 SetActualQualityCallback d = new SetActualQualityCallback(SetActualQuality);
-                this.Invoke(d, new object[] { quality });
+                this.actualQuality.Invoke(d, new object[] { quality });
             }
             else
             {
@@ -211,7 +211,7 @@ namespace PortalPluginsManager
             if (this.statusLabel.InvokeRequired)
             {
                 SetStatusLabelMessageCallback d = new SetStatusLabelMessageCallback(SetStatusLabelMessage);
-                this.Invoke(d, new object[] { message });
+                this.statusLabel.Invoke(d, new object[] { message });
             }
             else
             {
@@ -227,7 +227,7 @@ namespace PortalPluginsManager
             if ((pbox).InvokeRequired)
             {
                 _UpdatePictureBox _d = new _UpdatePictureBox(UpdatePictureBox);
-                this.BeginInvoke(_d, new object[] { pbox, image });
+                pbox.BeginInvoke(_d, new object[] { pbox, image });
             }
             else
             {
