@@ -37,10 +37,14 @@ namespace PortalPlugins.Tests.CameraMagstripe
             encoder.Kill();
         }
 
-        /// <summary>Opens the dialog as the test button does and waits for the encoder to be ready.</summary>
+        /// <summary>
+        /// Opens the dialog as the test button does and waits for the encoder to be ready. Its
+        /// window is made first: Mono raises Load while it makes a visible window, before the form
+        /// knows its thread, so the worker that Load starts would run its first invokes itself.
+        /// </summary>
         private static Form Open()
         {
-            Run(() => { using (var dialog = new frmMagstripe()) return dialog.ShowDialog(); });
+            Run(() => { using (var dialog = new frmMagstripe()) { IntPtr window = dialog.Handle; return dialog.ShowDialog(); } });
             Form form = OpenForm(f => f is frmMagstripe);
             Status(form, "Ready");
             return form;
